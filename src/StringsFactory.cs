@@ -88,7 +88,7 @@ public class StringsFactory : MoreMountains.Tools.PersistentSingleton<StringsFac
     /// Each {i} placeholder is replaced with modifiers[i]. Example: "Gain {0} coins" with ["5"]
     /// becomes "Gain 5 coins".
     /// </summary>
-    public string GetString(string key, string[] modifiers)
+    public string GetString(string key, params string[] modifiers)
     {
         if (strings.ContainsKey(key))
         {

@@ -1,0 +1,72 @@
+// Stand-in for UnityEngine.Debug and Application: the log goes to standard error; the save folder comes from an environment variable.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4,
+    }
+
+    public enum StackTraceLogType
+    {
+        None = 0,
+        ScriptOnly = 1,
+        Full = 2,
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Console.Error.WriteLine(message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Console.Error.WriteLine("Warning: " + message);
+        }
+
+        public static void LogError(object message)
+        {
+            Console.Error.WriteLine("Error: " + message);
+        }
+    }
+
+    public static class Application
+    {
+        /// <summary>The environment variable that names the folder for save files.</summary>
+        public const string SaveFolderVariable = "EVO_SAVE_DIR";
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable(SaveFolderVariable);
+                if (string.IsNullOrEmpty(path))
+                {
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".evo", "saves");
+                }
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType)
+        {
+        }
+    }
+
+    public enum SystemLanguage
+    {
+        English = 10,
+        French = 14,
+        German = 15,
+        Russian = 30,
+    }
+}

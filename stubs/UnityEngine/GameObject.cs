@@ -1,0 +1,154 @@
+// Stand-in for UnityEngine.GameObject: a named holder of components with a transform, an active state, a tag and a layer.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool keptOnLoad;
+        internal bool isAsset;
+        bool active = true;
+
+        public string tag = "Untagged";
+        public int layer;
+
+        public Transform transform { get; private set; }
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, false)
+        {
+        }
+
+        /// <summary>An asset (or a copy in the making) is not in the scene until the loop activates it.</summary>
+        internal GameObject(string name, bool asset)
+        {
+            this.name = name;
+            isAsset = asset;
+            transform = new Transform();
+            Attach(transform);
+            FrameLoop.Register(this);
+        }
+
+        internal void Attach(Component component)
+        {
+            component.gameObject = this;
+            components.Add(component);
+            FrameLoop.Register(component);
+        }
+
+        public bool activeSelf
+        {
+            get { return active; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get { return active && !isAsset && !isDestroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+        }
+
+        internal void SetActiveSilently(bool value)
+        {
+            active = value;
+        }
+
+        public void SetActive(bool value)
+        {
+            if (active == value)
+            {
+                return;
+            }
+            bool was = activeInHierarchy;
+            if (was)
+            {
+                FrameLoop.Deactivate(this);
+            }
+            active = value;
+            if (!was && activeInHierarchy)
+            {
+                FrameLoop.Activate(this);
+            }
+        }
+
+        public bool CompareTag(string value)
+        {
+            return tag == value;
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type)
+        {
+            var component = (Component)Activator.CreateInstance(type, true);
+            Attach(component);
+            FrameLoop.Activate(component);
+            return component;
+        }
+
+        public T GetComponent<T>()
+        {
+            return components.OfType<T>().FirstOrDefault();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return components.FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return components.OfType<T>().ToArray();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            CollectInChildren(this, includeInactive, found);
+            return found.ToArray();
+        }
+
+        static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> found)
+        {
+            if (!includeInactive && !go.activeInHierarchy)
+            {
+                return;
+            }
+            found.AddRange(go.components.OfType<T>());
+            foreach (Transform child in go.transform)
+            {
+                CollectInChildren(child.gameObject, includeInactive, found);
+            }
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return default(T);
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return FrameLoop.SceneObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
+        }
+    }
+}
