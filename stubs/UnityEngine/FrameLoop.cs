@@ -23,6 +23,12 @@ namespace UnityEngine
         static bool inStep;
         internal static string activeScene = "";
 
+        /// <summary>Other stand-ins that move with the frame (tweens): run each frame after the coroutines.</summary>
+        internal static event Action Updating;
+
+        /// <summary>Other stand-ins' state that Reset clears.</summary>
+        internal static event Action Resetting;
+
         /// <summary>Registers the code that creates a scene's objects, as the scene file would hold them.</summary>
         public static void RegisterScene(string name, Action build)
         {
@@ -50,6 +56,7 @@ namespace UnityEngine
                     }
                 }
                 coroutines.RemoveAll(c => c.Done);
+                Updating?.Invoke();
                 Broadcast("LateUpdate");
             }
             finally
@@ -87,6 +94,7 @@ namespace UnityEngine
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
+            Resetting?.Invoke();
         }
 
         internal static void LoadScene(string name)
