@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset: loads from the Resources folder beside the assemblies. A text file (.csv, .txt, .json)
-// becomes a TextAsset; a blank placeholder becomes a blank asset: .prefab a game object, .asset the class that the file names.
+// becomes a TextAsset; a blank placeholder becomes a blank asset: .prefab a game object; an .asset file names its class on its first line
+// and hands the rest of its text to the asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,8 +64,11 @@ namespace UnityEngine
             }
             else
             {
-                type = type ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(File.ReadAllText(file).Trim())).First(t => t != null);
+                string[] content = File.ReadAllText(file).Split('\n', 2);
+                string typeName = content[0].Trim();
+                type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null) ?? type;
                 asset = (Object)Activator.CreateInstance(type, true);
+                (asset as ScriptableObject)?.LoadText(content.Length > 1 ? content[1] : "");
             }
             asset.name = Path.GetFileName(path);
             loaded[key] = asset;
