@@ -66,7 +66,7 @@ namespace UnityEngine
             {
                 string[] content = File.ReadAllText(file).Split('\n', 2);
                 string typeName = content[0].Trim();
-                type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null) ?? type;
+                type = typeName.Length == 0 ? type : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).First(t => t != null);
                 asset = (Object)Activator.CreateInstance(type, true);
                 (asset as ScriptableObject)?.LoadText(content.Length > 1 ? content[1] : "");
             }
