@@ -1,4 +1,4 @@
-// Stand-in for the engine's inspector attributes: markers with no effect here, but for SerializeField, which the copy and JSON code read.
+// Stand-in for the engine's attributes: inspector markers with no effect here; SerializeField (read by the copy and JSON code); RequireComponent.
 using System;
 
 namespace UnityEngine
@@ -16,11 +16,15 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    /// <summary>AddComponent adds the required component first when the game object lacks it.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
+        public readonly Type m_Type0;
+
         public RequireComponent(Type requiredComponent)
         {
+            m_Type0 = requiredComponent;
         }
     }
 }
