@@ -47,6 +47,11 @@ namespace UnityEngine
             try
             {
                 RunStarts();
+                Broadcast("FixedUpdate");
+                foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
+                {
+                    body.Simulate(Time.deltaTime);
+                }
                 Broadcast("Update");
                 foreach (Coroutine c in coroutines.ToArray())
                 {
@@ -94,7 +99,42 @@ namespace UnityEngine
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
+            Input.Clear();
             Resetting?.Invoke();
+        }
+
+        /// <summary>Holds a key down (true) or lets it go; GetKeyDown sees the press during the next frame.</summary>
+        public static void SetKey(KeyCode key, bool held)
+        {
+            Input.SetHeld(key.ToString(), held);
+        }
+
+        /// <summary>Holds a virtual button (such as "Cancel" or "Jump") down or lets it go.</summary>
+        public static void SetButton(string buttonName, bool held)
+        {
+            Input.SetHeld(buttonName, held);
+        }
+
+        public static void SetAxis(string axisName, float value)
+        {
+            Input.SetAxis(axisName, value);
+        }
+
+        /// <summary>Sends a message with its argument to every behaviour of the game object, as the engine does for a trigger or collision.</summary>
+        public static void SendMessage(GameObject target, string message, object argument)
+        {
+            foreach (MonoBehaviour mb in target.components.OfType<MonoBehaviour>().ToList())
+            {
+                MethodInfo method = FindMessage(mb.GetType(), message, argument.GetType());
+                try
+                {
+                    method?.Invoke(mb, new[] { argument });
+                }
+                catch (TargetInvocationException e)
+                {
+                    Report(e.InnerException);
+                }
+            }
         }
 
         internal static void LoadScene(string name)
@@ -329,7 +369,7 @@ namespace UnityEngine
         /// <summary>Calls a message method of the behaviour by name, if its class (or a base class) has one; a routine is started.</summary>
         internal static void Send(MonoBehaviour mb, string message)
         {
-            MethodInfo method = FindMessage(mb.GetType(), message);
+            MethodInfo method = FindMessage(mb.GetType(), message, null);
             if (method == null)
             {
                 return;
@@ -347,15 +387,16 @@ namespace UnityEngine
             }
         }
 
-        static MethodInfo FindMessage(Type type, string message)
+        static MethodInfo FindMessage(Type type, string message, Type argument)
         {
-            if (!messages.TryGetValue((type, message), out MethodInfo method))
+            if (!messages.TryGetValue((type, message + argument), out MethodInfo method))
             {
+                Type[] parameters = argument == null ? Type.EmptyTypes : new[] { argument };
                 for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
-                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
                 }
-                messages[(type, message)] = method;
+                messages[(type, message + argument)] = method;
             }
             return method;
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Renderer and MeshRenderer: keeps the sorting order set on it; nothing is drawn.
+// Stand-in for UnityEngine.Renderer, MeshRenderer, SpriteRenderer and Sprite: keep the values set on them; nothing is drawn.
 namespace UnityEngine
 {
     public class Renderer : Component
@@ -7,6 +7,17 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = new Color(1f, 1f, 1f, 1f);
+        public bool flipX;
+    }
+
+    public class Sprite : Object
     {
     }
 }

@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine.Input: keys, buttons and axes hold the states that the host sets through FrameLoop; a press is "down"
+// during the first frame after it.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        A = 97,
+        D = 100,
+        T = 116,
+        RightArrow = 275,
+        LeftArrow = 276,
+    }
+
+    public static class Input
+    {
+        static readonly Dictionary<string, int> pressedFrame = new Dictionary<string, int>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+        internal static void SetHeld(string control, bool held)
+        {
+            if (!held)
+            {
+                pressedFrame.Remove(control);
+            }
+            else if (!pressedFrame.ContainsKey(control))
+            {
+                pressedFrame[control] = Time.frameCount + 1;
+            }
+        }
+
+        internal static void SetAxis(string axisName, float value)
+        {
+            axes[axisName] = value;
+        }
+
+        internal static void Clear()
+        {
+            pressedFrame.Clear();
+            axes.Clear();
+        }
+
+        static bool Held(string control)
+        {
+            return pressedFrame.TryGetValue(control, out int frame) && frame <= Time.frameCount;
+        }
+
+        static bool Down(string control)
+        {
+            return pressedFrame.TryGetValue(control, out int frame) && frame == Time.frameCount;
+        }
+
+        public static bool GetKey(KeyCode key) { return Held(key.ToString()); }
+        public static bool GetKeyDown(KeyCode key) { return Down(key.ToString()); }
+        public static bool GetButton(string buttonName) { return Held(buttonName); }
+        public static bool GetButtonDown(string buttonName) { return Down(buttonName); }
+
+        public static float GetAxis(string axisName)
+        {
+            return axes.TryGetValue(axisName, out float value) ? value : 0f;
+        }
+
+        public static float GetAxisRaw(string axisName)
+        {
+            return GetAxis(axisName);
+        }
+
+        public static string[] GetJoystickNames()
+        {
+            return new string[0];
+        }
+    }
+}
