@@ -1,4 +1,3 @@
-using CreativeSpore.SmartColliders;
 using DG.Tweening;
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;

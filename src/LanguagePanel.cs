@@ -3,7 +3,6 @@ using MoreMountains.Tools;
 using UnityEngine.UI;
 
 using UnityEngine.EventSystems;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 
 public class LanguagePanel : MonoBehaviour

@@ -3,7 +3,6 @@ using DG.Tweening;
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Touch damage for monsters: adds a red blink, enemy or camera hit reactions, knockback that

@@ -103,6 +103,12 @@ namespace UnityEngine
             Resetting?.Invoke();
         }
 
+        /// <summary>A new game object that is an asset, as a prefab is: not in the scene, and not awake until Instantiate copies it.</summary>
+        public static GameObject CreatePrefab(string name)
+        {
+            return new GameObject(name, true);
+        }
+
         /// <summary>Holds a key down (true) or lets it go; GetKeyDown sees the press during the next frame.</summary>
         public static void SetKey(KeyCode key, bool held)
         {

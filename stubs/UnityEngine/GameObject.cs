@@ -17,6 +17,11 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
         public GameObject() : this("New Game Object")
         {
         }
@@ -95,6 +100,7 @@ namespace UnityEngine
                 }
             }
             var component = (Component)Activator.CreateInstance(type, true);
+            SerializedFields.FillDefaults(component);
             Attach(component);
             FrameLoop.Activate(component);
             return component;

@@ -32,7 +32,7 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                return Serialization.Fields(objectType).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)).Cast<MemberInfo>().ToList();
+                return SerializedFields.Fields(objectType).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)).Cast<MemberInfo>().ToList();
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
@@ -60,15 +60,7 @@ namespace UnityEngine
             public object GetValue(object target)
             {
                 object value = inner.GetValue(target);
-                if (value != null || type.IsValueType)
-                {
-                    return value;
-                }
-                if (type == typeof(string))
-                {
-                    return "";
-                }
-                return type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true);
+                return value != null || type.IsValueType ? value : SerializedFields.EmptyValue(type);
             }
 
             public void SetValue(object target, object value)

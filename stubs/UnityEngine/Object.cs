@@ -104,7 +104,8 @@ namespace UnityEngine
             {
                 if (pair.Key is Component source && !(source is Transform))
                 {
-                    Serialization.CopyFields(source, (Component)pair.Value, map);
+                    SerializedFields.CopyFields(source, (Component)pair.Value, map);
+                    SerializedFields.FillDefaults(pair.Value);
                 }
             }
             clone.name = sourceObject.name + "(Clone)";

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    static class Serialization
+    static class SerializedFields
     {
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
@@ -42,6 +42,39 @@ namespace UnityEngine
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
                 || (!t.IsGenericType && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly
                     && (t.Attributes & TypeAttributes.Serializable) != 0);
+        }
+
+        /// <summary>The engine never leaves a serialized string, list, array or serializable class null on a component: each gets an empty one.</summary>
+        internal static void FillDefaults(object target)
+        {
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType)
+                {
+                    continue;
+                }
+                f.SetValue(target, EmptyValue(t));
+            }
+        }
+
+        /// <summary>The empty value the engine puts in place of null: "", an empty list or array, a new serializable object.</summary>
+        internal static object EmptyValue(Type t)
+        {
+            if (t == typeof(string))
+            {
+                return "";
+            }
+            if (t.IsArray)
+            {
+                return Array.CreateInstance(t.GetElementType(), 0);
+            }
+            object value = Activator.CreateInstance(t, true);
+            if (!(value is IList))
+            {
+                FillDefaults(value);
+            }
+            return value;
         }
 
         /// <summary>Copies the serialized fields of one component onto its copy; references into the copied hierarchy point at the copies.</summary>

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a monster as a boss.
+/// </summary>
+public class Boss : MonoBehaviour
+{
+}

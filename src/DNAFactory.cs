@@ -1,0 +1,63 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using CsvHandler;
+using UnityEngine;
+
+/// <summary>
+/// DNA pools read from InputFiles/DNA (poolCode, poolName, shopPrice, evolveCost), and the parts of each pool, which
+/// BodyPartFactory adds while it reads the part table. Init must run before BodyPartFactory.Init.
+/// </summary>
+public class DNAFactory : CGSingleton<DNAFactory>
+{
+    public Dictionary<string, Hashtable> dnaList;
+    public Dictionary<string, List<Hashtable>> partList;
+
+    public void Init()
+    {
+        dnaList = new Dictionary<string, Hashtable>();
+        partList = new Dictionary<string, List<Hashtable>>();
+
+        CsvAssetReader reader = new CsvAssetReader((Resources.Load("InputFiles/DNA") as TextAsset).text);
+        CsvRow row = new CsvRow();
+        bool isHeader = true;
+        while (reader.ReadRow(row))
+        {
+            if (isHeader)
+            {
+                isHeader = false;
+                continue;
+            }
+            if (String.IsNullOrEmpty(row[0].Trim()))
+            {
+                continue;
+            }
+
+            Hashtable ht = new Hashtable();
+            ht.Add("poolCode", row[0]);
+            ht.Add("poolName", row[1]);
+            ht.Add("shopPrice", int.Parse(row[2]));
+            ht.Add("evolveCost", int.Parse(row[3]));
+            dnaList.Add(row[0], ht);
+            partList.Add(row[0], new List<Hashtable>());
+        }
+    }
+
+    public void AddPart(string dnaCode, Hashtable part)
+    {
+        if (!partList.ContainsKey(dnaCode))
+        {
+            partList.Add(dnaCode, new List<Hashtable>());
+        }
+        partList[dnaCode].Add(part);
+    }
+
+    public Hashtable GetDNAData(string dnaCode)
+    {
+        if (!dnaList.ContainsKey(dnaCode))
+        {
+            return null;
+        }
+        return dnaList[dnaCode];
+    }
+}

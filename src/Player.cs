@@ -1,0 +1,227 @@
+using System.Collections;
+using System.Collections.Generic;
+using MoreMountains.CorgiEngine;
+using MoreMountains.Tools;
+using UnityEngine;
+
+/// <summary>
+/// The player's monster: its part codes, DNA, part library, new parts and evolve points. It registers itself as
+/// EvoManager.player, loads its saved state at level start, equips its parts, and hands its state to the save when the
+/// level ends.
+/// </summary>
+public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
+{
+    [Header("Parts")]
+    public List<string> partCodes;
+    public List<string> dnaList;
+    public List<string> addedPartsList;
+
+    [Header("Points")]
+    public int evolvePoints;
+    public int wildEvolveCount;
+
+    [ReadOnly] public CharacterSkill characterSkill;
+
+    protected Monster monster;
+    protected PartLibrary library;
+    protected Dictionary<BodyPartType, List<string>> newParts;
+
+    protected void Awake()
+    {
+        monster = GetComponent<Monster>();
+        characterSkill = GetComponent<CharacterSkill>();
+        library = new PartLibrary();
+        newParts = new Dictionary<BodyPartType, List<string>>();
+
+        monster.SetDnaList(dnaList);
+        // Each front or single part hands its skills over once its weapons exist.
+        monster.postWeaponCreateRoutine = delegate (BodyPartSlot slot, PartTemplate part)
+        {
+            characterSkill.SetSkill((BodyPart)part);
+        };
+
+        CGSingleton<EvoManager>.Instance.player = this;
+    }
+
+    /// <summary>
+    /// The starting DNA goes through AddDna so the library knows it; a save then replaces the starting state. Health comes
+    /// back from the save after the parts have set the maximum.
+    /// </summary>
+    protected void Start()
+    {
+        List<string> startingDna = new List<string>(dnaList);
+        dnaList.Clear();
+        foreach (string dna in startingDna)
+        {
+            AddDna(dna);
+        }
+
+        SaveManager saveManager = CGSingleton<SaveManager>.Instance;
+        saveManager.LoadPlayer(this);
+        RefreshParts();
+        saveManager.LoadPlayerPartDna(this);
+        saveManager.LoadPlayerHealth(this);
+    }
+
+    protected void OnEnable()
+    {
+        this.MMEventStartListening<CorgiEngineEvent>();
+    }
+
+    protected void OnDisable()
+    {
+        this.MMEventStopListening<CorgiEngineEvent>();
+    }
+
+    /// <summary>
+    /// At the level's end the player's state goes into the save data, which the "Save" event that follows writes.
+    /// </summary>
+    public void OnMMEvent(CorgiEngineEvent corgiEvent)
+    {
+        if (corgiEvent.EventType == CorgiEngineEventTypes.LevelEnd)
+        {
+            CGSingleton<SaveManager>.Instance.SavePlayer(this);
+        }
+    }
+
+    /// <summary>
+    /// Equips the parts of partCodes again, with fresh weapons and skills, and sets the stats they give (health full).
+    /// </summary>
+    public void RefreshParts()
+    {
+        characterSkill.ClearSkills();
+        monster.UnequipWeapons();
+        monster.LoadBodyParts(partCodes);
+        ApplyStatPoints();
+        monster.ResetStats();
+    }
+
+    /// <summary>
+    /// The monster's stats are the sums of its equipped parts' stat points, a paired part counting once.
+    /// </summary>
+    public void ApplyStatPoints()
+    {
+        monster.health = 0;
+        monster.stamina = 0;
+        monster.speed = 0;
+        monster.jump = 0;
+        monster.attack = 0;
+        monster.charge = 0;
+
+        foreach (BodyPartType type in System.Enum.GetValues(typeof(BodyPartType)))
+        {
+            PartTemplate part = monster.GetEquipped(type);
+            if (part == null)
+            {
+                continue;
+            }
+            monster.health += part.healthStatPoint;
+            monster.stamina += part.staminaStatPoint;
+            monster.speed += part.speedStatPoint;
+            monster.jump += part.jumpStatPoint;
+            monster.attack += part.attackStatPoint;
+            monster.charge += part.chargeStatPoint;
+        }
+    }
+
+    /// <summary>
+    /// Spends one wild evolve charge: a random part type turns into a random other part of that type, whatever its DNA.
+    /// </summary>
+    public void WildEvolve()
+    {
+        if (wildEvolveCount <= 0)
+        {
+            return;
+        }
+        wildEvolveCount--;
+
+        BodyPartType type = (BodyPartType)Random.Range(0, (int)BodyPartType.NONE);
+        string oldCode = monster.GetEquipped(type).itemCode;
+        Hashtable newPart = CGSingleton<BodyPartFactory>.Instance.GetCompatibleBodyPart(type, null, new List<string> { oldCode });
+        if (newPart == null)
+        {
+            return;
+        }
+
+        int index = partCodes.IndexOf(oldCode);
+        if (index < 0)
+        {
+            partCodes.Add((string)newPart["itemCode"]);
+        }
+        else
+        {
+            partCodes[index] = (string)newPart["itemCode"];
+        }
+        // The torso follows the new parts.
+        monster.forcedTorsoCode = null;
+        RefreshParts();
+    }
+
+    public void AddEvoPoint(int points)
+    {
+        evolvePoints += points;
+        CGSingleton<SaveManager>.Instance.SavePlayerEvoPoint(evolvePoints);
+    }
+
+    /// <summary>
+    /// Adds the DNA once and records its parts in the library.
+    /// </summary>
+    public void AddDna(string dnaCode)
+    {
+        if (dnaList.Contains(dnaCode))
+        {
+            return;
+        }
+        dnaList.Add(dnaCode);
+        library.AddDnaCode(dnaCode);
+    }
+
+    public void AddAcquiredPart(string itemCode)
+    {
+        if (!addedPartsList.Contains(itemCode))
+        {
+            addedPartsList.Add(itemCode);
+        }
+    }
+
+    /// <summary>
+    /// Flags the part as new under its type.
+    /// </summary>
+    public void AddNewPart(Hashtable partData)
+    {
+        BodyPartType type = (BodyPartType)partData["type"];
+        string itemCode = (string)partData["itemCode"];
+        if (!newParts.ContainsKey(type))
+        {
+            newParts.Add(type, new List<string>());
+        }
+        if (!newParts[type].Contains(itemCode))
+        {
+            newParts[type].Add(itemCode);
+        }
+    }
+
+    /// <summary>
+    /// Writes the player's state to the save file.
+    /// </summary>
+    public void SavePlayer()
+    {
+        CGSingleton<SaveManager>.Instance.SavePlayer(this);
+        CGSingleton<SaveManager>.Instance.WriteData();
+    }
+
+    public Monster Monster
+    {
+        get { return monster; }
+    }
+
+    public PartLibrary Library
+    {
+        get { return library; }
+    }
+
+    public Dictionary<BodyPartType, List<string>> NewParts
+    {
+        get { return newParts; }
+    }
+}

@@ -1,0 +1,74 @@
+// Stand-in for the platformer kit's CorgiController: forces move the character's transform each frame; with no level geometry,
+// the ground is the height the character last stood at, and gravity brings it back there.
+using UnityEngine;
+
+namespace MoreMountains.CorgiEngine
+{
+    public class CorgiControllerState
+    {
+        public bool IsCollidingBelow { get; set; } = true;
+
+        public bool IsGrounded
+        {
+            get { return IsCollidingBelow; }
+        }
+    }
+
+    public class CorgiController : MonoBehaviour
+    {
+        public float Gravity = 30f;
+        public Vector2 Speed { get; protected set; }
+        public CorgiControllerState State { get; protected set; } = new CorgiControllerState();
+        protected float _groundY;
+
+        protected virtual void Awake()
+        {
+            _groundY = transform.position.y;
+        }
+
+        public virtual void SetForce(Vector2 force)
+        {
+            Speed = force;
+        }
+
+        public virtual void AddForce(Vector2 force)
+        {
+            Speed += force;
+        }
+
+        public virtual void SetHorizontalForce(float x)
+        {
+            Speed = new Vector2(x, Speed.y);
+        }
+
+        public virtual void SetVerticalForce(float y)
+        {
+            Speed = new Vector2(Speed.x, y);
+        }
+
+        public virtual void SetColliderAttributes(Vector2 size, Vector2 offset)
+        {
+            BoxCollider2D box = GetComponent<BoxCollider2D>();
+            box.size = size;
+            box.offset = offset;
+        }
+
+        protected virtual void LateUpdate()
+        {
+            Vector2 speed = Speed;
+            if (!State.IsCollidingBelow || speed.y > 0f)
+            {
+                speed.y -= Gravity * Time.deltaTime;
+            }
+            Vector3 position = transform.position + (Vector3)(speed * Time.deltaTime);
+            State.IsCollidingBelow = position.y <= _groundY;
+            if (State.IsCollidingBelow)
+            {
+                position.y = _groundY;
+                speed.y = Mathf.Max(speed.y, 0f);
+            }
+            transform.position = position;
+            Speed = speed;
+        }
+    }
+}
