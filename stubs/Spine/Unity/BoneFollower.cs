@@ -6,7 +6,7 @@ namespace Spine.Unity
     public class BoneFollower : MonoBehaviour
     {
         [SerializeField] SkeletonRenderer skeletonRenderer;
-        [SerializeField] string boneName;
+        public string boneName;
         public bool followBoneRotation = true;
         /// <summary>The followed bone, or null.</summary>
         public Bone bone;
