@@ -71,7 +71,7 @@ public static class Scenes
         title.languagePanel = panel.gameObject;
     }
 
-    static void BuildLevel0()
+    public static void BuildLevel0()
     {
         AddStrings();
         var evo = Add<EvoManager>("EvoManager");
@@ -196,7 +196,7 @@ public static class Scenes
     /// The body is the monster's first child: the torso, and a holder for each part slot; arms follow the torso's front
     /// limbs, wings and tail its torso bone.
     /// </summary>
-    static void BuildBody(Monster monster)
+    public static void BuildBody(Monster monster)
     {
         Transform body = Child("Body", monster.transform).transform;
         monster.torso = Part<Torso>("Torso", Child("TorsoHolder", body).transform);

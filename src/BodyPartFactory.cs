@@ -251,13 +251,7 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
             }
         }
 
-        // Checked before the random pick, so if any non-matching part was seen before the first
-        // match, the fallback wins even when matches exist.
-        if (smallPartData != null)
-        {
-            return smallPartData;
-        }
-
+        // A pool match wins; the fallback is used only when no candidate matches a pool.
         if (parts.Count > 0)
         {
             var idx = UnityEngine.Random.Range(0, parts.Count);
@@ -265,7 +259,7 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
             return parts[idx];
         }
 
-        return null;
+        return smallPartData;
     }
 
     /// <summary>

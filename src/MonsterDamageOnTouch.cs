@@ -27,10 +27,10 @@ public class MonsterDamageOnTouch : DamageOnTouch
         base.Awake();
 
         // Takes the immediate parent as the controller transform, which ComputeVelocity then
-        // samples every frame.
-        while (controllerTransform == null)
+        // samples every frame; a root object, such as a pooled projectile, samples itself.
+        if (controllerTransform == null)
         {
-            controllerTransform = transform.parent;
+            controllerTransform = transform.parent != null ? transform.parent : transform;
         }
 
         Transform parent = transform.parent;

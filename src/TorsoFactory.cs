@@ -86,7 +86,7 @@ public class TorsoFactory : CGSingleton<TorsoFactory> {
 						compareRestrictions.Add(CompareType.GREATER_THAN_OR_EQUAL);
 					}
 					else if (tmpSlotSizeRestriction.EndsWith("-")) {
-						compareRestrictions.Add(CompareType.GREATER_THAN_OR_EQUAL);
+						compareRestrictions.Add(CompareType.LESS_THAN_OR_EQUAL);
 					}
 					else {
 						compareRestrictions.Add(CompareType.EQUAL);

@@ -77,10 +77,11 @@ namespace UnityEngine
         }
     }
 
+    [Serializable]
     public struct LayerMask
     {
         static Dictionary<string, int> layers;
-        int mask;
+        [SerializeField] int mask;
 
         public static implicit operator int(LayerMask mask)
         {
