@@ -45,6 +45,11 @@ public class MonsterTests : GameTest
         Assert.Equal("tL", monster.torso.itemCode);
         Assert.Equal("leg2", monster.parts[BodyPartSlot.FRONT_LEG].itemCode);
         Assert.Equal(0f, monster.torso.transform.localEulerAngles.z, 1);
+
+        // A forced torso wins over the parts' sizes.
+        monster.forcedTorsoCode = "tT";
+        monster.LoadBodyParts(new List<string> { "head2" });
+        Assert.Equal("tT", monster.torso.itemCode);
     }
 
     [Fact]

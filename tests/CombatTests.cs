@@ -1,0 +1,121 @@
+using DG.Tweening;
+using MoreMountains.CorgiEngine;
+using Spine.Unity;
+using UnityEngine;
+using Xunit;
+
+public class CombatTests : GameTest
+{
+    Monster enemy;
+    MonsterDamageOnTouch contact;
+
+    /// <summary>
+    /// The first level with an enemy at x 2 whose body hurts the player on contact (damage 2).
+    /// </summary>
+    void LoadLevelWithEnemy()
+    {
+        Builders.LoadLevel(() =>
+        {
+            enemy = Builders.Enemy("Enemy", new Vector3(2, 0, 0));
+            var body = new GameObject("Contact");
+            body.transform.SetParent(enemy.transform, false);
+            body.AddComponent<BoxCollider2D>().isTrigger = true;
+            contact = body.AddComponent<MonsterDamageOnTouch>();
+            contact.TargetLayerMask = 1 << LayerMask.NameToLayer("Player");
+            contact.DamageCaused = 2;
+        });
+        Run(0.5f);
+        enemy.LoadBodyParts(Builders.EnemyParts);
+        Run(0.5f);
+    }
+
+    [Fact]
+    public void TouchDamageHurtsThePlayerPushesItAwayAndPausesThePlayer()
+    {
+        LoadLevelWithEnemy();
+        Player player = EvoManager.Instance.player;
+        Health health = player.Monster.healthRef;
+        health.CurrentHealth = 10;
+
+        FrameLoop.SendMessage(contact.gameObject, "OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Assert.Equal(8, health.CurrentHealth);
+        Assert.True(health.Invulnerable);
+        Assert.True(player.Monster.ControllerRef.Speed.x < 0);
+        Assert.True(EvoManager.Instance.HitPaused);
+        Assert.False(player.Monster.CharacterRef.enabled);
+        Assert.Equal(MonsterDamageOnTouch.HIT_ANIMATION_NAME, player.Monster.parts[BodyPartSlot.MOUTH].spineAnim.AnimationName);
+
+        // The player's pause lasts 0.5 s; the invulnerability 1.5 times 0.5 s.
+        Run(0.55f);
+        Assert.False(EvoManager.Instance.HitPaused);
+        Assert.True(player.Monster.CharacterRef.enabled);
+        Assert.True(health.Invulnerable);
+        Run(0.25f);
+        Assert.False(health.Invulnerable);
+    }
+
+    [Fact]
+    public void AnEnemyHitPausesTheGameAfterItsDelayAndRestoresItAfterItsDuration()
+    {
+        LoadLevelWithEnemy();
+        Player player = EvoManager.Instance.player;
+        EvoManager evo = EvoManager.Instance;
+        CameraController cameraController = Object.FindObjectOfType<CameraController>();
+        SkeletonAnimation enemySkeleton = enemy.parts[BodyPartSlot.HEAD].spineAnim;
+        var mover = new GameObject("Mover");
+        mover.transform.DOMoveY(10, 5).SetId("mover");
+        evo.AddTween("mover");
+        Rigidbody2D rock = new GameObject("Rock").AddComponent<Rigidbody2D>();
+        rock.gravityScale = 0;
+        rock.velocity = new Vector2(3, 0);
+        evo.AddProjectile(rock);
+
+        Collider2D area = player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().GetComponent<Collider2D>();
+        FrameLoop.SetButton("Shoot", true);
+        Run(0.05f);
+        FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", enemy.GetComponent<Collider2D>());
+        Assert.Equal(10 - MathUtil.GetPlayerAttack(2), enemy.healthRef.CurrentHealth);
+        Assert.True(cameraController.enabled);
+
+        // Paused from the 0.1 s delay on.
+        Run(0.2f);
+        float moverY = mover.transform.position.y;
+        Assert.False(cameraController.enabled);
+        Assert.False(enemy.ControllerRef.enabled);
+        Assert.Equal(0, enemySkeleton.timeScale);
+        Assert.Equal(Vector2.zero, rock.velocity);
+        Assert.True(rock.isKinematic);
+        Run(0.2f);
+        Assert.Equal(moverY, mover.transform.position.y);
+
+        // Restored at 0.6 s.
+        Run(0.3f);
+        Assert.False(evo.HitPaused);
+        Assert.True(cameraController.enabled);
+        Assert.True(enemy.ControllerRef.enabled);
+        Assert.Equal(1, enemySkeleton.timeScale);
+        Assert.Equal(new Vector2(3, 0), rock.velocity);
+        Assert.True(mover.transform.position.y > moverY);
+    }
+
+    [Fact]
+    public void HealthSyncherPassesEachHitOnAtMostTheHealthLeft()
+    {
+        var hitBox = new GameObject("HitBox");
+        EvoHealth evoHealth = hitBox.AddComponent<EvoHealth>();
+        evoHealth.InitialHealth = evoHealth.MaximumHealth = evoHealth.CurrentHealth = 12;
+        evoHealth.DestroyOnDeath = false;
+        Health linked = new GameObject("Body").AddComponent<Health>();
+        linked.CurrentHealth = 50;
+        HealthSyncher syncher = hitBox.AddComponent<HealthSyncher>();
+        syncher.evoHealth = evoHealth;
+        syncher.synchedHealth = linked;
+        syncher.Init();
+
+        evoHealth.Damage(5, null, 0, 0);
+        Assert.Equal(45, linked.CurrentHealth);
+        evoHealth.Damage(30, null, 0, 0);
+        Assert.Equal(7, syncher.damageReceived);
+        Assert.Equal(38, linked.CurrentHealth);
+    }
+}
