@@ -162,33 +162,44 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The player's monster: the platformer character with its abilities, and a body of twelve part slots around a torso.
+    /// A monster: the platformer character with the abilities every monster has, its part weapons hitting targetLayer,
+    /// and its body.
     /// </summary>
-    public static Player BuildPlayer(Vector3 position)
+    public static Monster BuildMonster(string name, string layer, Vector3 position, string targetLayer)
     {
-        var root = new GameObject("Player");
-        root.tag = "Player";
-        root.layer = LayerMask.NameToLayer("Player");
+        var root = new GameObject(name);
+        root.layer = LayerMask.NameToLayer(layer);
         root.transform.position = position;
         root.AddComponent<BoxCollider2D>();
-        root.AddComponent<Character>().CharacterType = Character.CharacterTypes.Player;
+        root.AddComponent<Character>();
         root.AddComponent<CorgiController>();
         root.AddComponent<Health>();
-        root.AddComponent<CharacterJump>();
         root.AddComponent<CharacterHorizontalMovement>();
         root.AddComponent<CharacterPause>();
         root.AddComponent<Stamina>();
         var weapons = root.AddComponent<CharacterHandlePartWeapon>();
-        weapons.biteWeapon = MeleeWeaponPrefab("Bite", "Enemies");
-        weapons.strikeWeapon = MeleeWeaponPrefab("Strike", "Enemies");
-        weapons.spitWeapon = ProjectileWeaponPrefab("Spit", SpitProjectilePrefab());
+        weapons.biteWeapon = MeleeWeaponPrefab(name + "Bite", targetLayer);
+        weapons.strikeWeapon = MeleeWeaponPrefab(name + "Strike", targetLayer);
+        weapons.spitWeapon = ProjectileWeaponPrefab(name + "Spit", SpitProjectilePrefab());
+        var monster = root.AddComponent<Monster>();
+        BuildBody(monster);
+        return monster;
+    }
+
+    /// <summary>
+    /// The player's monster, which also jumps, uses skills and activates zones, with its starting parts and DNA.
+    /// </summary>
+    public static Player BuildPlayer(Vector3 position)
+    {
+        GameObject root = BuildMonster("Player", "Player", position, "Enemies").gameObject;
+        root.tag = "Player";
+        root.GetComponent<Character>().CharacterType = Character.CharacterTypes.Player;
+        root.AddComponent<CharacterJump>();
         root.AddComponent<CharacterSkill>();
         root.AddComponent<CharacterButtonActivation>();
-        var monster = root.AddComponent<Monster>();
         var player = root.AddComponent<Player>();
         player.partCodes = new List<string> { "arm1", "leg1", "ears1", "mouth1", "head1", "tail1", "horns1", "wing0" };
         player.dnaList = new List<string> { "0-0" };
-        BuildBody(monster);
         return player;
     }
 
@@ -196,7 +207,7 @@ public static class Scenes
     /// The body is the monster's first child: the torso, and a holder for each part slot; arms follow the torso's front
     /// limbs, wings and tail its torso bone.
     /// </summary>
-    public static void BuildBody(Monster monster)
+    static void BuildBody(Monster monster)
     {
         Transform body = Child("Body", monster.transform).transform;
         monster.torso = Part<Torso>("Torso", Child("TorsoHolder", body).transform);

@@ -26,22 +26,8 @@ static class Builders
     /// </summary>
     public static Monster Enemy(string name, Vector3 position)
     {
-        var root = new GameObject(name);
-        root.layer = LayerMask.NameToLayer("Enemies");
-        root.transform.position = position;
-        root.AddComponent<BoxCollider2D>();
-        root.AddComponent<Character>();
-        root.AddComponent<CorgiController>();
-        root.AddComponent<Health>();
-        root.AddComponent<CharacterHorizontalMovement>();
-        root.AddComponent<CharacterPause>();
-        root.AddComponent<Stamina>();
-        var weapons = root.AddComponent<CharacterHandlePartWeapon>();
-        weapons.biteWeapon = Scenes.MeleeWeaponPrefab("EnemyBite", "Player");
-        weapons.strikeWeapon = Scenes.MeleeWeaponPrefab("EnemyStrike", "Player");
-        var monster = root.AddComponent<Monster>();
-        root.AddComponent<Enemy>();
-        Scenes.BuildBody(monster);
+        Monster monster = Scenes.BuildMonster(name, "Enemies", position, "Player");
+        monster.gameObject.AddComponent<Enemy>();
         return monster;
     }
 
