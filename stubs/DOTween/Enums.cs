@@ -4,10 +4,10 @@ namespace DG.Tweening
     /// <summary>Ease curves; Unset (a field left at its default) eases as OutQuad, DOTween's default.</summary>
     public enum Ease
     {
-        Unset = 0,
-        Linear = 1,
-        InOutSine = 4,
-        OutQuad = 6,
+        Unset,
+        Linear,
+        InOutSine,
+        OutQuad,
     }
 
     public enum LoopType
