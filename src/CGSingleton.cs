@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One instance per type: the one in the scene, else a new one, which is kept across scene loads so the managers made on
-/// demand keep their state.
+/// One instance per type: the one in the scene, else a new one, which goes with the scene like the others.
 /// </summary>
 public class CGSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -18,7 +17,6 @@ public class CGSingleton<T> : MonoBehaviour where T : MonoBehaviour
                 if (instance == null)
                 {
                     GameObject obj = new GameObject(typeof(T).Name);
-                    DontDestroyOnLoad(obj);
                     instance = obj.AddComponent<T>();
                 }
             }

@@ -99,6 +99,26 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void AHitPauseCutShortByLeavingTheLevelWorksAgainInTheNextLevel()
+    {
+        Load(Scenes.Level0);
+        EvoManager.Instance.EnemyHitPause();
+        Run(0.05f);
+        LevelManager.Instance.GotoLevel(Scenes.Title);
+        Run(1f);
+        Object.FindObjectOfType<TitleScreen>().continueButton.onClick.Invoke();
+        Run(0.5f);
+
+        EvoManager evo = EvoManager.Instance;
+        evo.EnemyHitPause();
+        Run(0.2f);
+        Assert.True(evo.HitPaused);
+        Assert.True(Object.FindObjectOfType<CameraSequencer>().speedLines.activeSelf);
+        Run(0.5f);
+        Assert.False(evo.HitPaused);
+    }
+
+    [Fact]
     public void HealthSyncherPassesEachHitOnAtMostTheHealthLeft()
     {
         var hitBox = new GameObject("HitBox");

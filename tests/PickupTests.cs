@@ -58,6 +58,25 @@ public class PickupTests : GameTest
     }
 
     [Fact]
+    public void AFoodTakenFromThePoolAgainCanBeEaten()
+    {
+        Load(Scenes.Level0);
+        Player player = EvoManager.Instance.player;
+        player.Monster.healthRef.CurrentHealth = 5;
+        EvoFood first = EvoManager.Instance.SpawnFood(new Vector3(1, 0, 0));
+        Run(0.6f);
+        Hit(player, first.GetComponent<Collider2D>());
+        Run(0.5f);
+
+        EvoFood again = EvoManager.Instance.SpawnFood(new Vector3(1, 0, 0));
+        Assert.Same(first, again);
+        Run(0.6f);
+        Hit(player, again.GetComponent<Collider2D>());
+        Assert.Equal(11, player.Monster.healthRef.CurrentHealth);
+        Assert.False(again.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void AnEvolveCacheCracksAndDropsCoinsWhenHit()
     {
         Load(Scenes.Level0);

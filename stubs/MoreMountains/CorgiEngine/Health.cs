@@ -23,6 +23,16 @@ namespace MoreMountains.CorgiEngine
             CurrentHealth = InitialHealth;
         }
 
+        /// <summary>A dead object switched on again, such as one taken from a pool, comes back whole and open to damage.</summary>
+        protected virtual void OnEnable()
+        {
+            if (CurrentHealth <= 0)
+            {
+                CurrentHealth = InitialHealth;
+                Invulnerable = false;
+            }
+        }
+
         public virtual void Damage(int damage, GameObject instigator, float flickerDuration, float invincibilityDuration)
         {
             if (Invulnerable || CurrentHealth <= 0)
