@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// The scenes' objects as the scene files would hold them, with the inspector's settings: the builders that the host
 /// registers with the frame loop, and the prefabs they use.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public const string Title = "TitleScreen";
     public const string Level0 = "Level0";

@@ -30,12 +30,21 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>A game object with these components; with RectTransform among them, that is its transform.</summary>
+        public GameObject(string name, params Type[] components) : this(name, false, components.Contains(typeof(RectTransform)))
+        {
+            foreach (Type type in components.Where(t => t != typeof(RectTransform)))
+            {
+                AddComponent(type);
+            }
+        }
+
         /// <summary>An asset (or a copy in the making) is not in the scene until the loop activates it.</summary>
-        internal GameObject(string name, bool asset)
+        internal GameObject(string name, bool asset, bool rect = false)
         {
             this.name = name;
             isAsset = asset;
-            transform = new Transform();
+            transform = rect ? new RectTransform() : new Transform();
             Attach(transform);
             FrameLoop.Register(this);
         }

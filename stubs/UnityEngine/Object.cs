@@ -135,7 +135,7 @@ namespace UnityEngine
 
         static GameObject CopyHierarchy(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name, true);
+            var copy = new GameObject(source.name, true, source.transform is RectTransform);
             copy.SetActiveSilently(source.activeSelf);
             copy.tag = source.tag;
             copy.layer = source.layer;

@@ -1,0 +1,28 @@
+// Stand-in for UnityEngine.UI.Slider: a value kept between its minimum and maximum; a change calls the onValueChanged
+// listeners.
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Slider : Selectable
+    {
+        public float minValue;
+        public float maxValue = 1f;
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+        [SerializeField] float m_Value;
+
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                if (m_Value != clamped)
+                {
+                    m_Value = clamped;
+                    onValueChanged.Invoke(clamped);
+                }
+            }
+        }
+    }
+}
