@@ -96,6 +96,7 @@ public static partial class Scenes
         ui.wildEvolvePrompt.evolveCountText = Add<Text>("Count", ui.wildEvolvePrompt.transform);
         ui.wildEvolvePrompt.endMessageWindow = Child("EndMessage", ui.transform, false);
         ui.wildEvolvePrompt.gameObject.SetActive(false);
+        BuildPauseMenu(ui);
 
         var camera = Add<Camera>("Camera");
         camera.transform.position = new Vector3(0, 1, -10);

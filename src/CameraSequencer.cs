@@ -16,12 +16,33 @@ public class CameraSequencer : CGSingleton<CameraSequencer>
     }
 
     /// <summary>
-    /// Takes the camera from its controller and moves it onto pos, zooming to orthoSize, over duration seconds.
+    /// Takes the camera from its controller and moves it onto pos, zooming to orthoSize, over duration seconds. The moves
+    /// run in unscaled time, so the camera also moves while the game is paused.
     /// </summary>
     public void LockToPos(Vector3 pos, float orthoSize, float duration)
     {
+        prevPosition = targetCamera.transform.position;
+        prevOrthoSize = targetCamera.orthographicSize;
         targetCamera.GetComponent<CameraController>().enabled = false;
-        targetCamera.transform.DOMove(new Vector3(pos.x, pos.y, targetCamera.transform.position.z), duration);
-        DOTween.To(() => targetCamera.orthographicSize, size => targetCamera.orthographicSize = size, orthoSize, duration);
+        targetCamera.transform.DOMove(new Vector3(pos.x, pos.y, targetCamera.transform.position.z), duration).SetUpdate(true);
+        DOTween.To(() => targetCamera.orthographicSize, size => targetCamera.orthographicSize = size, orthoSize, duration).SetUpdate(true);
     }
+
+    /// <summary>
+    /// Moves the camera back to where LockToPos took it from, then gives it back to its controller if controllerEnabled.
+    /// </summary>
+    public void Revert(float duration, bool controllerEnabled = true)
+    {
+        targetCamera.transform.DOMove(prevPosition, duration);
+        DOTween.To(() => targetCamera.orthographicSize, size => targetCamera.orthographicSize = size, prevOrthoSize, duration)
+            .OnComplete(delegate { targetCamera.GetComponent<CameraController>().enabled = controllerEnabled; });
+    }
+
+    public bool ControllerEnabled
+    {
+        get { return targetCamera.GetComponent<CameraController>().enabled; }
+    }
+
+    protected Vector3 prevPosition;
+    protected float prevOrthoSize;
 }

@@ -60,4 +60,16 @@ public class DNAFactory : CGSingleton<DNAFactory>
         }
         return dnaList[dnaCode];
     }
+
+    /// <summary>
+    /// The pool's parts of one type; an empty list when it has none.
+    /// </summary>
+    public List<Hashtable> GetBodyParts(string dnaCode, BodyPartType type)
+    {
+        if (!partList.ContainsKey(dnaCode))
+        {
+            return new List<Hashtable>();
+        }
+        return partList[dnaCode].FindAll(part => (BodyPartType)part["type"] == type);
+    }
 }

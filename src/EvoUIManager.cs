@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The game's GUI manager: notifications and the wild evolve prompt.
+/// The game's GUI manager: notifications, the wild evolve prompt and the menus' sounds.
 /// </summary>
 public class EvoUIManager : GUIManager
 {
@@ -30,5 +30,37 @@ public class EvoUIManager : GUIManager
             notifWindow.SetActive(false);
         }, notifDuration);
         CGSingleton<TimedFunctionManager>.Instance.AddFunction(hideNotifFunction);
+    }
+
+    [Header("Sounds")]
+    public AudioClip clickSfx;
+    public AudioClip cancelSfx;
+    public AudioClip confirmSfx;
+    public AudioClip errorSfx;
+    public AudioClip purchaseSfx;
+
+    public void PlayClickSfx()
+    {
+        SoundManager.Instance.PlaySound(clickSfx, transform);
+    }
+
+    public void PlayCancelSfx()
+    {
+        SoundManager.Instance.PlaySound(cancelSfx, transform);
+    }
+
+    public void PlayConfirmSfx()
+    {
+        SoundManager.Instance.PlaySound(confirmSfx, transform);
+    }
+
+    public void PlayErrorSfx()
+    {
+        SoundManager.Instance.PlaySound(errorSfx, transform);
+    }
+
+    public void PlayPurchaseSfx()
+    {
+        SoundManager.Instance.PlaySound(purchaseSfx, transform);
     }
 }

@@ -224,4 +224,71 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
     {
         get { return newParts; }
     }
+
+    public void SubtractEvoPoint(int points)
+    {
+        evolvePoints -= points;
+        CGSingleton<SaveManager>.Instance.SavePlayerEvoPoint(evolvePoints);
+    }
+
+    public bool HasNewParts(BodyPartType type)
+    {
+        return newParts.ContainsKey(type) && newParts[type].Count > 0;
+    }
+
+    public bool IsNewPart(BodyPartType type, string itemCode)
+    {
+        return newParts.ContainsKey(type) && newParts[type].Contains(itemCode);
+    }
+
+    public void RemoveNewPart(BodyPartType type, string itemCode)
+    {
+        if (newParts.ContainsKey(type))
+        {
+            newParts[type].Remove(itemCode);
+        }
+    }
+
+    public void RemoveNewParts(BodyPartType type)
+    {
+        newParts.Remove(type);
+    }
+
+    /// <summary>
+    /// Takes control away from the player while a window is open: nothing reads the input for the character until
+    /// MarkAsPlayer gives its input manager back.
+    /// </summary>
+    public void UnmarkAsPlayer()
+    {
+        if (monster.CharacterRef.LinkedInputManager != null)
+        {
+            playerInput = monster.CharacterRef.LinkedInputManager;
+        }
+        monster.CharacterRef.SetInputManager(null);
+    }
+
+    public void MarkAsPlayer()
+    {
+        monster.CharacterRef.SetInputManager(playerInput);
+    }
+
+    protected InputManager playerInput;
+
+    /// <summary>
+    /// The stat points that ApplyStatPoints summed from the equipped parts.
+    /// </summary>
+    public int attackStatPoint
+    {
+        get { return monster.attack; }
+    }
+
+    public float speedStatPoint
+    {
+        get { return monster.speed; }
+    }
+
+    public float jumpStatPoint
+    {
+        get { return monster.jump; }
+    }
 }

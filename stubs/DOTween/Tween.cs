@@ -15,6 +15,7 @@ namespace DG.Tweening
         internal readonly float duration;
         internal float delay;
         internal Ease ease;
+        internal bool isIndependentUpdate;
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal TweenCallback onStart;

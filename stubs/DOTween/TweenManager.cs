@@ -45,10 +45,9 @@ namespace DG.Tweening
             return found;
         }
 
-        /// <summary>Advances every live tween by the frame's scaled time; one created or killed by a callback waits or stops at once.</summary>
+        /// <summary>Advances every live tween by the frame's scaled time (unscaled for an independent one); one created or killed by a callback waits or stops at once.</summary>
         static void Update()
         {
-            float dt = Time.deltaTime;
             foreach (Tween t in tweens.ToArray())
             {
                 if (!t.alive)
@@ -63,7 +62,7 @@ namespace DG.Tweening
                 }
                 try
                 {
-                    t.Update(dt);
+                    t.Update(t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
                 }
                 catch (Exception e)
                 {

@@ -1,4 +1,4 @@
-// Stand-in for DOTween's chained settings: id, ease, loops, delay and callbacks, each returning the same tween so that chains go on.
+// Stand-in for DOTween's chained settings: id, ease, loops, delay, time-scale independence and callbacks, each returning the same tween so that chains go on.
 namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
@@ -28,6 +28,13 @@ namespace DG.Tweening
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             t.delay = delay;
+            return t;
+        }
+
+        /// <summary>With isIndependentUpdate the tween runs in unscaled time, so it also moves while the time scale is 0.</summary>
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
+        {
+            t.isIndependentUpdate = isIndependentUpdate;
             return t;
         }
 

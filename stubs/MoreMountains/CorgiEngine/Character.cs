@@ -1,5 +1,5 @@
 // Stand-in for the platformer kit's Character and CharacterStates: the facing, the movement and condition states, and the
-// abilities, which it runs each frame.
+// abilities, which it runs each frame, and the input manager linked to them.
 using MoreMountains.Tools;
 using UnityEngine;
 
@@ -74,6 +74,16 @@ namespace MoreMountains.CorgiEngine
                 {
                     ability.ProcessAbility();
                 }
+            }
+        }
+
+        /// <summary>Links the character and its abilities to an input manager; with none, nothing reads the input for it.</summary>
+        public virtual void SetInputManager(InputManager inputManager)
+        {
+            LinkedInputManager = inputManager;
+            foreach (CharacterAbility ability in GetComponents<CharacterAbility>())
+            {
+                ability.SetInputManager(inputManager);
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the platformer kit's character abilities: each reads its input and acts every frame; jump, horizontal movement,
-// pause, button activation and weapon handling do the plain work that the game's scripts rely on.
+// pause (its button sends the Pause event), button activation and weapon handling do the plain work that the game's scripts rely on.
 using MoreMountains.Tools;
 using UnityEngine;
 
@@ -40,6 +40,11 @@ namespace MoreMountains.CorgiEngine
 
         protected virtual void HandleInput()
         {
+        }
+
+        public virtual void SetInputManager(InputManager inputManager)
+        {
+            _inputManager = inputManager;
         }
 
         public virtual void ProcessAbility()
@@ -154,6 +159,15 @@ namespace MoreMountains.CorgiEngine
 
     public class CharacterPause : CharacterAbility
     {
+        /// <summary>The pause button sends the Pause event.</summary>
+        protected override void HandleInput()
+        {
+            if (_inputManager.PauseButton.State.CurrentState == MMInput.ButtonStates.ButtonDown)
+            {
+                MMEventManager.TriggerEvent(new CorgiEngineEvent(CorgiEngineEventTypes.Pause));
+            }
+        }
+
         public virtual void PauseCharacter()
         {
             GetComponent<Character>().ConditionState.ChangeState(CharacterStates.CharacterConditions.Paused);

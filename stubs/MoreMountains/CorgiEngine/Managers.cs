@@ -1,5 +1,6 @@
 // Stand-in for the platformer kit's managers: input (buttons and axes read each frame), the game (pause, points of entry), the
-// level (start and end events, going to another level), sound (volumes; sources are kept, nothing is heard), the GUI and the camera.
+// level (start and end events, going to another level), sound (volumes; sources are kept, nothing is heard), the GUI (the HUD and
+// the pause screen), the loading scene manager and the camera.
 using System.Collections.Generic;
 using MoreMountains.Tools;
 using UnityEngine;
@@ -17,6 +18,8 @@ namespace MoreMountains.CorgiEngine
         public MMInput.IMButton ShootButton { get; protected set; } = new MMInput.IMButton("Shoot");
         public MMInput.IMButton SpecialAttackButton { get; protected set; } = new MMInput.IMButton("SpecialAttack");
         public MMInput.IMButton InteractButton { get; protected set; } = new MMInput.IMButton("Interact");
+        public MMInput.IMButton PauseButton { get; protected set; } = new MMInput.IMButton("Pause");
+        public MMInput.IMButton CancelWindowButton { get; protected set; } = new MMInput.IMButton("Cancel");
         public Vector2 PrimaryMovement { get; protected set; }
 
         protected virtual void Update()
@@ -30,6 +33,8 @@ namespace MoreMountains.CorgiEngine
             ShootButton.Read();
             SpecialAttackButton.Read();
             InteractButton.Read();
+            PauseButton.Read();
+            CancelWindowButton.Read();
         }
 
         public virtual void SetMovement(Vector2 movement)
@@ -62,13 +67,15 @@ namespace MoreMountains.CorgiEngine
             PointsOfEntry.Clear();
         }
 
-        /// <summary>Pause stops scaled time; unpause brings it back.</summary>
+        /// <summary>The Pause event toggles the pause; UnPause ends it. Pause stops scaled time and shows the GUI manager's pause
+        /// screen; unpause brings both back.</summary>
         public virtual void OnMMEvent(CorgiEngineEvent engineEvent)
         {
             if (engineEvent.EventType == CorgiEngineEventTypes.Pause || engineEvent.EventType == CorgiEngineEventTypes.UnPause)
             {
-                Paused = engineEvent.EventType == CorgiEngineEventTypes.Pause;
+                Paused = engineEvent.EventType == CorgiEngineEventTypes.Pause && !Paused;
                 Time.timeScale = Paused ? 0f : 1f;
+                GUIManager.Instance.SetPause(Paused);
             }
         }
 
@@ -122,6 +129,22 @@ namespace MoreMountains.CorgiEngine
         public float SfxVolume = 1f;
         protected List<AudioSource> _loopingSounds = new List<AudioSource>();
 
+        public virtual void AdjustSfxVolume(float newVolume)
+        {
+            SfxVolume = newVolume;
+            _loopingSounds.RemoveAll(s => s == null);
+            foreach (AudioSource source in _loopingSounds)
+            {
+                source.volume = newVolume;
+            }
+        }
+
+        /// <summary>No music source is kept here, so the music volume is only remembered.</summary>
+        public virtual void AdjustMusicVolume(float newVolume)
+        {
+            MusicVolume = newVolume;
+        }
+
         /// <summary>Plays a clip at the parent's position on a new source; a one-shot source goes when the clip ends.</summary>
         public virtual AudioSource PlaySound(AudioClip sfx, Transform parent, bool loop = false, float pitch = 1f, bool followParent = false)
         {
@@ -165,6 +188,24 @@ namespace MoreMountains.CorgiEngine
 
     public class GUIManager : Singleton<GUIManager>
     {
+        public GameObject HUD;
+        public GameObject PauseScreen;
+
+        public virtual void SetPause(bool state)
+        {
+            if (PauseScreen != null)
+            {
+                PauseScreen.SetActive(state);
+            }
+        }
+    }
+
+    public static class LoadingSceneManager
+    {
+        public static void LoadScene(string sceneToLoad)
+        {
+            SceneManager.LoadScene(sceneToLoad);
+        }
     }
 
     public class CameraController : MonoBehaviour

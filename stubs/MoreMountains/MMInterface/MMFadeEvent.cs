@@ -1,4 +1,4 @@
-// Stand-in for the platformer kit's fade event: asks the screen fader to fade out over a duration; nothing is drawn.
+// Stand-in for the platformer kit's fade events: ask the screen fader to fade in or out over a duration; nothing is drawn.
 namespace MoreMountains.MMInterface
 {
     public struct MMFadeOutEvent
@@ -6,6 +6,16 @@ namespace MoreMountains.MMInterface
         public float Duration;
 
         public MMFadeOutEvent(float duration)
+        {
+            Duration = duration;
+        }
+    }
+
+    public struct MMFadeInEvent
+    {
+        public float Duration;
+
+        public MMFadeInEvent(float duration)
         {
             Duration = duration;
         }

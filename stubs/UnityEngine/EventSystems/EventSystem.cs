@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: the scene's event system keeps the selected game object.
+// Stand-in for UnityEngine.EventSystems.EventSystem: the scene's event system keeps the selected game object and tells a
+// newly selected object's select handlers.
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
@@ -12,9 +13,23 @@ namespace UnityEngine.EventSystems
             current = this;
         }
 
+        /// <summary>Selecting the object already selected changes nothing; a new selection calls its OnSelect handlers.</summary>
         public void SetSelectedGameObject(GameObject selected)
         {
+            if (selected == currentSelectedGameObject)
+            {
+                return;
+            }
             currentSelectedGameObject = selected;
+            if (selected == null)
+            {
+                return;
+            }
+            BaseEventData eventData = new BaseEventData();
+            foreach (ISelectHandler handler in selected.GetComponents<ISelectHandler>())
+            {
+                handler.OnSelect(eventData);
+            }
         }
     }
 }
