@@ -112,6 +112,7 @@ public static partial class Scenes
 
         Object.Instantiate(CoinPrefab(), new Vector3(3, 0, 0), Quaternion.identity).name = "Coin";
         BuildCache("cache1", new Vector3(6, 0, 0));
+        BuildMechanics(player);
     }
 
     static SimpleObjectPooler Pooler(string name, GameObject pooled)

@@ -114,4 +114,17 @@ public class CharacterHandlePartWeapon : CharacterHandleWeapon
             }
         }
     }
+
+    public IEnumerable<Weapon> GetActiveWeapons()
+    {
+        return activeWeapons;
+    }
+
+    /// <summary>
+    /// Sets the handle up at once, for a monster built before its first frame.
+    /// </summary>
+    public void ForceSetup()
+    {
+        Initialization();
+    }
 }

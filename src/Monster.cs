@@ -433,7 +433,7 @@ public class Monster : MonoBehaviour
     }
     #endregion
 
-    public void PlayAnimation(string animName, bool loop, float speed)
+    public void PlayAnimation(string animName, bool loop = false, float speed = 1f)
     {
         foreach(KeyValuePair<BodyPartSlot, BodyPart> entry in parts)
         {

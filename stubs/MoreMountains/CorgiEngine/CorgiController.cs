@@ -1,5 +1,6 @@
 // Stand-in for the platformer kit's CorgiController: forces move the character's transform each frame; with no level geometry,
-// the ground is the height the character last stood at, and gravity brings it back there.
+// the ground is the height the character last stood at, and gravity brings it back there. A physics volume is only an object that
+// the scene switches on and off.
 using UnityEngine;
 
 namespace MoreMountains.CorgiEngine
@@ -70,5 +71,9 @@ namespace MoreMountains.CorgiEngine
             transform.position = position;
             Speed = speed;
         }
+    }
+
+    public class CorgiControllerPhysicsVolume2D : MonoBehaviour
+    {
     }
 }

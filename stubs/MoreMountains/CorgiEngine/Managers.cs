@@ -23,6 +23,10 @@ namespace MoreMountains.CorgiEngine
         {
             if (!InputDetectionActive)
             {
+                JumpButton.Settle();
+                ShootButton.Settle();
+                SpecialAttackButton.Settle();
+                InteractButton.Settle();
                 return;
             }
             PrimaryMovement = new Vector2(Input.GetAxis(_axisHorizontal), Input.GetAxis(_axisVertical));

@@ -47,6 +47,15 @@ namespace MoreMountains.Tools
                 bool wasHeld = State.CurrentState == ButtonStates.ButtonDown || State.CurrentState == ButtonStates.ButtonPressed;
                 State.ChangeState(held ? (wasHeld ? ButtonStates.ButtonPressed : ButtonStates.ButtonDown) : (wasHeld ? ButtonStates.ButtonUp : ButtonStates.Off));
             }
+
+            /// <summary>Without reading the input, a down moves on to pressed and an up to off, so neither lasts past its frame.</summary>
+            internal void Settle()
+            {
+                if (State.CurrentState == ButtonStates.ButtonDown || State.CurrentState == ButtonStates.ButtonUp)
+                {
+                    State.ChangeState(State.CurrentState == ButtonStates.ButtonDown ? ButtonStates.ButtonPressed : ButtonStates.Off);
+                }
+            }
         }
     }
 
