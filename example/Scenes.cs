@@ -19,6 +19,7 @@ public static partial class Scenes
     {
         FrameLoop.RegisterScene(Title, BuildTitleScreen);
         FrameLoop.RegisterScene(Level0, BuildLevel0);
+        FrameLoop.RegisterScene(Level1, BuildLevel1);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component
@@ -112,6 +113,7 @@ public static partial class Scenes
 
         Object.Instantiate(CoinPrefab(), new Vector3(3, 0, 0), Quaternion.identity).name = "Coin";
         BuildCache("cache1", new Vector3(6, 0, 0));
+        BuildLevel0Windows(ui);
     }
 
     static SimpleObjectPooler Pooler(string name, GameObject pooled)

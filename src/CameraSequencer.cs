@@ -15,13 +15,33 @@ public class CameraSequencer : CGSingleton<CameraSequencer>
         speedLines.SetActive(visible);
     }
 
+    protected Vector3 prevPos;
+    protected float prevOrthoSize;
+
     /// <summary>
-    /// Takes the camera from its controller and moves it onto pos, zooming to orthoSize, over duration seconds.
+    /// Takes the camera from its controller and moves it onto pos, zooming to orthoSize, over duration seconds. Where
+    /// the controller had it is kept for Revert.
     /// </summary>
     public void LockToPos(Vector3 pos, float orthoSize, float duration)
     {
+        if (targetCamera.GetComponent<CameraController>().enabled)
+        {
+            prevPos = targetCamera.transform.position;
+            prevOrthoSize = targetCamera.orthographicSize;
+        }
         targetCamera.GetComponent<CameraController>().enabled = false;
         targetCamera.transform.DOMove(new Vector3(pos.x, pos.y, targetCamera.transform.position.z), duration);
         DOTween.To(() => targetCamera.orthographicSize, size => targetCamera.orthographicSize = size, orthoSize, duration);
+    }
+
+    /// <summary>
+    /// Moves the camera back to where it was before LockToPos over duration seconds, then gives it to its controller
+    /// when controllerEnabled.
+    /// </summary>
+    public void Revert(float duration, bool controllerEnabled = true)
+    {
+        targetCamera.transform.DOMove(prevPos, duration);
+        DOTween.To(() => targetCamera.orthographicSize, size => targetCamera.orthographicSize = size, prevOrthoSize, duration)
+            .OnComplete(() => targetCamera.GetComponent<CameraController>().enabled = controllerEnabled);
     }
 }

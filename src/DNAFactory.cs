@@ -5,8 +5,9 @@ using CsvHandler;
 using UnityEngine;
 
 /// <summary>
-/// DNA pools read from InputFiles/DNA (poolCode, poolName, shopPrice, evolveCost), and the parts of each pool, which
-/// BodyPartFactory adds while it reads the part table. Init must run before BodyPartFactory.Init.
+/// DNA pools read from InputFiles/DNA (poolCode, poolName, shopPrice, evolveCost) with their icon prefab
+/// (Prefabs/DNAIcons/poolCode), and the parts of each pool, which BodyPartFactory adds while it reads the part table. Init
+/// must run before BodyPartFactory.Init.
 /// </summary>
 public class DNAFactory : CGSingleton<DNAFactory>
 {
@@ -38,6 +39,7 @@ public class DNAFactory : CGSingleton<DNAFactory>
             ht.Add("poolName", row[1]);
             ht.Add("shopPrice", int.Parse(row[2]));
             ht.Add("evolveCost", int.Parse(row[3]));
+            ht.Add("icon", Resources.Load<GameObject>("Prefabs/DNAIcons/" + row[0]));
             dnaList.Add(row[0], ht);
             partList.Add(row[0], new List<Hashtable>());
         }
@@ -59,5 +61,38 @@ public class DNAFactory : CGSingleton<DNAFactory>
             return null;
         }
         return dnaList[dnaCode];
+    }
+
+    /// <summary>
+    /// The pool's parts of the type; empty when it has none or the pool is unknown.
+    /// </summary>
+    public List<Hashtable> GetBodyParts(string dnaCode, BodyPartType type)
+    {
+        List<Hashtable> parts = new List<Hashtable>();
+        if (!partList.ContainsKey(dnaCode))
+        {
+            return parts;
+        }
+        foreach (Hashtable part in partList[dnaCode])
+        {
+            if ((BodyPartType)part["type"] == type)
+            {
+                parts.Add(part);
+            }
+        }
+        return parts;
+    }
+
+    /// <summary>
+    /// A random part of the type from the pool, or null when it has none.
+    /// </summary>
+    public Hashtable GetBodyPart(string dnaCode, BodyPartType type)
+    {
+        List<Hashtable> parts = GetBodyParts(dnaCode, type);
+        if (parts.Count == 0)
+        {
+            return null;
+        }
+        return parts[UnityEngine.Random.Range(0, parts.Count)];
     }
 }

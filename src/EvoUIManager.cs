@@ -1,9 +1,10 @@
 using MoreMountains.CorgiEngine;
+using MoreMountains.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The game's GUI manager: notifications and the wild evolve prompt.
+/// The game's GUI manager: notifications, the windows (evolve, travel, wild evolve prompt, message box) and the UI sounds.
 /// </summary>
 public class EvoUIManager : GUIManager
 {
@@ -30,5 +31,98 @@ public class EvoUIManager : GUIManager
             notifWindow.SetActive(false);
         }, notifDuration);
         CGSingleton<TimedFunctionManager>.Instance.AddFunction(hideNotifFunction);
+    }
+
+    [Header("Windows")]
+    public EvolveWindow evolveWindow;
+    public TravelWindow travelWindow;
+    public MessageBox messageBox;
+
+    [Header("Sounds")]
+    public AudioClip clickSfx;
+    public AudioClip cancelSfx;
+    public AudioClip confirmSfx;
+    public AudioClip errorSfx;
+    public AudioClip progressSfx;
+
+    protected GameObject subWindow;
+    protected Player subWindowPlayer;
+
+    /// <summary>
+    /// The HUD goes and the player stands still while the window is open; HideSubWindowRoutine gives both back.
+    /// </summary>
+    protected void ShowSubWindow(GameObject window, Player player)
+    {
+        subWindow = window;
+        subWindowPlayer = player;
+        HUD.SetActive(false);
+        player.Monster.StopMovement();
+    }
+
+    public void HideSubWindowRoutine()
+    {
+        if (subWindow != null)
+        {
+            subWindow.SetActive(false);
+        }
+        if (subWindowPlayer != null)
+        {
+            subWindowPlayer.GetComponent<CharacterPause>().UnPauseCharacter();
+        }
+        subWindow = null;
+        subWindowPlayer = null;
+        HUD.SetActive(true);
+    }
+
+    public void ShowEvolveWindow(Player player)
+    {
+        ShowSubWindow(evolveWindow.gameObject, player);
+        evolveWindow.Show(player);
+    }
+
+    public void HideEvolveWindow()
+    {
+        evolveWindow.Hide();
+        HideSubWindowRoutine();
+    }
+
+    /// <summary>
+    /// The travel window closes itself (TravelWindow.HideWindow) or leaves the stage, so it keeps the HUD and control as
+    /// they are.
+    /// </summary>
+    public void ShowTravelWindow(Player player)
+    {
+        travelWindow.ShowWindow(player);
+    }
+
+    public void ShowWildEvolvePrompt(Player player, VoidDelegate postRoutine)
+    {
+        ShowSubWindow(wildEvolvePrompt.gameObject, player);
+        wildEvolvePrompt.Setup(player, postRoutine);
+    }
+
+    public void PlayClickSfx()
+    {
+        PersistentSingleton<SoundManager>.Instance.PlaySound(clickSfx, transform);
+    }
+
+    public void PlayCancelSfx()
+    {
+        PersistentSingleton<SoundManager>.Instance.PlaySound(cancelSfx, transform);
+    }
+
+    public void PlayConfirmSfx()
+    {
+        PersistentSingleton<SoundManager>.Instance.PlaySound(confirmSfx, transform);
+    }
+
+    public void PlayErrorSfx()
+    {
+        PersistentSingleton<SoundManager>.Instance.PlaySound(errorSfx, transform);
+    }
+
+    public void PlayProgressSfx()
+    {
+        PersistentSingleton<SoundManager>.Instance.PlaySound(progressSfx, transform);
     }
 }

@@ -224,4 +224,57 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
     {
         get { return newParts; }
     }
+
+    public float speedStatPoint
+    {
+        get { return monster.speed; }
+    }
+
+    public float jumpStatPoint
+    {
+        get { return monster.jump; }
+    }
+
+    public int attackStatPoint
+    {
+        get { return monster.attack; }
+    }
+
+    /// <summary>
+    /// Per part type, a random part of the chosen DNA replaces the equipped one and takes that DNA; the torso follows the
+    /// new parts, and the stats are set anew (health full).
+    /// </summary>
+    public void Evolve(Dictionary<BodyPartType, string> dnaMap)
+    {
+        foreach (KeyValuePair<BodyPartType, string> entry in dnaMap)
+        {
+            Hashtable newPart = CGSingleton<DNAFactory>.Instance.GetBodyPart(entry.Value, entry.Key);
+            string oldCode = monster.GetEquipped(entry.Key).itemCode;
+            int index = partCodes.IndexOf(oldCode);
+            if (index < 0)
+            {
+                partCodes.Add((string)newPart["itemCode"]);
+            }
+            else
+            {
+                partCodes[index] = (string)newPart["itemCode"];
+            }
+        }
+        monster.forcedTorsoCode = null;
+        RefreshParts();
+
+        foreach (KeyValuePair<BodyPartSlot, BodyPart> part in monster.parts)
+        {
+            if (dnaMap.ContainsKey(part.Value.type))
+            {
+                part.Value.dnaCode = dnaMap[part.Value.type];
+            }
+        }
+    }
+
+    public void SubtractEvoPoint(int points)
+    {
+        evolvePoints -= points;
+        CGSingleton<SaveManager>.Instance.SavePlayerEvoPoint(evolvePoints);
+    }
 }

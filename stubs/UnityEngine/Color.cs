@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Color: an RGBA colour of floats.
+// Stand-in for UnityEngine.Color and Color32: an RGBA colour of floats, and one of bytes.
 using System;
 
 namespace UnityEngine
@@ -33,5 +33,24 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Color c && this == c; }
         public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
         public override string ToString() { return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")"; }
+    }
+
+    /// <summary>A colour of bytes, 0 to 255 a channel.</summary>
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
     }
 }

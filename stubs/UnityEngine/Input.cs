@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: keys, buttons and axes hold the states that the host sets through FrameLoop; a press is "down"
+// Stand-in for UnityEngine.Input: keys (mouse buttons among them), buttons and axes hold the states that the host sets through FrameLoop; a press is "down"
 // during the first frame after it.
 using System.Collections.Generic;
 
@@ -15,6 +15,7 @@ namespace UnityEngine
         T = 116,
         RightArrow = 275,
         LeftArrow = 276,
+        Mouse0 = 323,
     }
 
     public static class Input
@@ -59,6 +60,8 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return Down(key.ToString()); }
         public static bool GetButton(string buttonName) { return Held(buttonName); }
         public static bool GetButtonDown(string buttonName) { return Down(buttonName); }
+        /// <summary>Mouse button n is held as the key Mouse0 + n.</summary>
+        public static bool GetMouseButtonDown(int button) { return Down(((KeyCode)((int)KeyCode.Mouse0 + button)).ToString()); }
 
         public static float GetAxis(string axisName)
         {

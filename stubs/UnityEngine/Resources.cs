@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset: loads from the Resources folder beside the assemblies. A text file (.csv, .txt, .json)
-// becomes a TextAsset; a blank placeholder becomes a blank asset: .prefab a game object; an .asset file names its class on its first line
-// and hands the rest of its text to the asset.
+// becomes a TextAsset; a blank placeholder becomes a blank asset: .prefab a game object (a UI one when the file says RectTransform); an
+// .asset file names its class on its first line and hands the rest of its text to the asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +60,7 @@ namespace UnityEngine
             }
             else if (extension == ".prefab" || type == typeof(GameObject))
             {
-                asset = new GameObject(Path.GetFileName(path), true);
+                asset = new GameObject(Path.GetFileName(path), true, File.ReadAllText(file).Trim() == nameof(RectTransform));
             }
             else
             {

@@ -165,6 +165,7 @@ namespace MoreMountains.CorgiEngine
 
     public class GUIManager : Singleton<GUIManager>
     {
+        public GameObject HUD;
     }
 
     public class CameraController : MonoBehaviour

@@ -1,12 +1,18 @@
-// Stand-in for UnityEngine.UI's selectable controls: a button calls its onClick listeners when the host clicks it; a toggle
+// Stand-in for UnityEngine.UI's selectable controls, which keep their colours: a button calls its onClick listeners when the host clicks it; a toggle
 // calls its onValueChanged listeners when its value changes.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
+    public struct ColorBlock
+    {
+        public Color normalColor;
+    }
+
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
+        public ColorBlock colors;
     }
 
     public class Button : Selectable
