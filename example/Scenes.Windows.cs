@@ -19,6 +19,17 @@ public static partial class Scenes
         BuildLevel0();
     }
 
+    /// <summary>
+    /// The starting parts come from the first DNA.
+    /// </summary>
+    static void StartingDna(Player player)
+    {
+        foreach (BodyPart part in player.GetComponent<Monster>().partRefs)
+        {
+            part.dnaCode = "0-0";
+        }
+    }
+
     static void BuildWindows(EvoUIManager ui)
     {
         ui.HUD = Child("HUD", ui.transform);

@@ -202,6 +202,7 @@ public static partial class Scenes
         var player = root.AddComponent<Player>();
         player.partCodes = new List<string> { "arm1", "leg1", "ears1", "mouth1", "head1", "tail1", "horns1", "wing0" };
         player.dnaList = new List<string> { "0-0" };
+        StartingDna(player);
         return player;
     }
 

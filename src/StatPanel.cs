@@ -108,9 +108,9 @@ public class StatPanel : MonoBehaviour
         }
         float stamina = normalizedPrevStamina;
 
-        // Unlike AnimateHp, this tween has no SetDelay, so the delay argument is not applied and
-        // no change text is shown for stamina.
+        // Unlike AnimateHp, no change text is shown for stamina.
         DOTween.To(() => stamina, val => stamina = val, normalizedMaxStamina, duration)
+            .SetDelay(delay)
             .OnUpdate(() =>
             {
                 staminaSlider.value = stamina;
@@ -233,8 +233,8 @@ public class StatPanel : MonoBehaviour
 
     public void SetPassiveText(CharacterSkill skill)
     {
-        // Passive names are joined with ", " as stored, without translation.
-        passiveText.text = skill.passiveSkills.Count == 0 ? "" : string.Join(", ", skill.passiveSkills.ToArray());
+        // Passive names are joined with ", ".
+        passiveText.text = skill.passiveSkills.Count == 0 ? "" : string.Join(", ", skill.passiveSkills.ConvertAll(StringsFactory.Instance.GetString).ToArray());
     }
 
     public void ResetState()
