@@ -53,6 +53,7 @@ public static partial class Scenes
             travel.texts.Add(Add<Text>("Label", button.transform));
         }
         travel.gameObject.SetActive(false);
+        ui.travelWindow = travel;
 
         MessageBox box = Add<MessageBox>("MessageBox", ui.transform);
         box.textList = new List<Text> { Add<Text>("Message", box.transform), Add<Text>("Cost", box.transform), Add<Text>("Note", box.transform) };

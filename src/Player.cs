@@ -143,15 +143,7 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
             return;
         }
 
-        int index = partCodes.IndexOf(oldCode);
-        if (index < 0)
-        {
-            partCodes.Add((string)newPart["itemCode"]);
-        }
-        else
-        {
-            partCodes[index] = (string)newPart["itemCode"];
-        }
+        ReplacePartCode(oldCode, (string)newPart["itemCode"]);
         // The torso follows the new parts.
         monster.forcedTorsoCode = null;
         RefreshParts();
@@ -249,16 +241,7 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
         foreach (KeyValuePair<BodyPartType, string> entry in dnaMap)
         {
             Hashtable newPart = CGSingleton<DNAFactory>.Instance.GetBodyPart(entry.Value, entry.Key);
-            string oldCode = monster.GetEquipped(entry.Key).itemCode;
-            int index = partCodes.IndexOf(oldCode);
-            if (index < 0)
-            {
-                partCodes.Add((string)newPart["itemCode"]);
-            }
-            else
-            {
-                partCodes[index] = (string)newPart["itemCode"];
-            }
+            ReplacePartCode(monster.GetEquipped(entry.Key).itemCode, (string)newPart["itemCode"]);
         }
         monster.forcedTorsoCode = null;
         RefreshParts();
@@ -276,5 +259,21 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
     {
         evolvePoints -= points;
         CGSingleton<SaveManager>.Instance.SavePlayerEvoPoint(evolvePoints);
+    }
+
+    /// <summary>
+    /// The new code takes the old one's place in partCodes, or is added when the old one is not there.
+    /// </summary>
+    protected void ReplacePartCode(string oldCode, string newCode)
+    {
+        int index = partCodes.IndexOf(oldCode);
+        if (index < 0)
+        {
+            partCodes.Add(newCode);
+        }
+        else
+        {
+            partCodes[index] = newCode;
+        }
     }
 }

@@ -90,8 +90,8 @@ public class StatRangePanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Each value is cast straight to int, so every part needs all six keys holding boxed ints; a
-    /// missing key or another numeric type throws.
+    /// Every part needs all six keys: health, stamina, attack and charge boxed ints, speed and jump
+    /// boxed floats, which are shown cut to whole numbers; a missing key or another numeric type throws.
     /// </summary>
     public void UpdateMinMax(List<Hashtable> parts)
     {
@@ -115,8 +115,8 @@ public class StatRangePanel : MonoBehaviour
         {
             int currentHealth = (int)part["health"];
             int currentStamina = (int)part["stamina"];
-            int currentSpeed = (int)part["speed"];
-            int currentJump = (int)part["jump"];
+            int currentSpeed = (int)(float)part["speed"];
+            int currentJump = (int)(float)part["jump"];
             int currentAttack = (int)part["attack"];
             int currentCharge = (int)part["charge"];
 

@@ -138,4 +138,146 @@ public class WindowTests : GameTest
         Assert.Equal(Color.red, stats.attackChange.color);
         Assert.Equal(new[] { "Claw Swipe", "Spit", "Flight" }, new[] { stats.mainAtackText, stats.specialAttackText, stats.passiveText }.Select(t => t.text));
     }
+
+    [Fact]
+    public void TheStatRangeSumsEachChosenDnaLowestAndHighestPart()
+    {
+        Load(Scenes.Level0);
+        StatRangePanel range = UI.evolveWindow.GetComponentInChildren<StatRangePanel>(true);
+        range.Init();
+        range.UpdateRange();
+        Assert.Equal("0 - 0", range.hpValue.text);
+
+        // Cavern legs are Paw (3 hp, 6 speed, jump 3) and Hoof (4 hp, 7 speed, jump 2.5, charge 1); its head is Long Head.
+        range.SetDnaCode(BodyPartType.LEG, "0-0");
+        range.SetDnaCode(BodyPartType.LEG, "2-0");
+        range.SetDnaCode(BodyPartType.HEAD, "2-0");
+        range.UpdateRange();
+        Assert.Equal(new[] { "8 - 9", "3 - 3", "6 - 7", "2 - 3", "1 - 1", "0 - 1" },
+            new[] { range.hpValue, range.staminaValue, range.speedValue, range.jumpValue, range.attackValue, range.chargeValue }.Select(t => t.text));
+    }
+
+    [Fact]
+    public void TravelListsUnlockedStagesSavesThisOneAndGoesToTheChosenStage()
+    {
+        Load(Scenes.Level1);
+        Player.SavePlayer();
+        Interact<TravelShrine>();
+        TravelWindow travel = UI.travelWindow;
+        Assert.True(travel.gameObject.activeSelf);
+        Assert.Equal("Travel", travel.headerLabel.text);
+        Assert.Contains("\"Level1\"", File.ReadAllText(SaveFile(SaveManager.SAVE_FILENAME)));
+        Assert.Equal(new[] { "Hatching Grounds", " ♠ Whisper Woods ♠ " }, travel.texts.Select(t => t.text));
+        Assert.Equal(new[] { true, false }, travel.buttons.Select(b => b.interactable));
+        Assert.Same(travel.buttons[0].gameObject, EventSystem.current.currentSelectedGameObject);
+
+        travel.LoadScene(0);
+        PointsOfEntryStorage entry = GameManager.Instance.PointsOfEntry.Single();
+        Assert.Equal(("Level0", 0, Character.FacingDirections.Right), (entry.LevelName, entry.PointOfEntryIndex, entry.FacingDirection));
+        Run(0.5f);
+        Assert.Equal(Scenes.Level0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheElderSpeaksLineByLineAndIsNotReplayedOnTheNextLoad()
+    {
+        Load(Scenes.Level0);
+        Interact<DialogueTrigger>();
+        DialogueWindow window = Object.FindObjectOfType<DialogueWindow>();
+        GameObject gate = Object.FindObjectsOfType<Transform>().First(t => t.name == "ElderGate").gameObject;
+        GameObject portrait = window.portraits[0];
+        Assert.Equal(("Elder:", "Little one, the shrines change your body, the gems change it wildly."), (window.nameText.text, window.dialogueText.text));
+        Assert.True(portrait.activeSelf);
+        Assert.Equal(new Vector2(-300, 0), portrait.GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal(CharacterStates.CharacterConditions.Paused, Player.Monster.CharacterRef.ConditionState.CurrentState);
+
+        FrameLoop.SetKey(KeyCode.Mouse0, true);
+        Run(0.05f);
+        FrameLoop.SetKey(KeyCode.Mouse0, false);
+        Assert.Equal(("You:", "I will remember that."), (window.nameText.text, window.dialogueText.text));
+        Assert.False(portrait.activeSelf);
+
+        Press("Submit");
+        Assert.False(window.gameObject.activeSelf);
+        Assert.True(portrait == null);
+        Assert.False(gate.activeSelf);
+        Assert.Equal(CharacterStates.CharacterConditions.Normal, Player.Monster.CharacterRef.ConditionState.CurrentState);
+        Player.SavePlayer();
+
+        FrameLoop.Reset();
+        Load(Scenes.Level0);
+        // The trigger and the gate are switched off at load.
+        Assert.Null(Object.FindObjectOfType<DialogueTrigger>());
+        Assert.Null(Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "ElderGate"));
+    }
+
+    [Fact]
+    public void TheMessageBoxShowsItsTextsAndConfirmOrCancelCallsItsHandlerOnceAndCloses()
+    {
+        Load(Scenes.Level0);
+        MessageBox box = UI.messageBox;
+        int confirmed = 0, cancelled = 0;
+        box.SetMessage(new List<string> { "Recolour?", "10" }, false);
+        box.confirmDelegate = () => confirmed++;
+        box.Show();
+        Assert.True(box.gameObject.activeSelf);
+        Assert.Same(box.yesButton.gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.Equal(new[] { true, true, false }, box.textList.Select(t => t.gameObject.activeSelf));
+        Assert.Equal("10", box.textList[1].text);
+        Assert.False(box.goldIcon.gameObject.activeSelf);
+
+        box.OnConfirm();
+        Assert.Equal(1, confirmed);
+        Assert.False(box.gameObject.activeSelf);
+        Assert.Null(box.confirmDelegate);
+        Assert.True(Played(UI.confirmSfx));
+
+        // Without enough points the yes button is off and no starts selected; cancelling puts both back.
+        box.yesButton.interactable = false;
+        box.firstButton = box.noButton;
+        box.cancelDelegate = () => cancelled++;
+        box.Show();
+        Assert.Same(box.noButton.gameObject, EventSystem.current.currentSelectedGameObject);
+        box.OnCancel();
+        Assert.Equal((1, 1), (confirmed, cancelled));
+        Assert.False(box.gameObject.activeSelf);
+        Assert.True(box.yesButton.interactable);
+        Assert.Same(box.yesButton, box.firstButton);
+    }
+
+    [Fact]
+    public void EachSpaceOfTheWildGemRerollsThePlayerAndTheLastEndsTheDemo()
+    {
+        Load(Scenes.Level0);
+        SaveManager.Instance.SaveKilledBoss("boss1");
+        Player.SavePlayer();
+        File.WriteAllText(SaveFile("Level0Demo.sav"), JsonUtility.ToJson(new SceneData { killedBosses = new List<string> { "boss2" }, checkpointIndex = 1 }, false));
+        WildEvolveItem gem = Object.FindObjectOfType<WildEvolveItem>();
+        Interact<WildEvolveItem>();
+        WildEvolvePrompt prompt = UI.wildEvolvePrompt;
+        Assert.True(prompt.gameObject.activeSelf);
+        Assert.Contains("<color=#ffff00>3</color> charges", prompt.evolveCountText.text);
+        Assert.False(gem.itemObj.activeSelf);
+        Assert.False(UI.HUD.activeSelf);
+
+        for (int left = 2; left >= 0; left--)
+        {
+            FrameLoop.SetKey(KeyCode.Space, true);
+            Run(0.05f);
+            FrameLoop.SetKey(KeyCode.Space, false);
+            Run(0.05f);
+            Assert.Equal(left, Player.wildEvolveCount);
+        }
+        Assert.False(prompt.gameObject.activeSelf);
+        Assert.True(prompt.endMessageWindow.activeSelf);
+        Assert.False(gem.doorBlock.activeSelf);
+        Assert.True(SaveManager.Instance.IsDemoDone());
+        SceneData level = JsonUtility.FromJson<SceneData>(File.ReadAllText(SaveFile("Level0.sav")));
+        SceneData demo = JsonUtility.FromJson<SceneData>(File.ReadAllText(SaveFile("Level0Demo.sav")));
+        Assert.Equal((0, -1, 0, -1), (level.killedBosses.Count, level.checkpointIndex, demo.killedBosses.Count, demo.checkpointIndex));
+
+        Run(1.6f);
+        Assert.False(UI.HUD.activeSelf);
+        Assert.Equal(CharacterStates.CharacterConditions.Normal, Player.Monster.CharacterRef.ConditionState.CurrentState);
+    }
 }
