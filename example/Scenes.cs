@@ -19,6 +19,7 @@ public static partial class Scenes
     {
         FrameLoop.RegisterScene(Title, BuildTitleScreen);
         FrameLoop.RegisterScene(Level0, BuildLevel0);
+        FrameLoop.RegisterScene(Level1, BuildLevel1);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component
@@ -114,6 +115,7 @@ public static partial class Scenes
         Object.Instantiate(CoinPrefab(), new Vector3(3, 0, 0), Quaternion.identity).name = "Coin";
         BuildCache("cache1", new Vector3(6, 0, 0));
         BuildMechanics(player);
+        BuildLevel0Windows(ui);
     }
 
     static SimpleObjectPooler Pooler(string name, GameObject pooled)
@@ -202,6 +204,7 @@ public static partial class Scenes
         var player = root.AddComponent<Player>();
         player.partCodes = new List<string> { "arm1", "leg1", "ears1", "mouth1", "head1", "tail1", "horns1", "wing0" };
         player.dnaList = new List<string> { "0-0" };
+        StartingDna(player);
         return player;
     }
 

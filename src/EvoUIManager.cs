@@ -1,9 +1,10 @@
 using MoreMountains.CorgiEngine;
+using MoreMountains.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The game's GUI manager: notifications, the wild evolve prompt and the menus' sounds.
+/// The game's GUI manager: notifications, the windows (evolve, travel, wild evolve prompt, message box) and the UI sounds.
 /// </summary>
 public class EvoUIManager : GUIManager
 {
@@ -32,12 +33,74 @@ public class EvoUIManager : GUIManager
         CGSingleton<TimedFunctionManager>.Instance.AddFunction(hideNotifFunction);
     }
 
+    [Header("Windows")]
+    public EvolveWindow evolveWindow;
+    public TravelWindow travelWindow;
+    public MessageBox messageBox;
+
     [Header("Sounds")]
     public AudioClip clickSfx;
     public AudioClip cancelSfx;
     public AudioClip confirmSfx;
     public AudioClip errorSfx;
     public AudioClip purchaseSfx;
+    public AudioClip progressSfx;
+
+    protected GameObject subWindow;
+    protected Player subWindowPlayer;
+
+    /// <summary>
+    /// The HUD goes and the player stands still while the window is open; HideSubWindowRoutine gives both back.
+    /// </summary>
+    protected void ShowSubWindow(GameObject window, Player player)
+    {
+        subWindow = window;
+        subWindowPlayer = player;
+        HUD.SetActive(false);
+        player.Monster.StopMovement();
+    }
+
+    public void HideSubWindowRoutine()
+    {
+        if (subWindow != null)
+        {
+            subWindow.SetActive(false);
+        }
+        if (subWindowPlayer != null)
+        {
+            subWindowPlayer.GetComponent<CharacterPause>().UnPauseCharacter();
+        }
+        subWindow = null;
+        subWindowPlayer = null;
+        HUD.SetActive(true);
+    }
+
+    public void ShowEvolveWindow(Player player)
+    {
+        ShowSubWindow(evolveWindow.gameObject, player);
+        evolveWindow.Show(player);
+    }
+
+    public void HideEvolveWindow()
+    {
+        evolveWindow.Hide();
+        HideSubWindowRoutine();
+    }
+
+    /// <summary>
+    /// The travel window closes itself (TravelWindow.HideWindow) or leaves the stage, so it keeps the HUD and control as
+    /// they are.
+    /// </summary>
+    public void ShowTravelWindow(Player player)
+    {
+        travelWindow.ShowWindow(player);
+    }
+
+    public void ShowWildEvolvePrompt(Player player, VoidDelegate postRoutine)
+    {
+        ShowSubWindow(wildEvolvePrompt.gameObject, player);
+        wildEvolvePrompt.Setup(player, postRoutine);
+    }
 
     public void PlayClickSfx()
     {
@@ -62,5 +125,10 @@ public class EvoUIManager : GUIManager
     public void PlayPurchaseSfx()
     {
         SoundManager.Instance.PlaySound(purchaseSfx, transform);
+    }
+
+    public void PlayProgressSfx()
+    {
+        SoundManager.Instance.PlaySound(progressSfx, transform);
     }
 }

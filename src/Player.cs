@@ -143,15 +143,7 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
             return;
         }
 
-        int index = partCodes.IndexOf(oldCode);
-        if (index < 0)
-        {
-            partCodes.Add((string)newPart["itemCode"]);
-        }
-        else
-        {
-            partCodes[index] = (string)newPart["itemCode"];
-        }
+        ReplacePartCode(oldCode, (string)newPart["itemCode"]);
         // The torso follows the new parts.
         monster.forcedTorsoCode = null;
         RefreshParts();
@@ -290,5 +282,44 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
     public float jumpStatPoint
     {
         get { return monster.jump; }
+    }
+
+    /// <summary>
+    /// Per part type, a random part of the chosen DNA replaces the equipped one and takes that DNA; the torso follows the
+    /// new parts, and the stats are set anew (health full).
+    /// </summary>
+    public void Evolve(Dictionary<BodyPartType, string> dnaMap)
+    {
+        foreach (KeyValuePair<BodyPartType, string> entry in dnaMap)
+        {
+            Hashtable newPart = CGSingleton<DNAFactory>.Instance.GetBodyPart(entry.Value, entry.Key);
+            ReplacePartCode(monster.GetEquipped(entry.Key).itemCode, (string)newPart["itemCode"]);
+        }
+        monster.forcedTorsoCode = null;
+        RefreshParts();
+
+        foreach (KeyValuePair<BodyPartSlot, BodyPart> part in monster.parts)
+        {
+            if (dnaMap.ContainsKey(part.Value.type))
+            {
+                part.Value.dnaCode = dnaMap[part.Value.type];
+            }
+        }
+    }
+
+    /// <summary>
+    /// The new code takes the old one's place in partCodes, or is added when the old one is not there.
+    /// </summary>
+    protected void ReplacePartCode(string oldCode, string newCode)
+    {
+        int index = partCodes.IndexOf(oldCode);
+        if (index < 0)
+        {
+            partCodes.Add(newCode);
+        }
+        else
+        {
+            partCodes[index] = newCode;
+        }
     }
 }
