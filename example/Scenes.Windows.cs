@@ -135,16 +135,7 @@ public static partial class Scenes
         Zone<Shrine>("Shrine", new Vector3(-3, 0, 0));
         Zone<TravelShrine>("TravelShrine", new Vector3(-6, 0, 0)).activationSfx = new AudioClip { name = "Travel", length = 1f };
 
-        DialogueWindow dialogueWindow = Add<DialogueWindow>("DialogueWindow", ui.transform);
-        dialogueWindow.nameText = Add<Text>("Name", dialogueWindow.transform);
-        dialogueWindow.dialogueText = Add<Text>("Line", dialogueWindow.transform);
-        dialogueWindow.names = new List<string>();
-        dialogueWindow.dialogues = new List<string>();
-        dialogueWindow.prefabNames = new List<string>();
-        dialogueWindow.prefabIndices = new List<int>();
-        dialogueWindow.portraits = new List<GameObject>();
-        dialogueWindow.lineClips = new List<AudioClip>();
-        dialogueWindow.gameObject.SetActive(false);
+        DialogueWindow dialogueWindow = BuildDialogueWindow(ui);
 
         GameObject gate = Child("ElderGate", null);
         gate.transform.position = new Vector3(-11, 0, 0);
@@ -164,6 +155,21 @@ public static partial class Scenes
         gem.itemObj = Child("Gem", gem.transform);
         gem.doorBlock = Child("Door", null);
         gem.doorBlock.transform.position = new Vector3(12, 0, 0);
+    }
+
+    static DialogueWindow BuildDialogueWindow(EvoUIManager ui)
+    {
+        DialogueWindow dialogueWindow = Add<DialogueWindow>("DialogueWindow", ui.transform);
+        dialogueWindow.nameText = Add<Text>("Name", dialogueWindow.transform);
+        dialogueWindow.dialogueText = Add<Text>("Line", dialogueWindow.transform);
+        dialogueWindow.names = new List<string>();
+        dialogueWindow.dialogues = new List<string>();
+        dialogueWindow.prefabNames = new List<string>();
+        dialogueWindow.prefabIndices = new List<int>();
+        dialogueWindow.portraits = new List<GameObject>();
+        dialogueWindow.lineClips = new List<AudioClip>();
+        dialogueWindow.gameObject.SetActive(false);
+        return dialogueWindow;
     }
 
     /// <summary>

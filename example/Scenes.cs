@@ -74,6 +74,18 @@ public static partial class Scenes
 
     public static void BuildLevel0()
     {
+        (EvoUIManager ui, Player player) = BuildStage();
+        Object.Instantiate(CoinPrefab(), new Vector3(3, 0, 0), Quaternion.identity).name = "Coin";
+        BuildCache("cache1", new Vector3(6, 0, 0));
+        BuildMechanics(player);
+        BuildLevel0Windows(ui);
+    }
+
+    /// <summary>
+    /// What every stage holds: the managers and their poolers, the UI, the camera and the player.
+    /// </summary>
+    static (EvoUIManager, Player) BuildStage()
+    {
         AddStrings();
         var evo = Add<EvoManager>("EvoManager");
         evo.coinPooler = Pooler("CoinPooler", CoinPrefab());
@@ -100,6 +112,7 @@ public static partial class Scenes
         BuildPauseMenu(ui);
 
         var camera = Add<Camera>("Camera");
+        camera.gameObject.tag = "MainCamera";
         camera.transform.position = new Vector3(0, 1, -10);
         camera.gameObject.AddComponent<EvoCameraController>().levelMin = new Vector2(-50, -20);
         camera.gameObject.AddComponent<CameraLookDown>().targetCamera = camera;
@@ -111,11 +124,7 @@ public static partial class Scenes
         level.PlayerCharacter = player.GetComponent<Character>();
         level.PointsOfEntry = new List<Transform> { Child("Start", null).transform, Child("Checkpoint", null).transform };
         level.PointsOfEntry[1].position = new Vector3(20, 0, 0);
-
-        Object.Instantiate(CoinPrefab(), new Vector3(3, 0, 0), Quaternion.identity).name = "Coin";
-        BuildCache("cache1", new Vector3(6, 0, 0));
-        BuildMechanics(player);
-        BuildLevel0Windows(ui);
+        return (ui, player);
     }
 
     static SimpleObjectPooler Pooler(string name, GameObject pooled)

@@ -1,9 +1,45 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using CsvHandler;
+using UnityEngine;
+
 /// <summary>
-/// Registry of boss tables. Nothing in the game reads boss data from it yet, so Init has no table to read.
+/// Boss stats read from InputFiles/Bosses (enemyCode, health, attack, dnaCode: the DNA pool the boss grants).
 /// </summary>
 public class BossFactory : CGSingleton<BossFactory>
 {
+    public Dictionary<string, Hashtable> bossList;
+
     public void Init()
     {
+        bossList = new Dictionary<string, Hashtable>();
+
+        CsvAssetReader reader = new CsvAssetReader((Resources.Load("InputFiles/Bosses") as TextAsset).text);
+        CsvRow row = new CsvRow();
+        bool isHeader = true;
+        while (reader.ReadRow(row))
+        {
+            if (isHeader)
+            {
+                isHeader = false;
+                continue;
+            }
+            if (String.IsNullOrEmpty(row[0].Trim()))
+            {
+                continue;
+            }
+
+            Hashtable ht = new Hashtable();
+            ht.Add("health", int.Parse(row[1]));
+            ht.Add("attack", int.Parse(row[2]));
+            ht.Add("dnaCode", row[3]);
+            bossList.Add(row[0], ht);
+        }
+    }
+
+    public Hashtable GetBossData(string enemyCode)
+    {
+        return bossList[enemyCode];
     }
 }

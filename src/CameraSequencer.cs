@@ -50,4 +50,17 @@ public class CameraSequencer : CGSingleton<CameraSequencer>
     {
         get { return targetCamera.GetComponent<CameraController>().enabled; }
     }
+
+    public void SetControllerEnabled(bool controllerEnabled)
+    {
+        targetCamera.GetComponent<CameraController>().enabled = controllerEnabled;
+    }
+
+    /// <summary>
+    /// Shakes the camera by strength units on both axes, vibrato times, over duration seconds.
+    /// </summary>
+    public void CameraShake(float duration, float strength, int vibrato)
+    {
+        targetCamera.transform.DOShakePosition(duration, new Vector3(strength, strength, 0), vibrato);
+    }
 }

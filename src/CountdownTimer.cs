@@ -10,7 +10,7 @@ public class CountdownTimer
     protected float speed;
     protected float elapsed;
 
-    public CountdownTimer(float countdownTime, bool unscaledTime, float speed)
+    public CountdownTimer(float countdownTime, bool unscaledTime = false, float speed = 1f)
     {
         this.countdownTime = countdownTime;
         this.unscaledTime = unscaledTime;

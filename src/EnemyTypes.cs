@@ -13,6 +13,8 @@ public enum BurrState {
     AIMING = 3,
     ATTACKING = 4,
     WAITING = 5,
+    NONE = 6,
+    SUBMERGING = 7,
 }
 
 public enum CamDownState {

@@ -131,4 +131,18 @@ public class EvoUIManager : GUIManager
     {
         SoundManager.Instance.PlaySound(progressSfx, transform);
     }
+
+    [Header("Boss")]
+    public BossEvoProgressBar bossHealthBar;
+
+    public void ShowBossHealthBar(Boss boss)
+    {
+        bossHealthBar.SetBoss(boss);
+        bossHealthBar.gameObject.SetActive(true);
+    }
+
+    public void HideBossHealthBar()
+    {
+        bossHealthBar.gameObject.SetActive(false);
+    }
 }

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Number helpers: comparisons, the trapezoid used to tilt the torso, skin colours and player damage.
+/// Number helpers: comparisons, the trapezoid used to tilt the torso, skin colours, player damage and aiming angles.
 /// </summary>
 public static class MathUtil
 {
@@ -106,5 +106,15 @@ public static class MathUtil
     public static int GetPlayerAttack(int attackStatPoint)
     {
         return 1 + attackStatPoint;
+    }
+
+    /// <summary>
+    /// The angle, in degrees, of the line from one transform to the other, e.g. to a point 3 right and 4 up it is about
+    /// 53.13.
+    /// </summary>
+    public static float GetRotateAngle(Transform from, Transform to)
+    {
+        Vector3 diff = to.position - from.position;
+        return (float)(Math.Atan2(diff.y, diff.x) * 180.0 / Math.PI);
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for UnityEngine.ParticleSystem: keeps whether it plays; nothing is drawn.
+// Stand-in for UnityEngine.ParticleSystem: keeps whether it plays, its playback time and whether it emits; nothing is drawn.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
+        public float time;
 
         public void Play()
         {
@@ -17,6 +18,30 @@ namespace UnityEngine
 
         public void Clear()
         {
+        }
+
+        protected bool emissionEnabled = true;
+
+        public EmissionModule emission
+        {
+            get { return new EmissionModule(this); }
+        }
+
+        /// <summary>A handle on the system's emission: a copy still switches the system's own.</summary>
+        public struct EmissionModule
+        {
+            readonly ParticleSystem system;
+
+            internal EmissionModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public bool enabled
+            {
+                get { return system.emissionEnabled; }
+                set { system.emissionEnabled = value; }
+            }
         }
     }
 }

@@ -46,12 +46,14 @@ namespace MoreMountains.CorgiEngine
 
         public bool IsFacingRight { get; protected set; }
         public InputManager LinkedInputManager { get; protected set; }
+        public Animator _animator { get; protected set; }
 
         protected virtual void Awake()
         {
             MovementState = new MMStateMachine<CharacterStates.MovementStates>(gameObject, true);
             ConditionState = new MMStateMachine<CharacterStates.CharacterConditions>(gameObject, true);
             IsFacingRight = InitialFacingDirection == FacingDirections.Right;
+            _animator = GetComponent<Animator>();
             if (CharacterType == CharacterTypes.Player)
             {
                 LinkedInputManager = InputManager.Instance;

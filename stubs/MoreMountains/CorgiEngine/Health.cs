@@ -58,6 +58,11 @@ namespace MoreMountains.CorgiEngine
             Invulnerable = false;
         }
 
+        public virtual void DamageEnabled()
+        {
+            Invulnerable = false;
+        }
+
         public virtual void Kill()
         {
             CurrentHealth = 0;

@@ -1,5 +1,5 @@
 // Stand-in for the platformer kit's managers: input (buttons and axes read each frame), the game (pause, points of entry), the
-// level (start and end events, going to another level), sound (volumes; sources are kept, nothing is heard), the GUI (the HUD and
+// level (start and end events, going to another level), sound (volumes, the background music; sources are kept, nothing is heard), the GUI (the HUD and
 // the pause screen), the loading scene manager and the camera.
 using System.Collections.Generic;
 using MoreMountains.Tools;
@@ -143,10 +143,24 @@ namespace MoreMountains.CorgiEngine
             }
         }
 
-        /// <summary>No music source is kept here, so the music volume is only remembered.</summary>
+        /// <summary>The music volume is remembered for the next music played.</summary>
         public virtual void AdjustMusicVolume(float newVolume)
         {
             MusicVolume = newVolume;
+        }
+
+        protected AudioSource _backgroundMusic;
+
+        /// <summary>Stops the music that plays and plays the source instead, at the music volume.</summary>
+        public virtual void PlayBackgroundMusic(AudioSource musicAudioSource)
+        {
+            if (_backgroundMusic != null)
+            {
+                _backgroundMusic.Stop();
+            }
+            _backgroundMusic = musicAudioSource;
+            _backgroundMusic.volume = MusicVolume;
+            _backgroundMusic.Play();
         }
 
         /// <summary>Plays a clip at the parent's position on a new source; a one-shot source goes when the clip ends.</summary>
@@ -173,6 +187,16 @@ namespace MoreMountains.CorgiEngine
                 Destroy(host, sfx.length);
             }
             return source;
+        }
+
+        /// <summary>Stops a looping sound and removes its source; with no source there is nothing to stop.</summary>
+        public virtual void StopLoopingSound(AudioSource source)
+        {
+            if (source != null)
+            {
+                source.Stop();
+                Destroy(source.gameObject);
+            }
         }
 
         /// <summary>Keeps the scene's looping sources, which play at the sound volume.</summary>
