@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using MoreMountains.Tools;
 using MoreMountains.CorgiEngine;
-using MoreMountains.Feedbacks;
 using MoreMountains.MMInterface;
 using DG.Tweening;
 

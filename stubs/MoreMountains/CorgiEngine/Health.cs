@@ -85,5 +85,16 @@ namespace MoreMountains.CorgiEngine
         {
             CurrentHealth = MaximumHealth;
         }
+
+        /// <summary>Brings a dead object back: whole again, open to damage, its character no longer dead.</summary>
+        public virtual void Revive()
+        {
+            CurrentHealth = InitialHealth;
+            Invulnerable = false;
+            if (_character != null)
+            {
+                _character.ConditionState.ChangeState(CharacterStates.CharacterConditions.Normal);
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the platformer kit's managers: input (buttons and axes read each frame), the game (pause, points of entry), the
-// level (start and end events, going to another level), sound (volumes, the background music; sources are kept, nothing is heard), the GUI (the HUD and
+// level (start and end events, going to another level), sound (volumes, the background music and its fade-out; sources are kept, nothing is heard), the GUI (the HUD and
 // the pause screen), the loading scene manager and the camera.
+using System.Collections;
 using System.Collections.Generic;
 using MoreMountains.Tools;
 using UnityEngine;
@@ -210,6 +211,29 @@ namespace MoreMountains.CorgiEngine
                     _loopingSounds.Add(source);
                     source.volume = SfxVolume;
                 }
+            }
+        }
+
+        /// <summary>Fades the music that plays out over fadeDuration seconds and stops it; 0 stops it at once.</summary>
+        public virtual void StopCurrentLoop(float fadeDuration)
+        {
+            if (_backgroundMusic != null)
+            {
+                StartCoroutine(FadeOutMusic(_backgroundMusic, fadeDuration));
+            }
+        }
+
+        protected virtual IEnumerator FadeOutMusic(AudioSource music, float fadeDuration)
+        {
+            float startVolume = music.volume;
+            for (float t = 0f; t < fadeDuration && music != null; t += Time.deltaTime)
+            {
+                music.volume = startVolume * (1f - t / fadeDuration);
+                yield return null;
+            }
+            if (music != null)
+            {
+                music.Stop();
             }
         }
     }
