@@ -17,24 +17,18 @@ public class BossFactory : CGSingleton<BossFactory>
 
         CsvAssetReader reader = new CsvAssetReader((Resources.Load("InputFiles/Bosses") as TextAsset).text);
         CsvRow row = new CsvRow();
-        bool isHeader = true;
+        // The first row is the header.
+        reader.ReadRow(row);
         while (reader.ReadRow(row))
         {
-            if (isHeader)
+            if (!String.IsNullOrEmpty(row[0].Trim()))
             {
-                isHeader = false;
-                continue;
+                Hashtable ht = new Hashtable();
+                ht.Add("health", int.Parse(row[1]));
+                ht.Add("attack", int.Parse(row[2]));
+                ht.Add("dnaCode", row[3]);
+                bossList.Add(row[0], ht);
             }
-            if (String.IsNullOrEmpty(row[0].Trim()))
-            {
-                continue;
-            }
-
-            Hashtable ht = new Hashtable();
-            ht.Add("health", int.Parse(row[1]));
-            ht.Add("attack", int.Parse(row[2]));
-            ht.Add("dnaCode", row[3]);
-            bossList.Add(row[0], ht);
         }
     }
 

@@ -496,9 +496,9 @@ public class DesertRoseBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEv
 
     protected virtual void OnDisable()
     {
+        this.MMEventStopListening();
         // A dead boss, or one disabled while quitting, keeps its state instead of being reset.
         if (bossHealth.CurrentHealth <= 0 || EvoManager.quitting) return;
-        this.MMEventStopListening();
         Reset();
     }
 }

@@ -86,9 +86,14 @@ namespace UnityEngine
         /// <summary>Destroys every object, kept ones too, and sets the clock back to zero.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in SceneObjects().Where(go => go.transform.parent == null).ToList())
+            // Objects that the teardown itself makes (a singleton asked for in an OnDisable) go too.
+            List<GameObject> roots;
+            while ((roots = SceneObjects().Where(go => go.transform.parent == null).ToList()).Count > 0)
             {
-                DestroyNow(go);
+                foreach (GameObject go in roots)
+                {
+                    DestroyNow(go);
+                }
             }
             gameObjects.Clear();
             behaviours.Clear();

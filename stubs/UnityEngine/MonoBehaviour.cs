@@ -83,6 +83,11 @@ namespace UnityEngine
                     stack.Clear();
                     return;
                 }
+                if (stack.Count == 0)
+                {
+                    // The step switched its own object off, which stopped it.
+                    return;
+                }
                 if (!moved)
                 {
                     stack.Pop();
