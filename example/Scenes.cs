@@ -116,6 +116,7 @@ public static partial class Scenes
         BuildCache("cache1", new Vector3(6, 0, 0));
         BuildMechanics(player);
         BuildLevel0Windows(ui);
+        BuildLevel0Shops(ui);
     }
 
     static SimpleObjectPooler Pooler(string name, GameObject pooled)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;
 using UnityEngine;
@@ -130,5 +131,19 @@ public class EvoUIManager : GUIManager
     public void PlayProgressSfx()
     {
         SoundManager.Instance.PlaySound(progressSfx, transform);
+    }
+
+    public ShopWindow shopWindow;
+    public AudioClip pickupItemSfx;
+
+    public void ShowShopWindow(Player player, List<string> dnaCodes)
+    {
+        ShowSubWindow(shopWindow.gameObject, player);
+        shopWindow.Show(player, dnaCodes);
+    }
+
+    public void PlayPickupItemSfx(Transform parent)
+    {
+        SoundManager.Instance.PlaySound(pickupItemSfx, parent);
     }
 }

@@ -322,4 +322,23 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
             partCodes[index] = newCode;
         }
     }
+
+    /// <summary>
+    /// Flags every part of the DNA as new.
+    /// </summary>
+    public void AddNewParts(string dnaCode)
+    {
+        foreach (Hashtable part in CGSingleton<DNAFactory>.Instance.partList[dnaCode])
+        {
+            AddNewPart(part);
+        }
+    }
+
+    /// <summary>
+    /// New skin colours, each picked by a random stat value (Monster.RandomizeColor).
+    /// </summary>
+    public void UpdateColorByStat()
+    {
+        monster.RandomizeColor();
+    }
 }

@@ -28,6 +28,8 @@ public class ShopWindow : MonoBehaviour
             price.text = player.evolvePoints.ToString() + "/" + DNA_COST.ToString();
 
             // Owned DNA hides its slot, while unaffordable DNA only greys the button out.
+            buttons[i].gameObject.SetActive(true);
+            buttons[i].interactable = true;
             if (player.dnaList.Contains((string)dnaData["poolCode"]))
             {
                 buttons[i].gameObject.SetActive(false);

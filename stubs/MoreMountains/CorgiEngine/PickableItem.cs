@@ -43,6 +43,7 @@ namespace MoreMountains.CorgiEngine
         public int MaxNumberOfActivations;
         public bool ShouldUpdateState = true;
         public GameObject PromptGameobjectOverride;
+        public bool ShowPromptWhenColliding = true;
 
         protected int _numberOfActivationsLeft;
         protected bool _promptHiddenForever;
@@ -125,7 +126,7 @@ namespace MoreMountains.CorgiEngine
             {
                 TriggerButtonAction();
             }
-            else
+            else if (ShowPromptWhenColliding)
             {
                 ShowPrompt();
             }
