@@ -21,6 +21,7 @@ public static partial class Scenes
         FrameLoop.RegisterScene(Level0, BuildLevel0);
         FrameLoop.RegisterScene(Level1, BuildLevel1);
         FrameLoop.RegisterScene(DesertRoseArena, BuildDesertRoseArena);
+        FrameLoop.RegisterScene(SahaginArena, BuildSahaginArena);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component

@@ -41,10 +41,16 @@ public class BossAIRandomFlyPatrol : MonoBehaviour
     }
 
     /// <summary>
-    /// Turns to a random point of the box and flies there in duration seconds.
+    /// Turns to a random point of the box and flies there in duration seconds. A first flight without a launch is the
+    /// take-off, which raises onLaunch.
     /// </summary>
     public void InitFly(float duration)
     {
+        if (!initialized && onLaunch != null)
+        {
+            onLaunch();
+        }
+        initialized = true;
         Vector3 target = new Vector3(Random.Range(minPos.position.x, maxPos.position.x),
             Random.Range(minPos.position.y, maxPos.position.y), transform.position.z);
         Character character = GetComponent<Character>();

@@ -128,8 +128,8 @@ public class SahaginBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
         caveAttack.postRoutine = NextState;
         lash.postAttackRoutine = NextState;
         mistWall.postAttackRoutine = NextState;
-        UpdateAttackProbs();
         phase = 0;
+        UpdateAttackProbs();
         patrol.enabled = true;
         currentState = BossState.WALK;
         ResolveState();
@@ -385,7 +385,6 @@ public class SahaginBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 
     public virtual void PostDialogue()
     {
-        gameObject.SetActive(false);
         // The kill is saved every time, but drops are granted only the first time per enemyCode.
         CGSingleton<SaveManager>.Instance.SaveKilledBoss(boss.enemyCode);
         if (!CGSingleton<SaveManager>.Instance.IsBossDropClaimed(boss.enemyCode))

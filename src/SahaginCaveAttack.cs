@@ -211,8 +211,10 @@ public class SahaginCaveAttack : MonoBehaviour
     public void EndAction()
     {
         DOTween.Kill(tweenId);
-        // The Reveal handler is removed here in case an interrupt lands before the reveal.
+        // The Reveal and Shoot handlers are removed here in case an interrupt lands before the reveal
+        // or between rings.
         spineAnim.state.Complete -= Reveal;
+        spineAnim.state.Complete -= Shoot;
         spineAnim.Skeleton.SetColor(prevColor);
         boxCollider.enabled = true;
         boss.Monster.EnableCorgi(GetInstanceID());

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Sahagin's fight in its arena as the example builds it: its three attacks, its defeat, the retry and the fall.
+/// </summary>
+public class SahaginTests : GameTest
+{
+    static Player Player => EvoManager.Instance.player;
+    static SahaginBehavior Sahagin => UnityEngine.Object.FindObjectOfType<SahaginBehavior>();
+    static string Anim => Sahagin.GetComponent<Monster>().torso.spineAnim.AnimationName;
+
+    static GameObject Find(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
+    }
+
+    static void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 600 && !done(); i++)
+        {
+            Run(FrameTime);
+        }
+    }
+
+    static void Press(string button)
+    {
+        FrameLoop.SetButton(button, true);
+        Run(0.05f);
+        FrameLoop.SetButton(button, false);
+        Run(0.05f);
+    }
+
+    /// <summary>
+    /// Loads the arena (the level file holding the killed bosses), lets Sahagin walk 0.5 s each time and attack only as
+    /// attack says in phase 0 (lash, mist, cave in) and phase 1, then starts the fight past its intro.
+    /// </summary>
+    void StartFight(float[] attack, float[] phase1 = null, string killed = null)
+    {
+        Directory.CreateDirectory(saveFolder);
+        File.WriteAllText(SaveFile(Scenes.SahaginArena + ".sav"), JsonUtility.ToJson(new SceneData
+        {
+            killedBosses = killed == null ? new List<string>() : new List<string> { killed }
+        }, false));
+        Load(Scenes.SahaginArena);
+        if (Sahagin == null)
+        {
+            return;
+        }
+        phase1 = phase1 ?? attack;
+        Sahagin.minWalkTimes = Sahagin.maxWalkTimes = new List<float> { 0.5f, 0.5f };
+        Sahagin.idleProbs = new List<float> { 0f, 0f };
+        Sahagin.lashProbs = new List<float> { attack[0], phase1[0] };
+        Sahagin.mistProbs = new List<float> { attack[1], phase1[1] };
+        Sahagin.caveProbs = new List<float> { attack[2], phase1[2] };
+        FrameLoop.SendMessage(Find("BossTrigger"), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press("Submit");
+    }
+
+    [Fact]
+    public void TheTongueLashFacesThePlayerAndHurtsOnlyInItsShortWindowThenTheWalkGoesOn()
+    {
+        StartFight(new[] { 1f, 0f, 0f });
+        RunUntil(() => Anim == "attack_tongue");
+        Assert.False(Sahagin.GetComponent<Character>().IsFacingRight);
+        Assert.False(Sahagin.GetComponent<CorgiController>().enabled);
+        MonsterDamageOnTouch tongue = Sahagin.GetComponent<SahaginTongueLash>().damageOnTouch;
+        Run(0.45f);
+        Assert.False(tongue.gameObject.activeSelf);
+        Run(0.15f);
+        Assert.True(tongue.gameObject.activeSelf);
+        Assert.Equal(Sahagin.GetComponent<Monster>().attack, tongue.DamageCaused);
+        Run(0.3f);
+        Assert.False(tongue.gameObject.activeSelf);
+        Run(0.15f);
+        Assert.True(Sahagin.GetComponent<CorgiController>().enabled);
+    }
+
+    [Fact]
+    public void TheMistWallRunsToTheNearerWallRaisesThreeMistsOneAfterAnotherAndTheLastOneEndsTheAttack()
+    {
+        StartFight(new[] { 0f, 1f, 0f });
+        RunUntil(() => Anim == "run");
+        float x = Sahagin.transform.position.x;
+        // The walls' inner faces are at -5.5 and 13.5, the boss half a unit wide; it stops 0.3 short.
+        float target = x > 4 ? 12.7f : -4.7f;
+        RunUntil(() => Anim == "attack_mist");
+        Assert.Equal(target, Sahagin.transform.position.x, 1);
+        List<SahaginMist> mists = UnityEngine.Object.FindObjectsOfType<SahaginMist>().OrderBy(m => Math.Abs(m.transform.position.x - target)).ToList();
+        Assert.Equal(new[] { 1f, 3f, 5f }, mists.Select(m => (float)Math.Round(Math.Abs(m.transform.position.x - target), 1)));
+        Assert.Equal(Sahagin.GetComponent<Monster>().attack, mists[2].damageOnTouch.DamageCaused);
+        // They rise 0.3 s one after another.
+        Run(0.65f);
+        Assert.True(mists[0].colliderTransform.localScale.y > mists[1].colliderTransform.localScale.y + 0.3f);
+        Assert.True(mists[1].colliderTransform.localScale.y > mists[2].colliderTransform.localScale.y + 0.3f);
+        Run(1.5f);
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<SahaginMist>().Length);
+        Assert.False(Sahagin.GetComponent<CorgiController>().enabled);
+        Run(0.6f);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<SahaginMist>());
+        Assert.True(Sahagin.GetComponent<CorgiController>().enabled);
+    }
+
+    [Fact]
+    public void TheCaveInHidesInTheNearestCaveComesOutOfAnotherFiresRingsThatFlyAndExpireAndLandsBack()
+    {
+        StartFight(new[] { 0f, 0f, 1f });
+        RunUntil(() => Anim == "jump");
+        List<Vector3> caves = Sahagin.GetComponent<SahaginCaveAttack>().caves.Select(c => c.position).ToList();
+        Vector3 nearest = caves.OrderBy(c => Vector2.Distance(c, Sahagin.transform.position)).First();
+        Assert.False(Sahagin.GetComponent<BoxCollider2D>().enabled);
+        Run(0.85f);
+        Assert.Contains(Sahagin.transform.position, caves);
+        Assert.NotEqual(nearest, Sahagin.transform.position);
+        Run(2.4f);
+        List<SahaginProjectile> ring = UnityEngine.Object.FindObjectsOfType<SahaginProjectile>().ToList();
+        Assert.Equal(8, ring.Count);
+        Assert.Equal(Enumerable.Range(0, 8).Select(i => i * 45f), ring.Select(p => (float)Math.Round(p.transform.localEulerAngles.z)).OrderBy(z => z));
+        Assert.Equal(Sahagin.GetComponent<Monster>().attack, ring[0].damageOnTouch.DamageCaused);
+        Vector3 from = ring[0].transform.position;
+        Run(0.5f);
+        Assert.Equal(5f, Vector2.Distance(from, ring[0].transform.position), 1);
+        Run(0.6f);
+        Assert.Equal(16, UnityEngine.Object.FindObjectsOfType<SahaginProjectile>().Length);
+        Run(1.9f);
+        Assert.Equal(0f, Sahagin.transform.position.y);
+        Assert.True(Sahagin.GetComponent<BoxCollider2D>().enabled);
+        Run(2.2f);
+        Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<SahaginProjectile>().Length);
+    }
+
+    [Fact]
+    public void KilledInTheCaveItLandsSaysItsLastLineAndOnceDoneSavesTheKillDropsItsRewardsWhereItFellAndGoes()
+    {
+        StartFight(new[] { 0f, 0f, 1f });
+        // It waits before the attack, so it has stopped walking.
+        Sahagin.idleProbs = new List<float> { 1f, 1f };
+        RunUntil(() => Anim == "jump");
+        // Past the reveal, while it readies its first ring.
+        Run(2.3f);
+        Sahagin.GetComponent<Health>().Damage(100, Player.gameObject, 0f, 0f);
+        Assert.Equal("idle", Anim);
+        Run(1.2f);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<SahaginProjectile>());
+        Assert.Equal(0f, Sahagin.transform.position.y);
+        DialogueWindow window = UnityEngine.Object.FindObjectOfType<DialogueWindow>();
+        Assert.Equal("The mist... lifts...", window.dialogueText.text);
+        Assert.Null(Find("StageBlock"));
+
+        Vector3 fellAt = Sahagin.transform.position;
+        GameObject sahagin = Sahagin.gameObject;
+        Press("Submit");
+        Assert.True(SaveManager.Instance.IsBossKilled("SAHAGIN"));
+        Assert.True(SaveManager.Instance.IsBossDropClaimed("SAHAGIN"));
+        Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<EvoCoin>().Length);
+        Assert.Equal("arm2", UnityEngine.Object.FindObjectOfType<EvoPartItem>().itemCode);
+        Assert.Contains("1-0", Player.dnaList);
+        GameObject vfx = Find("DeathVfx");
+        Assert.Null(vfx.transform.parent);
+        Assert.Equal(fellAt.x, vfx.transform.position.x);
+        Assert.True(sahagin.activeSelf);
+        Run(2f);
+        Assert.False(sahagin.activeSelf);
+    }
+
+    [Fact]
+    public void ThePlayersDeathResetsSahaginAndTheRetryStartsAgainInItsFirstPhase()
+    {
+        StartFight(new[] { 1f, 0f, 0f }, phase1: new[] { 0f, 1f, 0f });
+        Run(0.2f);
+        Sahagin.GetComponent<Health>().Damage(60, Player.gameObject, 0f, 0f);
+        Run(1f);
+        EvoManager.Instance.PlayDeathVfx();
+        Run(1.1f);
+        Assert.False(Sahagin.enabled);
+        Assert.Null(Find("StageBlock"));
+        Assert.Equal(100, Sahagin.GetComponent<Health>().CurrentHealth);
+        Assert.Equal(8f, Sahagin.transform.position.x, 0);
+        Assert.False(Sahagin.GetComponent<Character>().IsFacingRight);
+        Assert.Equal(LayerMask.NameToLayer("Platforms"), Find("StartingPlatform").layer);
+
+        FrameLoop.SendMessage(Find("BossTrigger"), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueWindow>());
+        Run(1f);
+        Assert.True(Sahagin.enabled);
+        RunUntil(() => Anim == "attack_tongue" || Anim == "run");
+        Assert.Equal("attack_tongue", Anim);
+    }
+
+    [Fact]
+    public void FallingOutOfTheArenaStopsTheFightAndReloadsTheScene()
+    {
+        StartFight(new[] { 1f, 0f, 0f });
+        SahaginBehavior fallen = Sahagin;
+        fallen.transform.position = new Vector3(8, -1, 0);
+        Run(FrameTime);
+        Assert.False(fallen.enabled);
+        Run(1f);
+        Assert.True(fallen == null);
+        Assert.Equal(new Vector3(8, 0, 0), Sahagin.transform.position);
+        Assert.False(Sahagin.enabled);
+    }
+
+    [Fact]
+    public void ABeatenSahaginStaysOffAtLoad()
+    {
+        StartFight(new[] { 1f, 0f, 0f }, killed: "SAHAGIN");
+        Assert.Null(Sahagin);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<SahaginSequence>());
+        Assert.Null(Find("StageBlock"));
+    }
+}
