@@ -15,10 +15,7 @@ public static partial class Scenes
         (EvoUIManager ui, Player player, DialogueWindow window) = BuildArenaStage();
         Wall("WestWall", -6);
         Wall("EastWall", 14);
-        GameObject platform = Child("StartingPlatform", null);
-        platform.layer = LayerMask.NameToLayer("Platforms");
-        platform.transform.position = new Vector3(8, -1, 0);
-        platform.AddComponent<BoxCollider2D>().size = new Vector2(4, 1);
+        BoxCollider2D platform = Platform("StartingPlatform", new Vector3(8, -1, 0), new Vector2(4, 1));
 
         SahaginBehavior sahagin = BossMonster<SahaginBehavior>("Sahagin", "SAHAGIN", "sahagin", new Vector3(8, 0, 0));
         Transform root = sahagin.transform;
@@ -30,7 +27,7 @@ public static partial class Scenes
         sahagin.lashProbs = new List<float> { 0.4f, 0.3f };
         sahagin.mistProbs = new List<float> { 0.7f, 0.6f };
         sahagin.caveProbs = new List<float> { 1f, 1f };
-        sahagin.startingPlatform = platform.GetComponent<BoxCollider2D>();
+        sahagin.startingPlatform = platform;
         sahagin.endingDialogue = Dialogue(Child("EndingDialogue", root), window, "DLG_SAHAGIN_NAME", "DLG_SAHAGIN_END");
         sahagin.deathVfx = Child("DeathVfx", root, false);
         sahagin.dropValue = 4;
@@ -90,6 +87,18 @@ public static partial class Scenes
         SahaginSequence sequence = BossFight<SahaginSequence>(sahagin.GetComponent<Boss>(), window, new Vector3(3, 0, 0),
             "DLG_SAHAGIN_NAME", "DLG_SAHAGIN_1");
         sequence.stageBlock = StageBlock(new Vector3(-5, 0, 0));
+    }
+
+    /// <summary>
+    /// Ground of the platforms' layer, centred on position.
+    /// </summary>
+    static BoxCollider2D Platform(string name, Vector3 position, Vector2 size)
+    {
+        var platform = Add<BoxCollider2D>(name);
+        platform.gameObject.layer = LayerMask.NameToLayer("Platforms");
+        platform.transform.position = position;
+        platform.size = size;
+        return platform;
     }
 
     /// <summary>

@@ -22,6 +22,7 @@ public static partial class Scenes
         FrameLoop.RegisterScene(Level1, BuildLevel1);
         FrameLoop.RegisterScene(DesertRoseArena, BuildDesertRoseArena);
         FrameLoop.RegisterScene(SahaginArena, BuildSahaginArena);
+        FrameLoop.RegisterScene(SigrunArena, BuildSigrunArena);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component
@@ -183,13 +184,18 @@ public static partial class Scenes
     /// </summary>
     public static Monster BuildMonster(string name, string layer, Vector3 position, string targetLayer)
     {
+        return BuildMonster<Health>(name, layer, position, targetLayer);
+    }
+
+    public static Monster BuildMonster<THealth>(string name, string layer, Vector3 position, string targetLayer) where THealth : Health
+    {
         var root = new GameObject(name);
         root.layer = LayerMask.NameToLayer(layer);
         root.transform.position = position;
         root.AddComponent<BoxCollider2D>();
         root.AddComponent<Character>();
         root.AddComponent<CorgiController>();
-        root.AddComponent<Health>();
+        root.AddComponent<THealth>();
         root.AddComponent<CharacterHorizontalMovement>();
         root.AddComponent<CharacterPause>();
         root.AddComponent<Stamina>();

@@ -144,12 +144,14 @@ public class SigrunBehavior : MonoBehaviour,
         
         // Set bird damage.
         damageOnTouch.DamageCaused = boss.Monster.attack;
+        damageOnTouch.gameObject.SetActive(true);
         
         // Reset enemy count back to initial.
         monsterRemainingCount = totalMonsterNum;
         monsterQueueCount = 0; // Each wave of enemies to be spawned.
         layEgg.postAttackRoutine = NextState;
         phase = 0;
+        lastHit = false;
         // The body collider stays at zero size while the boss is airborne. Prone restores it once
         // the boss has landed.
         boxCollider2D.size = Vector2.zero;

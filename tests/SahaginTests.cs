@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
@@ -9,32 +8,10 @@ using Xunit;
 /// <summary>
 /// Sahagin's fight in its arena as the example builds it: its three attacks, its defeat, the retry and the fall.
 /// </summary>
-public class SahaginTests : GameTest
+public class SahaginTests : ArenaTest
 {
-    static Player Player => EvoManager.Instance.player;
     static SahaginBehavior Sahagin => UnityEngine.Object.FindObjectOfType<SahaginBehavior>();
     static string Anim => Sahagin.GetComponent<Monster>().torso.spineAnim.AnimationName;
-
-    static GameObject Find(string name)
-    {
-        return UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
-    }
-
-    static void RunUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 600 && !done(); i++)
-        {
-            Run(FrameTime);
-        }
-    }
-
-    static void Press(string button)
-    {
-        FrameLoop.SetButton(button, true);
-        Run(0.05f);
-        FrameLoop.SetButton(button, false);
-        Run(0.05f);
-    }
 
     /// <summary>
     /// Loads the arena (the level file holding the killed bosses), lets Sahagin walk 0.5 s each time and attack only as
@@ -42,12 +19,7 @@ public class SahaginTests : GameTest
     /// </summary>
     void StartFight(float[] attack, float[] phase1 = null, string killed = null)
     {
-        Directory.CreateDirectory(saveFolder);
-        File.WriteAllText(SaveFile(Scenes.SahaginArena + ".sav"), JsonUtility.ToJson(new SceneData
-        {
-            killedBosses = killed == null ? new List<string>() : new List<string> { killed }
-        }, false));
-        Load(Scenes.SahaginArena);
+        LoadArena(Scenes.SahaginArena, killed);
         if (Sahagin == null)
         {
             return;
@@ -58,7 +30,7 @@ public class SahaginTests : GameTest
         Sahagin.lashProbs = new List<float> { attack[0], phase1[0] };
         Sahagin.mistProbs = new List<float> { attack[1], phase1[1] };
         Sahagin.caveProbs = new List<float> { attack[2], phase1[2] };
-        FrameLoop.SendMessage(Find("BossTrigger"), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Enter("BossTrigger");
         Press("Submit");
     }
 
@@ -184,7 +156,7 @@ public class SahaginTests : GameTest
         Assert.False(Sahagin.GetComponent<Character>().IsFacingRight);
         Assert.Equal(LayerMask.NameToLayer("Platforms"), Find("StartingPlatform").layer);
 
-        FrameLoop.SendMessage(Find("BossTrigger"), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Enter("BossTrigger");
         Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueWindow>());
         Run(1f);
         Assert.True(Sahagin.enabled);

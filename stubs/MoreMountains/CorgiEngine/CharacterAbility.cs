@@ -122,9 +122,13 @@ namespace MoreMountains.CorgiEngine
             MovementSpeed = WalkSpeed;
         }
 
+        /// <summary>With the input detection switched off, the movement is left to SetHorizontalMove.</summary>
         protected override void HandleInput()
         {
-            _horizontalMovement = _inputManager.PrimaryMovement.x;
+            if (_inputManager.InputDetectionActive)
+            {
+                _horizontalMovement = _inputManager.PrimaryMovement.x;
+            }
         }
 
         public virtual void SetHorizontalMove(float value)

@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Sigrun's fight in her arena as the example builds it: the egg waves, her fall, the retry, and the ending that starts
+/// the new game plus.
+/// </summary>
+public class SigrunTests : ArenaTest
+{
+    static SigrunBehavior Sigrun => UnityEngine.Object.FindObjectOfType<SigrunBehavior>();
+    static Health SigrunHealth => Sigrun.GetComponent<Health>();
+    static string Anim => Sigrun.GetComponent<Monster>().torso.spineAnim.AnimationName;
+
+    /// <summary>
+    /// Loads the arena (the level file holding the killed bosses) with three hatchlings in all, in one wave, and a
+    /// flight of 0.5 s between waits, and starts the fight past its intro.
+    /// </summary>
+    void StartFight(string killed = null)
+    {
+        LoadArena(Scenes.SigrunArena, killed);
+        if (Sigrun == null)
+        {
+            return;
+        }
+        Sigrun.totalMonsterNum = 3;
+        Sigrun.minFlyTimes = Sigrun.maxFlyTimes = new List<float> { 0.5f, 0.5f };
+        Sigrun.idleProbs = new List<float> { 0f, 0f };
+        Enter("BossTrigger");
+        Press("Submit");
+    }
+
+    /// <summary>
+    /// Waits for the next egg, lands it on the platform and kills what hatches from it.
+    /// </summary>
+    static void HatchAndKill()
+    {
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<SigrunEgg>() != null);
+        SigrunEgg egg = UnityEngine.Object.FindObjectOfType<SigrunEgg>();
+        FrameLoop.SendMessage(egg.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        Monster hatchling = egg.Monster;
+        hatchling.healthRef.Damage(hatchling.healthRef.CurrentHealth, Player.gameObject, 0f, 0f);
+        Run(0.1f);
+    }
+
+    [Fact]
+    public void EggsFallAndHatchRandomHatchlingsEachKillTakesItsShareAndAfterTheLastSheDescendsAndLiesProne()
+    {
+        StartFight();
+        Run(0.1f);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip == Sigrun.wingSpreadClip);
+        Assert.Equal(Vector2.zero, Sigrun.boxCollider2D.size);
+        RunUntil(() => Anim == "lay_egg");
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<SigrunEgg>() != null);
+        SigrunEgg egg = UnityEngine.Object.FindObjectOfType<SigrunEgg>();
+        float y = egg.transform.position.y;
+        Run(0.1f);
+        Assert.True(egg.transform.position.y < y - 1f);
+        FrameLoop.SendMessage(egg.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        Assert.False(egg.gameObject.activeSelf);
+        Monster hatchling = egg.Monster;
+        Assert.True(hatchling.gameObject.activeSelf);
+        Assert.Equal(0.62f, hatchling.transform.position.y, 3);
+        Assert.Equal((333, 2), (hatchling.healthRef.MaximumHealth, hatchling.attack));
+        BodyPartType type = hatchling.name.StartsWith("Clawling") ? BodyPartType.ARM : BodyPartType.WING;
+        Assert.Equal(type == BodyPartType.ARM ? "arm2" : "wing1", ((BodyPart)hatchling.GetEquipped(type)).itemCode);
+        Assert.True(hatchling.GetComponent<Enemy>().initialized);
+
+        hatchling.healthRef.Damage(333, Player.gameObject, 0f, 0f);
+        Run(0.1f);
+        Assert.Equal(667, SigrunHealth.CurrentHealth);
+        HatchAndKill();
+        Assert.Equal(334, SigrunHealth.CurrentHealth);
+        HatchAndKill();
+        Assert.Equal(1, SigrunHealth.CurrentHealth);
+        Assert.Equal("idle", Anim);
+        Run(2f);
+        Assert.Equal(0f, Sigrun.transform.position.y, 2);
+        Run(1.1f);
+        Assert.Equal("prone", Anim);
+        Assert.Equal(new Vector2(3, 2), Sigrun.boxCollider2D.size);
+        Assert.False(Sigrun.damageOnTouch.gameObject.activeSelf);
+        Assert.False(Sigrun.lightRays.activeSelf);
+    }
+
+    [Fact]
+    public void ThePlayersDeathPutsHerBackToSleepAndTheRetryCanBeWonAgain()
+    {
+        StartFight();
+        HatchAndKill();
+        HatchAndKill();
+        HatchAndKill();
+        Run(3.2f);
+        Assert.Equal("prone", Anim);
+        EvoManager.Instance.PlayDeathVfx();
+        Run(1.1f);
+        Assert.False(Sigrun.enabled);
+        Assert.Equal(1000, SigrunHealth.CurrentHealth);
+        Assert.Equal("sleep", Anim);
+        Assert.Equal(new Vector3(10, 0, 0), Sigrun.transform.position);
+        Assert.Null(Find("StageBlock"));
+
+        Enter("BossTrigger");
+        Run(1.1f);
+        Assert.True(Sigrun.enabled);
+        Assert.True(Sigrun.damageOnTouch.gameObject.activeSelf);
+        HatchAndKill();
+        HatchAndKill();
+        HatchAndKill();
+        Run(3.2f);
+        Assert.Equal("prone", Anim);
+        Assert.Equal(0f, Sigrun.transform.position.y, 2);
+    }
+
+    [Fact]
+    public void HerDefeatWalksThePlayerToTheEndingMovesTheCameraFadesTheMusicAndStartsTheNewGamePlus()
+    {
+        StartFight();
+        SigrunSequence sequence = UnityEngine.Object.FindObjectOfType<SigrunSequence>();
+        HatchAndKill();
+        HatchAndKill();
+        HatchAndKill();
+        Run(3.2f);
+        Player.evolvePoints = 7;
+        Player.SavePlayer();
+        SigrunHealth.Damage(1, Player.gameObject, 0f, 0f);
+        Assert.False(sequence.bossBgmPlayer.GetComponent<AudioSource>().isPlaying);
+        Assert.False(sequence.gameObject.activeSelf);
+        Assert.Equal("At last... I may rest...", UnityEngine.Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
+        GameObject sigrun = Sigrun.gameObject;
+        Press("Submit");
+        Assert.True(Find("DeathVfx").activeSelf);
+        Run(0.5f);
+        Assert.False(sigrun.activeSelf);
+        Assert.False(InputManager.Instance.InputDetectionActive);
+        Assert.False(GUIManager.Instance.gameObject.activeSelf);
+
+        Run(2.3f);
+        Assert.Equal(0f, Player.transform.position.x, 1);
+        RunUntil(() => Player.transform.position.x >= 16f);
+        Assert.Equal(16f, Player.transform.position.x, 0);
+        Run(2.1f);
+        Assert.Equal(new Vector3(16, 3, -10), Camera.main.transform.position);
+        Assert.True(sequence.ending.activeSelf);
+        Assert.Equal(sequence.endingPlayerPos, Player.transform.parent);
+        AudioSource music = sequence.postBattleBgmPlayer.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        Run(58.5f);
+        Assert.InRange(music.volume, 0.1f, 0.9f);
+        Run(1.5f);
+        TitleScreen title = UnityEngine.Object.FindObjectOfType<TitleScreen>();
+        Assert.True(SaveManager.Instance.IsNewGamePlus());
+
+        Run(0.1f);
+        title.continueButton.onClick.Invoke();
+        Run(0.5f);
+        Assert.Equal(Scenes.Level0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(7, Player.evolvePoints);
+        Assert.Empty(SaveManager.Instance.saveData.partCodes);
+    }
+
+    [Fact]
+    public void ABeatenSigrunStaysOffAtLoad()
+    {
+        StartFight(killed: "SIGRUN");
+        Assert.Null(Sigrun);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<SigrunSequence>());
+        Assert.Null(Find("StageBlock"));
+    }
+}
