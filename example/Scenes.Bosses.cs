@@ -42,7 +42,7 @@ public static partial class Scenes
         root.AddComponent<CharacterPause>();
         var monster = root.AddComponent<Monster>();
         monster.torso = Part<Torso>("Torso", Child("Body", root.transform).transform);
-        monster.torso.spineAnim.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/" + skeleton);
+        monster.torso.GetComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/" + skeleton);
         root.AddComponent<Boss>().enemyCode = enemyCode;
         T behavior = root.AddComponent<T>();
         behavior.enabled = false;

@@ -11,7 +11,7 @@ public class HealthSyncher : MonoBehaviour
     public EvoHealth evoHealth;
     public Health synchedHealth;
 	[ReadOnly] public int damageReceived;
-    protected int prevHealth;
+    public int prevHealth;
     public bool clampDamage = true;
 
     public VoidDelegate damageOverride;

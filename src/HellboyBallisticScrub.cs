@@ -102,8 +102,8 @@ public class HellboyBallisticScrub : MonoBehaviour {
 		bullet.transform.localEulerAngles = new Vector3 (0f, 0f, startRotation);
 
 		HellboyScrubProjectile projectile = bullet.GetComponent<HellboyScrubProjectile> ();
-		projectile.Setup (boss.Monster.attack, endPos, endRotation, jumpPower, shootDuration);
 		bullet.SetActive (true);
+		projectile.Setup (boss.Monster.attack, endPos, endRotation, jumpPower, shootDuration);
 
 		GameObject marker = markerPooler.GetPooledGameObject ();
 		// The marker shows the landing spot for the whole flight.

@@ -4,7 +4,6 @@ using System.Collections;
 using DG.Tweening;
 using MoreMountains.CorgiEngine;
 using System.Collections.Generic;
-using SummonerStories.SaveLoad;
 using Spine;
 using Spine.Unity;
 
@@ -163,8 +162,8 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 		ballisticScrub.postRoutine = NextState;
 		flamethrower.postRoutine = NextState;
 
-		UpdateAttackProbs ();
 		phase = 0;
+		UpdateAttackProbs ();
 		currentState = BossState.IDLE;
 		ResolveState ();
 	}
@@ -185,6 +184,7 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 		gem.evoHealth.MaximumHealth = boss.Monster.healthRef.MaximumHealth;
 		gem.evoHealth.InitialHealth = boss.Monster.healthRef.InitialHealth;
 		gem.evoHealth.ResetHealthToMaxHealth ();
+		gem.prevHealth = gem.evoHealth.CurrentHealth;
 	}
 
 	public void SetBossSequence (BossSequence sequence) {
@@ -255,6 +255,7 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 		switch (currentState) {
 
 		case BossState.IDLE:
+			stateTimer = null;
 			// False only on the first idle after activation. That skips the prone-to-idle
 			// transition and the blocker return.
 			if (applyKnockBack) {

@@ -13,7 +13,7 @@ public class HellboyScrubProjectile : MonoBehaviour
     protected Vector3 endPos;
     protected string tweenId;
 
-    protected void Start()
+    protected void OnEnable()
     {
         // Per-instance id so that DOTween.Kill stops only this projectile's jump and rotation
         // tweens.

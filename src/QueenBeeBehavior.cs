@@ -1,6 +1,4 @@
-using CorgiTools;
 using DG.Tweening;
-using Evotion;
 using MoreMountains.CorgiEngine;
 using MoreMountains.MMInterface;
 using MoreMountains.Tools;

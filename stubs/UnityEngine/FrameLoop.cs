@@ -86,9 +86,13 @@ namespace UnityEngine
         /// <summary>Destroys every object, kept ones too, and sets the clock back to zero.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in SceneObjects().Where(go => go.transform.parent == null).ToList())
+            // Again while objects that the others made as they went (a singleton found anew) are left.
+            while (SceneObjects().Any(go => go.transform.parent == null))
             {
-                DestroyNow(go);
+                foreach (GameObject go in SceneObjects().Where(go => go.transform.parent == null).ToList())
+                {
+                    DestroyNow(go);
+                }
             }
             gameObjects.Clear();
             behaviours.Clear();

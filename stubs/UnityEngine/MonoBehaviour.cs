@@ -83,6 +83,11 @@ namespace UnityEngine
                     stack.Clear();
                     return;
                 }
+                if (stack.Count == 0)
+                {
+                    // The step turned its object off, which stopped the coroutine.
+                    return;
+                }
                 if (!moved)
                 {
                     stack.Pop();

@@ -70,6 +70,10 @@ namespace MoreMountains.CorgiEngine
             {
                 _character.ConditionState.ChangeState(CharacterStates.CharacterConditions.Dead);
             }
+            if (OnDeath != null)
+            {
+                OnDeath();
+            }
             if (DestroyOnDeath)
             {
                 gameObject.SetActive(false);
@@ -85,5 +89,9 @@ namespace MoreMountains.CorgiEngine
         {
             CurrentHealth = MaximumHealth;
         }
+
+        public delegate void OnDeathDelegate();
+        /// <summary>Called when the object dies, before it is turned off.</summary>
+        public OnDeathDelegate OnDeath;
     }
 }

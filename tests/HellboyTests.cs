@@ -1,0 +1,252 @@
+using System;
+using System.IO;
+using System.Linq;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using Xunit;
+
+public class HellboyTests : GameTest
+{
+    static Player Player => EvoManager.Instance.player;
+    static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
+    HellboyBehavior hellboy;
+    Health BossHealth => hellboy.GetComponent<Health>();
+    string Anim => hellboy.GetComponent<Monster>().torso.spineAnim.state.GetCurrent(0).Animation.Name;
+    GameObject StageBlock => ((HellboySequence)CGSingleton<BossSequence>.Instance).stageBlock;
+
+    internal static void Press(string button)
+    {
+        FrameLoop.SetButton(button, true);
+        Run(0.05f);
+        FrameLoop.SetButton(button, false);
+        Run(0.05f);
+    }
+
+    internal static void RunUntil(Func<bool> done)
+    {
+        for (float t = 0; !done(); t += FrameTime)
+        {
+            Assert.True(t < 20, "timed out");
+            FrameLoop.Step(FrameTime);
+        }
+    }
+
+    internal static void Trigger()
+    {
+        FrameLoop.SendMessage(UnityEngine.Object.FindObjectOfType<BossTrigger>().gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press("Interact");
+    }
+
+    /// <summary>
+    /// Loads the arena with these odds in both phases, walks into the trigger and reads the intro.
+    /// </summary>
+    void Fight(float longRange, float scrub, float flame)
+    {
+        Load(Scenes.HellboyArena);
+        hellboy = UnityEngine.Object.FindObjectOfType<HellboyBehavior>();
+        hellboy.longRangeProbs = new() { longRange, longRange };
+        hellboy.scrubProbs = new() { scrub, scrub };
+        hellboy.flameProbs = new() { flame, flame };
+        Trigger();
+        Press("Submit");
+        Press("Submit");
+        RunUntil(() => hellboy.enabled);
+    }
+
+    /// <summary>
+    /// A hit of the player's main weapon on target.
+    /// </summary>
+    static void Hit(Component target)
+    {
+        FrameLoop.SetButton("Shoot", true);
+        Run(0.05f);
+        FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
+        FrameLoop.SetButton("Shoot", false);
+        Run(1f);
+    }
+
+    static int Active<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Count(c => c.gameObject.activeInHierarchy);
+
+    [Fact]
+    public void TheFirstMeetingWakesHellboyAfterTheDialogueThenTheFightStarts()
+    {
+        Load(Scenes.HellboyArena);
+        hellboy = UnityEngine.Object.FindObjectOfType<HellboyBehavior>();
+        Trigger();
+        Assert.True(StageBlock.activeSelf);
+        Assert.Same(Player, hellboy.GetComponent<Boss>().targetPlayer);
+        Assert.True(CGSingleton<BossSequence>.Instance.bossBgmPlayer.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal("Who wakes me from my sleep? You will burn for it.", UI.GetComponentInChildren<DialogueWindow>().dialogueText.text);
+        Assert.Equal("sleep", Anim);
+
+        Press("Submit");
+        Press("Submit");
+        Assert.Equal("sleep_to_idle", Anim);
+        Assert.False(hellboy.enabled);
+        Run(1f);
+        Assert.True(hellboy.enabled);
+        Assert.True(UI.bossHealthBar.gameObject.activeSelf);
+        Assert.Equal("idle", Anim);
+    }
+
+    [Fact]
+    public void TheCycleChargesARolledAttackThenLiesProneWithTheGemOpenAndKnocksBackAPlayerAtTheBlocker()
+    {
+        Fight(0, 1, 1);
+        RunUntil(() => Anim == "attack_windup");
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip == hellboy.chargeSfx);
+        RunUntil(() => Anim == "attack_winddown");
+        Assert.True(hellboy.powerOrb.gameObject.activeSelf);
+        Assert.Equal(hellboy.scrubOrbColor, hellboy.powerOrb.color);
+        RunUntil(() => Anim == "prone");
+        Assert.True(hellboy.gem.gameObject.activeSelf);
+        Assert.False(hellboy.powerOrb.gameObject.activeSelf);
+        Assert.Equal(hellboy.blockerEndPos, hellboy.blocker.localPosition);
+
+        // The player's hits reach the boss only through the gem.
+        Hit(hellboy);
+        Assert.Equal(500, BossHealth.CurrentHealth);
+        Hit(hellboy.gem);
+        Assert.True(BossHealth.CurrentHealth < 500);
+        Assert.Equal(hellboy.gem.evoHealth.CurrentHealth, BossHealth.CurrentHealth);
+
+        Player.transform.position = new Vector3(12.5f, 0, 0);
+        RunUntil(() => Anim == "prone_to_idle");
+        Assert.False(hellboy.gem.gameObject.activeSelf);
+        Run(1.1f);
+        Assert.Equal(9.5f, Player.transform.position.x, 2);
+        Assert.Equal(hellboy.blockerStartPos, hellboy.blocker.localPosition);
+        Assert.True(Player.Monster.ControllerRef.enabled);
+        Assert.Equal("idle", Anim);
+    }
+
+    static float[] Angles() => UnityEngine.Object.FindObjectsOfType<SahaginProjectile>().Where(p => p.gameObject.activeInHierarchy)
+        .Select(p => p.transform.localEulerAngles.z).OrderBy(a => a).ToArray();
+
+    [Fact]
+    public void TheLongRangeGroupsFireAtTheirAnglesAndDelays()
+    {
+        Fight(1, 1, 1);
+        RunUntil(() => Anim == "attack_mist");
+        Assert.Equal(new[] { 90f, 135f, 180f }, Angles());
+        Run(0.41f);
+        Assert.Equal(new[] { 90f, 135f, 160f, 180f, 205f, 250f }, Angles());
+        Assert.All(UnityEngine.Object.FindObjectsOfType<SahaginProjectile>(), p => Assert.Equal(3, p.damageOnTouch.DamageCaused));
+    }
+
+    [Fact]
+    public void TheScrubTossesItsProjectilesInArcsToTheirMarkersAndTheyFreezeInAHitPause()
+    {
+        Fight(0, 1, 1);
+        RunUntil(() => Anim == "attack_mist");
+        Run(0.1f);
+        HellboyScrubProjectile first = UnityEngine.Object.FindObjectsOfType<HellboyScrubProjectile>().Single(p => p.gameObject.activeInHierarchy);
+        Assert.True(first.transform.position.y > 1f);
+        Assert.Equal("entry", first.marker.state.GetCurrent(0).Animation.Name);
+        Vector3 landing = first.marker.transform.position;
+        Assert.InRange(landing.x, 14 - 18, 14 - 12);
+
+        FrameLoop.SendMessage(first.damageOnTouch.gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Run(0.15f);
+        Vector3 paused = first.transform.position;
+        Run(0.2f);
+        Assert.Equal(paused, first.transform.position);
+        Run(1.5f);
+        Assert.Equal(3, Active<HellboyScrubProjectile>());
+        Assert.Equal(landing.x, first.transform.position.x, 3);
+        Assert.Equal("loop", first.marker.state.GetCurrent(0).Animation.Name);
+    }
+
+    [Fact]
+    public void TheFlamesBlazeWithTheBossAttackAndGoOutAfterTheAttackTime()
+    {
+        Fight(0, 0, 1);
+        RunUntil(() => Anim == "attack_channeling");
+        HellboyFlame flame = hellboy.GetComponent<HellboyFlamethrower>().flames[0];
+        Assert.False(flame.gameObject.activeSelf);
+        Run(1.1f);
+        Assert.True(flame.flameParticle.emission.enabled);
+        Assert.Equal(1f, flame.damageOnTouch.transform.localScale.x);
+        int health = Player.Monster.healthRef.CurrentHealth;
+        FrameLoop.SendMessage(flame.damageOnTouch.gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Assert.Equal(health - 3, Player.Monster.healthRef.CurrentHealth);
+
+        RunUntil(() => Anim == "attack_winddown");
+        Assert.True(flame.flameParticle.emission.enabled);
+        RunUntil(() => Anim == "idle_to_prone");
+        Assert.False(flame.flameParticle.emission.enabled);
+        Assert.Equal(0f, flame.damageOnTouch.transform.localScale.x);
+    }
+
+    /// <summary>
+    /// Phase 0 always fires the long range, phase 1 always the flames.
+    /// </summary>
+    void FightWithPhaseOdds()
+    {
+        Fight(1, 1, 1);
+        hellboy.longRangeProbs[1] = hellboy.scrubProbs[1] = 0;
+        RunUntil(() => Anim == "prone");
+    }
+
+    [Fact]
+    public void PastTheCutoffThePhaseOddsApplyAndTheKillEndsWithTheDialogueAndOneTimeRewards()
+    {
+        FightWithPhaseOdds();
+        hellboy.gem.evoHealth.Damage(250, null, 0, 0);
+        Assert.Equal(250, BossHealth.CurrentHealth);
+        Assert.Equal(0.5f, UI.bossHealthBar.progressBar.foregroundBar.GetComponent<UnityEngine.UI.Image>().fillAmount);
+        RunUntil(() => Anim.StartsWith("attack_m") || Anim.StartsWith("attack_c"));
+        Assert.Equal("attack_channeling", Anim);
+
+        RunUntil(() => Anim == "prone");
+        hellboy.gem.evoHealth.Damage(250, null, 0, 0);
+        Assert.False(UI.bossHealthBar.gameObject.activeSelf);
+        Assert.False(StageBlock.activeSelf);
+        Assert.Equal("The fire... goes out... Take it, little one.", UI.GetComponentInChildren<DialogueWindow>().dialogueText.text);
+        Press("Submit");
+        SaveManager save = CGSingleton<SaveManager>.Instance;
+        Assert.True(save.IsBossKilled("HB"));
+        Assert.True(save.IsBossDropClaimed("HB"));
+        Assert.Contains("2-0", Player.dnaList);
+        Assert.Equal(3, Active<EvoCoin>());
+        Assert.Equal(1, Active<EvoPartItem>());
+        Run(2.1f);
+        Assert.False(hellboy.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ARetryRestartsTheFightWholeWithPhase0OddsAndTheGemMeasuringFromFullHealth()
+    {
+        FightWithPhaseOdds();
+        hellboy.gem.evoHealth.Damage(495, null, 0, 0);
+        EvoManager.Instance.PlayDeathVfx();
+        Run(1.1f);
+        Assert.False(hellboy.enabled);
+        Assert.False(StageBlock.activeSelf);
+        Assert.Equal("sleep", Anim);
+        Assert.Equal(500, BossHealth.CurrentHealth);
+
+        // A boss met before skips the dialogue and wakes after the sequence's duration.
+        Trigger();
+        Assert.False(UI.GetComponentInChildren<DialogueWindow>(true).gameObject.activeSelf);
+        RunUntil(() => hellboy.enabled);
+        RunUntil(() => Anim == "attack_mist" || Anim == "attack_channeling");
+        Assert.Equal("attack_mist", Anim);
+        RunUntil(() => Anim == "prone");
+        hellboy.gem.evoHealth.Damage(30, null, 0, 0);
+        Assert.Equal(470, BossHealth.CurrentHealth);
+    }
+
+    [Fact]
+    public void ABossKilledBeforeStaysOffAtLoad()
+    {
+        Directory.CreateDirectory(saveFolder);
+        File.WriteAllText(SaveFile(Scenes.HellboyArena + ".sav"), "{\"killedBosses\":[\"HB\"]}");
+        Load(Scenes.HellboyArena);
+        BossSequence sequence = CGSingleton<BossSequence>.Instance;
+        Assert.False(sequence.gameObject.activeSelf);
+        Assert.False(sequence.boss.gameObject.activeSelf);
+        Assert.False(StageBlock.activeSelf);
+        Assert.False(UI.bossHealthBar.gameObject.activeSelf);
+    }
+}
