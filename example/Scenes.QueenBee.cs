@@ -16,6 +16,7 @@ public static partial class Scenes
         (EvoUIManager ui, Player player, DialogueWindow window) = BuildArenaStage();
         QueenBeeBehavior queen = BossMonster<QueenBeeBehavior>("QueenBee", "QB", "queenbee", new Vector3(14, -4, 0));
         GameObject root = queen.gameObject;
+        root.GetComponent<CorgiController>().Gravity = 0;
         queen.minFlyTimes = new List<float> { 1f, 0.8f };
         queen.maxFlyTimes = new List<float> { 2f, 1.5f };
         queen.minWaitTimes = new List<float> { 1f, 0.5f };

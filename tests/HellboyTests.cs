@@ -1,41 +1,11 @@
-using System;
-using System.IO;
 using System.Linq;
-using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
 
-public class HellboyTests : GameTest
+public class HellboyTests : BossFightTest
 {
-    static Player Player => EvoManager.Instance.player;
-    static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
     HellboyBehavior hellboy;
-    Health BossHealth => hellboy.GetComponent<Health>();
-    string Anim => hellboy.GetComponent<Monster>().torso.spineAnim.state.GetCurrent(0).Animation.Name;
     GameObject StageBlock => ((HellboySequence)CGSingleton<BossSequence>.Instance).stageBlock;
-
-    internal static void Press(string button)
-    {
-        FrameLoop.SetButton(button, true);
-        Run(0.05f);
-        FrameLoop.SetButton(button, false);
-        Run(0.05f);
-    }
-
-    internal static void RunUntil(Func<bool> done)
-    {
-        for (float t = 0; !done(); t += FrameTime)
-        {
-            Assert.True(t < 20, "timed out");
-            FrameLoop.Step(FrameTime);
-        }
-    }
-
-    internal static void Trigger()
-    {
-        FrameLoop.SendMessage(UnityEngine.Object.FindObjectOfType<BossTrigger>().gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
-        Press("Interact");
-    }
 
     /// <summary>
     /// Loads the arena with these odds in both phases, walks into the trigger and reads the intro.
@@ -64,8 +34,6 @@ public class HellboyTests : GameTest
         FrameLoop.SetButton("Shoot", false);
         Run(1f);
     }
-
-    static int Active<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Count(c => c.gameObject.activeInHierarchy);
 
     [Fact]
     public void TheFirstMeetingWakesHellboyAfterTheDialogueThenTheFightStarts()
@@ -200,15 +168,7 @@ public class HellboyTests : GameTest
 
         RunUntil(() => Anim == "prone");
         hellboy.gem.evoHealth.Damage(250, null, 0, 0);
-        Assert.False(UI.bossHealthBar.gameObject.activeSelf);
-        Assert.False(StageBlock.activeSelf);
-        Assert.Equal("The fire... goes out... Take it, little one.", UI.GetComponentInChildren<DialogueWindow>().dialogueText.text);
-        Press("Submit");
-        SaveManager save = CGSingleton<SaveManager>.Instance;
-        Assert.True(save.IsBossKilled("HB"));
-        Assert.True(save.IsBossDropClaimed("HB"));
-        Assert.Contains("2-0", Player.dnaList);
-        Assert.Equal(3, Active<EvoCoin>());
+        ReadEnding("The fire... goes out... Take it, little one.", StageBlock, "HB", "2-0");
         Assert.Equal(1, Active<EvoPartItem>());
         Run(2.1f);
         Assert.False(hellboy.gameObject.activeSelf);
@@ -240,13 +200,6 @@ public class HellboyTests : GameTest
     [Fact]
     public void ABossKilledBeforeStaysOffAtLoad()
     {
-        Directory.CreateDirectory(saveFolder);
-        File.WriteAllText(SaveFile(Scenes.HellboyArena + ".sav"), "{\"killedBosses\":[\"HB\"]}");
-        Load(Scenes.HellboyArena);
-        BossSequence sequence = CGSingleton<BossSequence>.Instance;
-        Assert.False(sequence.gameObject.activeSelf);
-        Assert.False(sequence.boss.gameObject.activeSelf);
-        Assert.False(StageBlock.activeSelf);
-        Assert.False(UI.bossHealthBar.gameObject.activeSelf);
+        LoadBeaten(Scenes.HellboyArena, "HB", () => StageBlock);
     }
 }

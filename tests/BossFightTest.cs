@@ -1,0 +1,76 @@
+using System;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A boss fight as the player sees it: the trigger, the dialogue, the boss's animation.
+/// </summary>
+public abstract class BossFightTest : GameTest
+{
+    protected static Player Player => EvoManager.Instance.player;
+    protected static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
+    protected static Health BossHealth => CGSingleton<BossSequence>.Instance.boss.GetComponent<Health>();
+    protected static string Anim => CGSingleton<BossSequence>.Instance.boss.Monster.torso.spineAnim.state.GetCurrent(0).Animation.Name;
+
+    protected static void Press(string button)
+    {
+        FrameLoop.SetButton(button, true);
+        Run(0.05f);
+        FrameLoop.SetButton(button, false);
+        Run(0.05f);
+    }
+
+    protected static void RunUntil(Func<bool> done)
+    {
+        for (float t = 0; !done(); t += FrameTime)
+        {
+            Assert.True(t < 20, "timed out");
+            FrameLoop.Step(FrameTime);
+        }
+    }
+
+    /// <summary>
+    /// Walks into the boss trigger and presses interact.
+    /// </summary>
+    protected static void Trigger()
+    {
+        FrameLoop.SendMessage(UnityEngine.Object.FindObjectOfType<BossTrigger>().gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press("Interact");
+    }
+
+    /// <summary>
+    /// Loads the arena with its boss killed in the level's save: the sequence, the boss, the stage block and the bar
+    /// stay off.
+    /// </summary>
+    protected void LoadBeaten(string scene, string enemyCode, Func<GameObject> stageBlock)
+    {
+        System.IO.Directory.CreateDirectory(saveFolder);
+        System.IO.File.WriteAllText(SaveFile(scene + ".sav"), "{\"killedBosses\":[\"" + enemyCode + "\"]}");
+        Load(scene);
+        BossSequence sequence = CGSingleton<BossSequence>.Instance;
+        Assert.False(sequence.gameObject.activeSelf);
+        Assert.False(sequence.boss.gameObject.activeSelf);
+        Assert.False(stageBlock().activeSelf);
+        Assert.False(UI.bossHealthBar.gameObject.activeSelf);
+    }
+
+    /// <summary>
+    /// After the killing hit the bar and the stage block are off and the ending line shows; once it is read the kill and
+    /// the claimed drop are saved, and the boss's DNA and three coins are granted.
+    /// </summary>
+    protected static void ReadEnding(string line, GameObject stageBlock, string enemyCode, string dnaCode)
+    {
+        Assert.False(UI.bossHealthBar.gameObject.activeSelf);
+        Assert.False(stageBlock.activeSelf);
+        Assert.Equal(line, UI.GetComponentInChildren<DialogueWindow>().dialogueText.text);
+        Press("Submit");
+        SaveManager save = CGSingleton<SaveManager>.Instance;
+        Assert.True(save.IsBossKilled(enemyCode));
+        Assert.True(save.IsBossDropClaimed(enemyCode));
+        Assert.Contains(dnaCode, Player.dnaList);
+        Assert.Equal(3, Active<EvoCoin>());
+    }
+
+    protected static int Active<T>() where T : Component => Array.FindAll(UnityEngine.Object.FindObjectsOfType<T>(), c => c.gameObject.activeInHierarchy).Length;
+}
