@@ -23,6 +23,8 @@ public static partial class Scenes
         FrameLoop.RegisterScene(DesertRoseArena, BuildDesertRoseArena);
         FrameLoop.RegisterScene(SahaginArena, BuildSahaginArena);
         FrameLoop.RegisterScene(SigrunArena, BuildSigrunArena);
+        FrameLoop.RegisterScene(HellboyArena, BuildHellboyArena);
+        FrameLoop.RegisterScene(QueenBeeArena, BuildQueenBeeArena);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component

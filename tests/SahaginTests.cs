@@ -8,29 +8,25 @@ using Xunit;
 /// <summary>
 /// Sahagin's fight in its arena as the example builds it: its three attacks, its defeat, the retry and the fall.
 /// </summary>
-public class SahaginTests : ArenaTest
+public class SahaginTests : BossFightTest
 {
     static SahaginBehavior Sahagin => UnityEngine.Object.FindObjectOfType<SahaginBehavior>();
-    static string Anim => Sahagin.GetComponent<Monster>().torso.spineAnim.AnimationName;
+    static new string Anim => Sahagin.GetComponent<Monster>().torso.spineAnim.AnimationName;
 
     /// <summary>
-    /// Loads the arena (the level file holding the killed bosses), lets Sahagin walk 0.5 s each time and attack only as
-    /// attack says in phase 0 (lash, mist, cave in) and phase 1, then starts the fight past its intro.
+    /// Loads the arena, lets Sahagin walk 0.5 s each time and attack only as attack says in phase 0 (lash, mist, cave in)
+    /// and phase 1, then starts the fight past its intro.
     /// </summary>
-    void StartFight(float[] attack, float[] phase1 = null, string killed = null)
+    void StartFight(float[] attack, float[] phase1 = null)
     {
-        LoadArena(Scenes.SahaginArena, killed);
-        if (Sahagin == null)
-        {
-            return;
-        }
+        Load(Scenes.SahaginArena);
         phase1 = phase1 ?? attack;
         Sahagin.minWalkTimes = Sahagin.maxWalkTimes = new List<float> { 0.5f, 0.5f };
         Sahagin.idleProbs = new List<float> { 0f, 0f };
         Sahagin.lashProbs = new List<float> { attack[0], phase1[0] };
         Sahagin.mistProbs = new List<float> { attack[1], phase1[1] };
         Sahagin.caveProbs = new List<float> { attack[2], phase1[2] };
-        Enter("BossTrigger");
+        Trigger();
         Press("Submit");
     }
 
@@ -115,7 +111,7 @@ public class SahaginTests : ArenaTest
         RunUntil(() => Anim == "jump");
         // Past the reveal, while it readies its first ring.
         Run(2.3f);
-        Sahagin.GetComponent<Health>().Damage(100, Player.gameObject, 0f, 0f);
+        BossHealth.Damage(100, Player.gameObject, 0f, 0f);
         Assert.Equal("idle", Anim);
         Run(1.2f);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<SahaginProjectile>());
@@ -145,18 +141,18 @@ public class SahaginTests : ArenaTest
     {
         StartFight(new[] { 1f, 0f, 0f }, phase1: new[] { 0f, 1f, 0f });
         Run(0.2f);
-        Sahagin.GetComponent<Health>().Damage(60, Player.gameObject, 0f, 0f);
+        BossHealth.Damage(60, Player.gameObject, 0f, 0f);
         Run(1f);
         EvoManager.Instance.PlayDeathVfx();
         Run(1.1f);
         Assert.False(Sahagin.enabled);
         Assert.Null(Find("StageBlock"));
-        Assert.Equal(100, Sahagin.GetComponent<Health>().CurrentHealth);
+        Assert.Equal(100, BossHealth.CurrentHealth);
         Assert.Equal(8f, Sahagin.transform.position.x, 0);
         Assert.False(Sahagin.GetComponent<Character>().IsFacingRight);
         Assert.Equal(LayerMask.NameToLayer("Platforms"), Find("StartingPlatform").layer);
 
-        Enter("BossTrigger");
+        Trigger();
         Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueWindow>());
         Run(1f);
         Assert.True(Sahagin.enabled);
@@ -181,9 +177,6 @@ public class SahaginTests : ArenaTest
     [Fact]
     public void ABeatenSahaginStaysOffAtLoad()
     {
-        StartFight(new[] { 1f, 0f, 0f }, killed: "SAHAGIN");
-        Assert.Null(Sahagin);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<SahaginSequence>());
-        Assert.Null(Find("StageBlock"));
+        LoadBeaten(Scenes.SahaginArena, "SAHAGIN", () => ((SahaginSequence)CGSingleton<BossSequence>.Instance).stageBlock);
     }
 }

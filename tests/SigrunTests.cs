@@ -7,27 +7,22 @@ using Xunit;
 /// Sigrun's fight in her arena as the example builds it: the egg waves, her fall, the retry, and the ending that starts
 /// the new game plus.
 /// </summary>
-public class SigrunTests : ArenaTest
+public class SigrunTests : BossFightTest
 {
     static SigrunBehavior Sigrun => UnityEngine.Object.FindObjectOfType<SigrunBehavior>();
-    static Health SigrunHealth => Sigrun.GetComponent<Health>();
-    static string Anim => Sigrun.GetComponent<Monster>().torso.spineAnim.AnimationName;
+    static new string Anim => Sigrun.GetComponent<Monster>().torso.spineAnim.AnimationName;
 
     /// <summary>
-    /// Loads the arena (the level file holding the killed bosses) with three hatchlings in all, in one wave, and a
-    /// flight of 0.5 s between waits, and starts the fight past its intro.
+    /// Loads the arena with three hatchlings in all, in one wave, and a flight of 0.5 s between waits, and starts the
+    /// fight past its intro.
     /// </summary>
-    void StartFight(string killed = null)
+    void StartFight()
     {
-        LoadArena(Scenes.SigrunArena, killed);
-        if (Sigrun == null)
-        {
-            return;
-        }
+        Load(Scenes.SigrunArena);
         Sigrun.totalMonsterNum = 3;
         Sigrun.minFlyTimes = Sigrun.maxFlyTimes = new List<float> { 0.5f, 0.5f };
         Sigrun.idleProbs = new List<float> { 0f, 0f };
-        Enter("BossTrigger");
+        Trigger();
         Press("Submit");
     }
 
@@ -69,11 +64,11 @@ public class SigrunTests : ArenaTest
 
         hatchling.healthRef.Damage(333, Player.gameObject, 0f, 0f);
         Run(0.1f);
-        Assert.Equal(667, SigrunHealth.CurrentHealth);
+        Assert.Equal(667, BossHealth.CurrentHealth);
         HatchAndKill();
-        Assert.Equal(334, SigrunHealth.CurrentHealth);
+        Assert.Equal(334, BossHealth.CurrentHealth);
         HatchAndKill();
-        Assert.Equal(1, SigrunHealth.CurrentHealth);
+        Assert.Equal(1, BossHealth.CurrentHealth);
         Assert.Equal("idle", Anim);
         Run(2f);
         Assert.Equal(0f, Sigrun.transform.position.y, 2);
@@ -96,12 +91,12 @@ public class SigrunTests : ArenaTest
         EvoManager.Instance.PlayDeathVfx();
         Run(1.1f);
         Assert.False(Sigrun.enabled);
-        Assert.Equal(1000, SigrunHealth.CurrentHealth);
+        Assert.Equal(1000, BossHealth.CurrentHealth);
         Assert.Equal("sleep", Anim);
         Assert.Equal(new Vector3(10, 0, 0), Sigrun.transform.position);
         Assert.Null(Find("StageBlock"));
 
-        Enter("BossTrigger");
+        Trigger();
         Run(1.1f);
         Assert.True(Sigrun.enabled);
         Assert.True(Sigrun.damageOnTouch.gameObject.activeSelf);
@@ -124,7 +119,7 @@ public class SigrunTests : ArenaTest
         Run(3.2f);
         Player.evolvePoints = 7;
         Player.SavePlayer();
-        SigrunHealth.Damage(1, Player.gameObject, 0f, 0f);
+        BossHealth.Damage(1, Player.gameObject, 0f, 0f);
         Assert.False(sequence.bossBgmPlayer.GetComponent<AudioSource>().isPlaying);
         Assert.False(sequence.gameObject.activeSelf);
         Assert.Equal("At last... I may rest...", UnityEngine.Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
@@ -163,9 +158,7 @@ public class SigrunTests : ArenaTest
     [Fact]
     public void ABeatenSigrunStaysOffAtLoad()
     {
-        StartFight(killed: "SIGRUN");
-        Assert.Null(Sigrun);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<SigrunSequence>());
-        Assert.Null(Find("StageBlock"));
+        LoadBeaten(Scenes.SigrunArena, "SIGRUN", () => ((SigrunSequence)CGSingleton<BossSequence>.Instance).stageBlock);
+        Assert.Equal(Vector2.zero, ((SigrunSequence)CGSingleton<BossSequence>.Instance).boss.GetComponent<BoxCollider2D>().size);
     }
 }
