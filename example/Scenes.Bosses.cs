@@ -27,11 +27,12 @@ public static partial class Scenes
 
     /// <summary>
     /// A boss: a monster of the enemies' layer whose body is its torso, with the skeleton SkeletonData/skeleton; its
-    /// stats come from the boss table under enemyCode. Its behaviour T waits switched off for the sequence.
+    /// stats come from the boss table under enemyCode. Its behaviour T waits switched off for the sequence, as the scene
+    /// holds it (it never hears OnEnable until then).
     /// </summary>
     static T BossMonster<T>(string name, string enemyCode, string skeleton, Vector3 position) where T : MonoBehaviour
     {
-        var root = new GameObject(name);
+        GameObject root = Child(name, null, false);
         root.layer = LayerMask.NameToLayer("Enemies");
         root.transform.position = position;
         root.AddComponent<BoxCollider2D>();
@@ -42,10 +43,11 @@ public static partial class Scenes
         root.AddComponent<CharacterPause>();
         var monster = root.AddComponent<Monster>();
         monster.torso = Part<Torso>("Torso", Child("Body", root.transform).transform);
-        monster.torso.spineAnim.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/" + skeleton);
+        monster.torso.GetComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/" + skeleton);
         root.AddComponent<Boss>().enemyCode = enemyCode;
         T behavior = root.AddComponent<T>();
         behavior.enabled = false;
+        root.SetActive(true);
         return behavior;
     }
 
@@ -64,7 +66,7 @@ public static partial class Scenes
         sequence.bossBgmPlayer.bgm = new AudioClip { name = "BossBgm", length = 60f };
         sequence.postBattleBgmPlayer = Add<BgmPlayer>("PostBattleBgm", go.transform);
         sequence.postBattleBgmPlayer.bgm = new AudioClip { name = "StageBgm", length = 60f };
-        Zone<BossTrigger>("BossTrigger", triggerPos, false);
+        Zone<BossTrigger>("BossTrigger", triggerPos, false).AutoActivation = true;
         return sequence;
     }
 

@@ -20,6 +20,8 @@ public static partial class Scenes
         FrameLoop.RegisterScene(Title, BuildTitleScreen);
         FrameLoop.RegisterScene(Level0, BuildLevel0);
         FrameLoop.RegisterScene(Level1, BuildLevel1);
+        FrameLoop.RegisterScene(RatatoskrArena, BuildRatatoskrArena);
+        FrameLoop.RegisterScene(RatatoskrPrimeArena, BuildRatatoskrPrimeArena);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component

@@ -140,7 +140,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
     public void TossAcorn() {
         var acorn = acornPooler.GetPooledGameObject();
         acorn.transform.position = transform.position;
-        acorn.GetComponentInChildren<MonsterDamageOnTouch>().DamageCaused = boss.Monster.attack;
+        acorn.GetComponentInChildren<MonsterDamageOnTouch>(true).DamageCaused = boss.Monster.attack;
         var projectile = acorn.GetComponent<AcornBombProjectile>();
         var targetPos = player.transform.position;
         // Clamps the target to ground height so acorns never aim above the ground line.

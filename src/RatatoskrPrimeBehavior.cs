@@ -173,6 +173,7 @@ public class RatatoskrPrimeBehavior : MonoBehaviour, MMEventListener<MMDamageTak
     public void Reset()
     {
         stateTimer = null;
+        RemoveAnimSfx();
         patrol.Wait();
         patrol.enabled = false;
         slam.Interrupt();
@@ -344,12 +345,14 @@ public class RatatoskrPrimeBehavior : MonoBehaviour, MMEventListener<MMDamageTak
                 patrol.Move();
                 break;
             case BossState.IDLE:
+                RemoveAnimSfx();
                 float waitTime = Random.Range(minWaitTimes[phase], maxWaitTimes[phase]);
                 stateTimer = new CountdownTimer(waitTime);
                 patrol.Wait();
                 break;
             case BossState.ATTACK:
                 stateTimer = null;
+                RemoveAnimSfx();
                 Attack();
                 break;
         }
@@ -506,6 +509,7 @@ public class RatatoskrPrimeBehavior : MonoBehaviour, MMEventListener<MMDamageTak
             if (MathUtil.LessThanOrEqualTo(damageEvent.CurrentHealth, 0f))
             {
                 SoundManager.Instance.PlaySound(boss.deathSfx, transform, loop: false);
+                RemoveAnimSfx();
 
                 // An attack can leave the boss airborne. The attack is interrupted and the ending
                 // waits in Update until the boss is grounded.

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using MoreMountains.CorgiEngine;
 using UnityEngine;
 
 public class RatatoskrSequence : BossSequence

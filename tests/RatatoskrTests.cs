@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DG.Tweening;
+using MoreMountains.CorgiEngine;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The fights of Ratatoskr and Ratatoskr Prime in their arenas, as the example builds them.
+/// </summary>
+public class RatatoskrTests : GameTest
+{
+    static Player Player => EvoManager.Instance.player;
+    static RatatoskrBehavior Rat => Object.FindObjectOfType<RatatoskrBehavior>();
+    static RatatoskrPrimeBehavior Prime => Object.FindObjectOfType<RatatoskrPrimeBehavior>();
+
+    static GameObject Find(string name)
+    {
+        return Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
+    }
+
+    static string Anim(Component boss)
+    {
+        return boss.GetComponent<Monster>().torso.spineAnim.AnimationName;
+    }
+
+    static void Press(string button)
+    {
+        FrameLoop.SetButton(button, true);
+        Run(0.05f);
+        FrameLoop.SetButton(button, false);
+        Run(0.05f);
+    }
+
+    static void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 1200 && !done(); i++)
+        {
+            FrameLoop.Step(FrameTime);
+        }
+        Assert.True(done());
+    }
+
+    static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual);
+    }
+
+    static List<float> Two(float phase0, float phase1)
+    {
+        return new List<float> { phase0, phase1 };
+    }
+
+    /// <summary>
+    /// Loads the arena with the level's save holding what is given, sets the boss up, walks into the trigger and reads
+    /// the intro (two lines; a claimed drop skips it), so that the boss walks half a second between attacks.
+    /// </summary>
+    void StartFight<T>(string scene, Action<T> setup, List<string> killed = null, List<string> claimed = null) where T : MonoBehaviour
+    {
+        Directory.CreateDirectory(saveFolder);
+        File.WriteAllText(SaveFile(scene + ".sav"), JsonUtility.ToJson(new SceneData
+        {
+            killedBosses = killed ?? new List<string>(), claimedBossDrops = claimed ?? new List<string>()
+        }, false));
+        Load(scene);
+        dynamic boss = Object.FindObjectOfType<T>();
+        if (boss == null)
+        {
+            return;
+        }
+        boss.minWalkTimes = boss.maxWalkTimes = Two(0.5f, 0.5f);
+        boss.idleProbs = Two(0, 0);
+        setup(boss);
+        FrameLoop.SendMessage(Find("BossTrigger"), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press("Submit");
+        Press("Submit");
+        Run(1.1f);
+    }
+
+    /// <summary>
+    /// Slams in phase 0; wall slams from phase 1 on.
+    /// </summary>
+    static void SlamThenWallSlam(RatatoskrBehavior rat)
+    {
+        rat.slamProbs = Two(1, 2);
+        rat.wallSlamProbs = Two(1, 1);
+        rat.acornTossProbs = Two(1, 1);
+    }
+
+    [Fact]
+    public void RatatoskrWalksThenSlamsAtThePlayerLandingWithTheSlamEffectAndAShakeThenWalksAgain()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, SlamThenWallSlam);
+        Assert.True(Rat.enabled);
+        Assert.True(Object.FindObjectOfType<EvoUIManager>().bossHealthBar.gameObject.activeSelf);
+        Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
+
+        RunUntil(() => Anim(Rat) == "slam");
+        Assert.False(Rat.GetComponent<Character>().IsFacingRight);
+        GameObject damage = Rat.GetComponent<RatatoskrSlam>().damageTouch.gameObject;
+        Assert.True(damage.activeSelf);
+        Transform camera = Camera.main.transform;
+        RunUntil(() => DOTween.IsTweening(camera));
+        Vector3 landing = Rat.transform.position;
+        Assert.Equal(0, landing.y);
+        Run(0.1f);
+        Near(landing, Object.FindObjectOfType<VFXSlam>().transform.position);
+
+        Run(0.4f);
+        Assert.False(damage.activeSelf);
+        Assert.True(Rat.GetComponent<CorgiController>().enabled);
+        Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
+    }
+
+    [Fact]
+    public void BelowTheCutoffRatatoskrTurnsToTheWallSlamRunningToTheTreeClimbingAndDivingTowardThePlayer()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, SlamThenWallSlam);
+        Rat.GetComponent<Health>().Damage(60, Player.gameObject, 0f, 0f);
+        Assert.Equal(0.4f, Object.FindObjectOfType<EvoUIManager>().bossHealthBar.progressBar.foregroundBar
+            .GetComponent<UnityEngine.UI.Image>().fillAmount);
+
+        RunUntil(() => Anim(Rat) == "run");
+        // The tree's right side is at 4.5, the boss half a unit wide.
+        RunUntil(() => Rat.transform.position.y > 0);
+        Assert.Equal(5, Rat.transform.position.x, 1);
+        RunUntil(() => Anim(Rat) == "jump");
+        Assert.Equal(4, Rat.transform.position.y, 2);
+        Assert.True(Rat.GetComponent<Character>().IsFacingRight);
+        RunUntil(() => Anim(Rat) == "slam");
+        // The player stands at 0, so the jump goes the least distance out: 3.
+        Near(new Vector3(8, 5, 0), Rat.transform.position);
+        Assert.True(Find("WallSlamDamage").activeSelf);
+        RunUntil(() => DOTween.IsTweening(Camera.main.transform));
+        Near(new Vector3(8, 0, 0), Rat.transform.position);
+        Assert.Equal(Vector3.zero, Rat.transform.localEulerAngles);
+    }
+
+    [Fact]
+    public void TheAcornTossGoesBackToTheStartAndThrowsAnAcornThatHurtsThePlayerWhereItLandsThenTheWalkGoesOn()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            rat.slamProbs = rat.wallSlamProbs = Two(2, 2);
+            rat.acornTossProbs = Two(1, 1);
+        });
+        AcornBombProjectile acorn = null;
+        RunUntil(() => (acorn = Object.FindObjectOfType<AcornBombProjectile>()) != null);
+        Assert.Equal(new Vector3(20, 0, 0), Rat.transform.position);
+        Assert.Equal("toss", Anim(Rat));
+
+        RunUntil(() => (acorn.transform.position - Player.transform.position).magnitude < 0.5f);
+        Health health = Player.GetComponent<Health>();
+        int before = health.CurrentHealth;
+        FrameLoop.SendMessage(acorn.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Assert.Equal(before - Rat.GetComponent<Monster>().attack, health.CurrentHealth);
+
+        RunUntil(() => !acorn.gameObject.activeSelf);
+        Run(0.1f);
+        Assert.True(Rat.GetComponent<CorgiController>().enabled);
+        Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
+    }
+
+    /// <summary>
+    /// The Prime slams, pogo slams, rains acorns or wall slams by the lowest of the thresholds given.
+    /// </summary>
+    static Action<RatatoskrPrimeBehavior> PrimeOdds(float slam, float pogo, float rain, float wall = 2)
+    {
+        return prime =>
+        {
+            prime.slamProbs = Two(slam, slam);
+            prime.pogoSlamProbs = Two(pogo, pogo);
+            prime.acornSlamProbs = Two(rain, rain);
+            prime.wallSlamProbs = Two(wall, wall);
+        };
+    }
+
+    [Fact]
+    public void ThePogoSlamJumpsAndDivesAtThePlayerItsRolledNumberOfTimes()
+    {
+        StartFight<RatatoskrPrimeBehavior>(Scenes.RatatoskrPrimeArena, prime =>
+        {
+            PrimeOdds(2, 1, 2)(prime);
+            prime.minWalkTimes = prime.maxWalkTimes = Two(2, 2);
+            prime.GetComponent<RatatoskrPogoSlam>().minjumpCount = 2;
+            prime.GetComponent<RatatoskrPogoSlam>().maxjumpCount = 3;
+        });
+        int dives = 0;
+        string last = Anim(Prime);
+        RunUntil(() =>
+        {
+            dives += Anim(Prime) == "slam" && last != "slam" ? 1 : 0;
+            last = Anim(Prime);
+            return dives > 0 && Prime.GetComponent<CorgiController>().enabled;
+        });
+        Assert.Equal(2, dives);
+        Assert.Equal(0, Prime.transform.position.y);
+    }
+
+    [Fact]
+    public void TheAcornRainDropsItsAcornsFromTheTreeAndTheLastOneBringsThePrimeDownThenNoSecondRainFollows()
+    {
+        StartFight(Scenes.RatatoskrPrimeArena, PrimeOdds(2, 0, 1));
+        RunUntil(() => Object.FindObjectOfType<AcornBomb>() != null);
+        List<AcornBomb> acorns = Object.FindObjectsOfType<AcornBomb>().ToList();
+        Assert.InRange(acorns.Count, 6, 8);
+        Assert.All(acorns, acorn => Assert.Equal(3, acorn.damageTouch.DamageCaused));
+        Near(new Vector3(5, 4, 0), Prime.transform.position);
+
+        RunUntil(() => acorns.Count(acorn => acorn.gameObject.activeSelf) == 1);
+        Assert.Equal(0, acorns.Select(acorn => acorn.transform.position.y).Min());
+        Assert.Equal(4, Prime.transform.position.y);
+        RunUntil(() => Prime.transform.position.y == 0);
+        Assert.DoesNotContain(acorns, acorn => acorn.gameObject.activeSelf);
+        RunUntil(() => Prime.GetComponent<CorgiController>().enabled);
+        Assert.InRange(Prime.transform.position.x, 6.4f, 6.6f);
+        // A second rain is swapped for the only other attack with odds: the slam.
+        RunUntil(() => Anim(Prime) == "jump");
+    }
+
+    [Fact]
+    public void ThePrimesWalkSoundPlaysOnceAStepAfterManyWalks()
+    {
+        StartFight(Scenes.RatatoskrPrimeArena, PrimeOdds(2, 2, 2, 1));
+        var heard = new HashSet<AudioSource>();
+        int most = 0;
+        for (float t = 0; t < 8; t += FrameTime)
+        {
+            FrameLoop.Step(FrameTime);
+            most = Math.Max(most, Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == Prime.walkSfx && heard.Add(s)));
+        }
+        Assert.Equal(1, most);
+    }
+}
