@@ -35,7 +35,7 @@ public static partial class Scenes
             "DLG_RATATOSKR_PRIME", acorn);
         rat.pogoSlamProbs = new List<float> { 0.5f, 0.4f };
         rat.acornSlamProbs = new List<float> { 1f, 1f };
-        Slam(rat.gameObject.AddComponent<RatatoskrPogoSlam>(), "PogoDamage");
+        Slam(rat.gameObject.AddComponent<RatatoskrPogoSlam>(), "PogoDamage", new Vector2(3, 3), new Vector2(0, 3));
         var rain = rat.gameObject.AddComponent<RatatoskrPrimeAcornSlam>();
         Wall(rain, "RainWallVfx");
         rain.minSpawnXOffset = 2;
@@ -71,18 +71,13 @@ public static partial class Scenes
         patrol.maxPos = Child("PatrolMax", null).transform;
         patrol.maxPos.position = new Vector3(22, 0, 0);
         go.AddComponent<WalkDustVFX>().dustParticle = Add<ParticleSystem>("Dust", root);
-        Slam(go.AddComponent<RatatoskrSlam>(), "SlamDamage");
+        Slam(go.AddComponent<RatatoskrSlam>(), "SlamDamage", new Vector2(3, 3), new Vector2(0, 3));
         RatatoskrWallSlam wallSlam = go.AddComponent<RatatoskrWallSlam>();
+        // From the top of the tree: 1 up, toward the player but 3 to 12 out, then 5 down onto the ground.
+        Slam(wallSlam, "WallSlamDamage", new Vector2(0, 1), new Vector2(0, 5));
         Wall(wallSlam, "WallVfx");
-        wallSlam.damageTouch = DamageChild("WallSlamDamage", root);
         wallSlam.minJumpDistance = 3;
         wallSlam.maxJumpDistance = 12;
-        wallSlam.jumpPosOffset = new Vector2(0, 1);
-        wallSlam.landPosOffset = new Vector2(0, 5);
-        wallSlam.jumpPower = 2;
-        wallSlam.jumpDuration = 0.6f;
-        wallSlam.diveDuration = 0.3f;
-        wallSlam.impactSfx = new AudioClip { name = "Impact", length = 0.5f };
         RatatoskrWallClimb climb = go.AddComponent<RatatoskrWallClimb>();
         Wall(climb, "ClimbVfx");
         climb.targetHeight = 12;
@@ -160,14 +155,14 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The jump and dive of a slam: up and 3 ahead, stopping at a tree, then 3 down onto the ground, hurting through the
-    /// boss's child damageName.
+    /// The jump (by jump; a slam stops short at a tree) and the dive (land down) of a slam, hurting through the boss's
+    /// child damageName.
     /// </summary>
-    static void Slam(dynamic slam, string damageName)
+    static void Slam(dynamic slam, string damageName, Vector2 jump, Vector2 land)
     {
         slam.damageTouch = DamageChild(damageName, ((MonoBehaviour)slam).transform);
-        slam.jumpPosOffset = new Vector2(3, 3);
-        slam.landPosOffset = new Vector2(0, 3);
+        slam.jumpPosOffset = jump;
+        slam.landPosOffset = land;
         slam.jumpPower = 1;
         slam.jumpDuration = 0.5f;
         slam.diveDuration = 0.2f;

@@ -73,7 +73,7 @@ public class RatatoskrTests : GameTest
         }
         boss.minWalkTimes = boss.maxWalkTimes = Two(0.5f, 0.5f);
         boss.idleProbs = Two(0, 0);
-        setup(boss);
+        setup?.Invoke(boss);
         FrameLoop.SendMessage(Find("BossTrigger"), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
         Press("Submit");
         Press("Submit");
@@ -233,5 +233,110 @@ public class RatatoskrTests : GameTest
             most = Math.Max(most, Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == Prime.walkSfx && heard.Add(s)));
         }
         Assert.Equal(1, most);
+    }
+
+    static void LongWalk(dynamic boss)
+    {
+        boss.minWalkTimes = boss.maxWalkTimes = Two(9, 9);
+    }
+
+    [Fact]
+    public void BeatenRatatoskrSaysItsLastLineGivesTheRewardsOnceClimbsOutOverTheTreeAndOpensTheWay()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, LongWalk);
+        RatatoskrSequence sequence = Object.FindObjectOfType<RatatoskrSequence>();
+        GameObject rat = Rat.gameObject, block = Rat.nextLevelBlock, checkPoint = Rat.checkPoint, npc = Rat.ratatoskrNpc;
+        rat.GetComponent<Health>().Damage(100, Player.gameObject, 0f, 0f);
+        Assert.False(Object.FindObjectOfType<EvoUIManager>().bossHealthBar.gameObject.activeSelf);
+        Assert.False(sequence.gameObject.activeSelf);
+        Assert.False(sequence.stageBlock.activeSelf);
+        Assert.True(sequence.postBattleBgmPlayer.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal("Enough! I'm off up the tree!", Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
+
+        Press("Submit");
+        Assert.Equal(5, Object.FindObjectsOfType<EvoCoin>().Length);
+        Assert.Equal("tail1", Object.FindObjectOfType<EvoPartItem>().itemCode);
+        Assert.Contains("1-0", Player.dnaList);
+        Assert.True(SaveManager.Instance.IsBossDropClaimed("rat1"));
+        Assert.False(InputManager.Instance.InputDetectionActive);
+        Assert.False(SaveManager.Instance.IsBossKilled("rat1"));
+
+        float right = 0, top = 0;
+        RunUntil(() =>
+        {
+            right = Mathf.Max(right, rat.transform.position.x);
+            top = Mathf.Max(top, rat.transform.position.y);
+            return !rat.activeSelf;
+        });
+        // The right tree's left side is at 25.5: the boss walks on 2 into it, then climbs 12.
+        Assert.Equal(27, right, 0);
+        Assert.Equal(12, top, 0);
+        Assert.False(block.activeSelf);
+        Assert.True(checkPoint.activeSelf);
+        Assert.True(npc.activeSelf);
+        Assert.True(SaveManager.Instance.IsBossKilled("rat1"));
+        Assert.True(InputManager.Instance.InputDetectionActive);
+    }
+
+    [Fact]
+    public void ABeatenRatatoskrStaysOffAtLoadWithTheWayOpen()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, null, killed: new List<string> { "rat1" });
+        Assert.Null(Rat);
+        Assert.Null(Object.FindObjectOfType<RatatoskrSequence>());
+        Assert.Null(Find("NextLevelBlock"));
+        Assert.NotNull(Find("BossCheckPoint"));
+        Assert.NotNull(Find("RatatoskrNpc"));
+    }
+
+    [Fact]
+    public void AKnownPrimeFightsAfterTheCameraHoldWithoutTheIntroAndGivesNoSecondRewards()
+    {
+        StartFight<RatatoskrPrimeBehavior>(Scenes.RatatoskrPrimeArena, LongWalk, claimed: new List<string> { "rat2" });
+        Assert.True(Prime.enabled);
+        Prime.GetComponent<Health>().Damage(200, Player.gameObject, 0f, 0f);
+        Assert.Equal("The tree... is yours...", Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
+
+        Press("Submit");
+        GameObject prime = Prime.gameObject;
+        RunUntil(() => !prime.activeSelf);
+        Assert.True(SaveManager.Instance.IsBossKilled("rat2"));
+        Assert.Empty(Object.FindObjectsOfType<EvoCoin>());
+        Assert.Null(Object.FindObjectOfType<EvoPartItem>());
+    }
+
+    [Fact]
+    public void ThePlayersDeathResetsRatatoskrToFullHealthAtItsStartAndTheNextTriggerSkipsTheIntro()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, SlamThenWallSlam);
+        RatatoskrSequence sequence = Object.FindObjectOfType<RatatoskrSequence>();
+        Rat.GetComponent<Health>().Damage(30, Player.gameObject, 0f, 0f);
+        Run(0.3f);
+        EvoManager.Instance.PlayDeathVfx();
+        Run(1.1f);
+        Assert.False(Rat.enabled);
+        Assert.False(sequence.stageBlock.activeSelf);
+        Assert.Equal(100, Rat.GetComponent<Health>().CurrentHealth);
+        Assert.Equal(20, Rat.transform.position.x, 0);
+        Assert.False(Rat.GetComponent<Character>().IsFacingRight);
+
+        FrameLoop.SendMessage(Find("BossTrigger"), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Assert.Null(Object.FindObjectOfType<DialogueWindow>());
+        Run(1.1f);
+        Assert.True(Rat.enabled);
+    }
+
+    [Fact]
+    public void FallingOutOfTheArenaFadesAndReloadsTheScene()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, SlamThenWallSlam);
+        RatatoskrBehavior rat = Rat;
+        rat.transform.position = new Vector3(15, -3, 0);
+        FrameLoop.Step(FrameTime);
+        Assert.False(rat.enabled);
+        Run(1.1f);
+        Assert.True(rat == null);
+        Near(new Vector3(20, 0, 0), Rat.transform.position);
+        Assert.False(Rat.enabled);
     }
 }
