@@ -23,6 +23,8 @@ public static partial class Scenes
         FrameLoop.RegisterScene(DesertRoseArena, BuildDesertRoseArena);
         FrameLoop.RegisterScene(HellboyArena, BuildHellboyArena);
         FrameLoop.RegisterScene(QueenBeeArena, BuildQueenBeeArena);
+        FrameLoop.RegisterScene(RatatoskrArena, BuildRatatoskrArena);
+        FrameLoop.RegisterScene(RatatoskrPrimeArena, BuildRatatoskrPrimeArena);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component
