@@ -25,6 +25,8 @@ public static partial class Scenes
         FrameLoop.RegisterScene(SigrunArena, BuildSigrunArena);
         FrameLoop.RegisterScene(HellboyArena, BuildHellboyArena);
         FrameLoop.RegisterScene(QueenBeeArena, BuildQueenBeeArena);
+        FrameLoop.RegisterScene(RatatoskrArena, BuildRatatoskrArena);
+        FrameLoop.RegisterScene(RatatoskrPrimeArena, BuildRatatoskrPrimeArena);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component
