@@ -21,6 +21,8 @@ public static partial class Scenes
         FrameLoop.RegisterScene(Level0, BuildLevel0);
         FrameLoop.RegisterScene(Level1, BuildLevel1);
         FrameLoop.RegisterScene(DesertRoseArena, BuildDesertRoseArena);
+        FrameLoop.RegisterScene(SahaginArena, BuildSahaginArena);
+        FrameLoop.RegisterScene(SigrunArena, BuildSigrunArena);
         FrameLoop.RegisterScene(HellboyArena, BuildHellboyArena);
         FrameLoop.RegisterScene(QueenBeeArena, BuildQueenBeeArena);
         FrameLoop.RegisterScene(RatatoskrArena, BuildRatatoskrArena);
@@ -186,13 +188,18 @@ public static partial class Scenes
     /// </summary>
     public static Monster BuildMonster(string name, string layer, Vector3 position, string targetLayer)
     {
+        return BuildMonster<Health>(name, layer, position, targetLayer);
+    }
+
+    public static Monster BuildMonster<THealth>(string name, string layer, Vector3 position, string targetLayer) where THealth : Health
+    {
         var root = new GameObject(name);
         root.layer = LayerMask.NameToLayer(layer);
         root.transform.position = position;
         root.AddComponent<BoxCollider2D>();
         root.AddComponent<Character>();
         root.AddComponent<CorgiController>();
-        root.AddComponent<Health>();
+        root.AddComponent<THealth>();
         root.AddComponent<CharacterHorizontalMovement>();
         root.AddComponent<CharacterPause>();
         root.AddComponent<Stamina>();

@@ -73,4 +73,9 @@ public abstract class BossFightTest : GameTest
     }
 
     protected static int Active<T>() where T : Component => Array.FindAll(UnityEngine.Object.FindObjectsOfType<T>(), c => c.gameObject.activeInHierarchy).Length;
+
+    protected static GameObject Find(string name)
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == name)?.gameObject;
+    }
 }

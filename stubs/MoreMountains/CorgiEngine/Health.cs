@@ -90,6 +90,17 @@ namespace MoreMountains.CorgiEngine
             CurrentHealth = MaximumHealth;
         }
 
+        /// <summary>Brings a dead object back: whole again, open to damage, its character no longer dead.</summary>
+        public virtual void Revive()
+        {
+            CurrentHealth = InitialHealth;
+            Invulnerable = false;
+            if (_character != null)
+            {
+                _character.ConditionState.ChangeState(CharacterStates.CharacterConditions.Normal);
+            }
+        }
+
         public delegate void OnDeathDelegate();
         /// <summary>Called when the object dies, before it is turned off.</summary>
         public OnDeathDelegate OnDeath;
