@@ -60,6 +60,8 @@ public static partial class Scenes
         box.goldIcon = Add<Image>("GoldIcon", box.transform);
         box.yesButton = box.firstButton = Add<Button>("Yes", box.transform);
         box.noButton = Add<Button>("No", box.transform);
+        box.yesButton.onClick.AddListener(box.OnConfirm);
+        box.noButton.onClick.AddListener(box.OnCancel);
         box.gameObject.SetActive(false);
         ui.messageBox = box;
     }

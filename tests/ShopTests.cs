@@ -85,14 +85,14 @@ public class ShopTests : GameTest
         Assert.True(UI.messageBox.gameObject.activeSelf);
         Assert.Equal(new[] { "Buy <b>Woodland</b> for", "40" }, UI.messageBox.textList.Take(2).Select(t => t.text));
         Assert.False(Controllable);
-        UI.messageBox.OnCancel();
+        UI.messageBox.noButton.onClick.Invoke();
         Assert.True(Controllable);
         Assert.True(woodland.PromptGameobjectOverride.activeSelf);
         Assert.Equal(45, Player.evolvePoints);
         Assert.DoesNotContain("1-0", Player.dnaList);
 
         Interact("ShopItem0");
-        UI.messageBox.OnConfirm();
+        UI.messageBox.yesButton.onClick.Invoke();
         Assert.True(Controllable);
         Assert.Equal(5, Player.evolvePoints);
         Assert.Contains("1-0", Saved().dnaList);
@@ -145,7 +145,7 @@ public class ShopTests : GameTest
         Color[] before = Player.Monster.skinColors.ToArray();
         Interact("ColorShrine");
         Assert.Equal(new[] { "Change your colours for", "10" }, UI.messageBox.textList.Take(2).Select(t => t.text));
-        UI.messageBox.OnConfirm();
+        UI.messageBox.yesButton.onClick.Invoke();
         Run(0.3f);
         Assert.Equal(15, Player.evolvePoints);
         Assert.NotEqual(before, Player.Monster.skinColors);
@@ -156,7 +156,7 @@ public class ShopTests : GameTest
         Interact("ColorShrine");
         Assert.False(UI.messageBox.yesButton.interactable);
         Assert.Same(UI.messageBox.noButton, UI.messageBox.firstButton);
-        UI.messageBox.OnCancel();
+        UI.messageBox.noButton.onClick.Invoke();
         Assert.Equal(5, Player.evolvePoints);
         Assert.True(Controllable);
     }

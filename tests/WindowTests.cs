@@ -226,7 +226,7 @@ public class WindowTests : GameTest
         Assert.Equal("10", box.textList[1].text);
         Assert.False(box.goldIcon.gameObject.activeSelf);
 
-        box.OnConfirm();
+        box.yesButton.onClick.Invoke();
         Assert.Equal(1, confirmed);
         Assert.False(box.gameObject.activeSelf);
         Assert.Null(box.confirmDelegate);
@@ -238,7 +238,7 @@ public class WindowTests : GameTest
         box.cancelDelegate = () => cancelled++;
         box.Show();
         Assert.Same(box.noButton.gameObject, EventSystem.current.currentSelectedGameObject);
-        box.OnCancel();
+        box.noButton.onClick.Invoke();
         Assert.Equal((1, 1), (confirmed, cancelled));
         Assert.False(box.gameObject.activeSelf);
         Assert.True(box.yesButton.interactable);
