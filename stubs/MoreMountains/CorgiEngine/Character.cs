@@ -39,7 +39,6 @@ namespace MoreMountains.CorgiEngine
 
         /// <summary>A player character reads the input manager; an AI character has none.</summary>
         public CharacterTypes CharacterType = CharacterTypes.AI;
-        public FacingDirections InitialFacingDirection = FacingDirections.Right;
 
         public MMStateMachine<CharacterStates.MovementStates> MovementState;
         public MMStateMachine<CharacterStates.CharacterConditions> ConditionState;
@@ -52,7 +51,7 @@ namespace MoreMountains.CorgiEngine
         {
             MovementState = new MMStateMachine<CharacterStates.MovementStates>(gameObject, true);
             ConditionState = new MMStateMachine<CharacterStates.CharacterConditions>(gameObject, true);
-            IsFacingRight = InitialFacingDirection == FacingDirections.Right;
+            IsFacingRight = true;
             _animator = GetComponent<Animator>();
             if (CharacterType == CharacterTypes.Player)
             {

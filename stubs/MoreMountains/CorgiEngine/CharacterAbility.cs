@@ -61,18 +61,15 @@ namespace MoreMountains.CorgiEngine
         public float JumpHeight = 3f;
         public int NumberOfJumps = 1;
         public int NumberOfJumpsLeft { get; protected set; }
-        protected float _storedJumpHeight;
 
         protected override void Initialization()
         {
             base.Initialization();
             ResetNumberOfJumps();
-            StoreJumpHeight();
         }
 
         public virtual void StoreJumpHeight()
         {
-            _storedJumpHeight = JumpHeight;
         }
 
         public virtual void ResetNumberOfJumps()

@@ -7,12 +7,7 @@ namespace MoreMountains.CorgiEngine
 {
     public class CorgiControllerState
     {
-        public bool IsCollidingBelow { get; set; } = true;
-
-        public bool IsGrounded
-        {
-            get { return IsCollidingBelow; }
-        }
+        public bool IsGrounded { get; set; } = true;
     }
 
     public class CorgiController : MonoBehaviour
@@ -57,13 +52,13 @@ namespace MoreMountains.CorgiEngine
         protected virtual void LateUpdate()
         {
             Vector2 speed = Speed;
-            if (!State.IsCollidingBelow || speed.y > 0f)
+            if (!State.IsGrounded || speed.y > 0f)
             {
                 speed.y -= Gravity * Time.deltaTime;
             }
             Vector3 position = transform.position + (Vector3)(speed * Time.deltaTime);
-            State.IsCollidingBelow = position.y <= _groundY;
-            if (State.IsCollidingBelow)
+            State.IsGrounded = position.y <= _groundY;
+            if (State.IsGrounded)
             {
                 position.y = _groundY;
                 speed.y = Mathf.Max(speed.y, 0f);

@@ -41,16 +41,9 @@ namespace MoreMountains.CorgiEngine
 
         protected virtual void ComputeVelocity()
         {
-            _velocity = (_lastPosition - (Vector2)transform.position) / Time.deltaTime;
-            _lastPosition = transform.position;
         }
 
         protected virtual void OnTriggerEnter2D(Collider2D collider)
-        {
-            Colliding(collider);
-        }
-
-        protected virtual void OnTriggerStay2D(Collider2D collider)
         {
             Colliding(collider);
         }
@@ -71,8 +64,6 @@ namespace MoreMountains.CorgiEngine
 
         protected virtual void OnCollideWithDamageable(Health health)
         {
-            health.Damage(DamageCaused, gameObject, InvincibilityDuration, InvincibilityDuration);
-            SelfDamage(DamageTakenEveryTime + DamageTakenDamageable);
         }
 
         protected virtual void SelfDamage(int damage)

@@ -95,18 +95,10 @@ namespace MoreMountains.CorgiEngine
 
         public virtual void ShowPrompt()
         {
-            if (!_promptHiddenForever && PromptGameobjectOverride != null)
-            {
-                PromptGameobjectOverride.SetActive(true);
-            }
         }
 
         public virtual IEnumerator HidePrompt()
         {
-            if (PromptGameobjectOverride != null)
-            {
-                PromptGameobjectOverride.SetActive(false);
-            }
             yield break;
         }
 
@@ -134,16 +126,6 @@ namespace MoreMountains.CorgiEngine
 
         protected virtual void OnTriggerExit2D(Collider2D collider)
         {
-            _characterButtonActivation = collider.GetComponent<CharacterButtonActivation>();
-            if (_characterButtonActivation != null && ShouldUpdateState)
-            {
-                _characterButtonActivation.InButtonActivatedZone = false;
-                _characterButtonActivation.ButtonActivatedZone = null;
-            }
-            if (gameObject.activeInHierarchy)
-            {
-                StartCoroutine(HidePrompt());
-            }
         }
     }
 }

@@ -12,8 +12,6 @@ namespace MoreMountains.CorgiEngine
         public Vector3 Direction = Vector3.left;
         public bool ProjectileIsFacingRight = true;
 
-        protected Weapon _weapon;
-        protected GameObject _owner;
         protected Vector3 _movement;
         protected SpriteRenderer _spriteRenderer;
         protected bool _facingRightInitially;
@@ -71,12 +69,10 @@ namespace MoreMountains.CorgiEngine
 
         public virtual void SetWeapon(Weapon newWeapon)
         {
-            _weapon = newWeapon;
         }
 
         public virtual void SetOwner(GameObject newOwner)
         {
-            _owner = newOwner;
         }
     }
 
@@ -86,27 +82,11 @@ namespace MoreMountains.CorgiEngine
         protected bool _forceApplied;
         protected Vector2 _throwingForce;
 
-        protected override void Initialization()
-        {
-            base.Initialization();
-            _rigidBody2D = GetComponent<Rigidbody2D>();
-        }
-
         /// <summary>A reused object is thrown again.</summary>
         protected override void OnEnable()
         {
             base.OnEnable();
             _forceApplied = false;
-        }
-
-        public override void Movement()
-        {
-            if (!_forceApplied && Direction != Vector3.zero)
-            {
-                _throwingForce = new Vector2(Direction.x, Direction.y) * Speed;
-                _rigidBody2D.AddForce(_throwingForce);
-                _forceApplied = true;
-            }
         }
     }
 }

@@ -158,18 +158,15 @@ namespace MoreMountains.CorgiEngine
 
         protected virtual void EnableDamageArea()
         {
-            _damageArea.enabled = true;
         }
 
         protected virtual void DisableDamageArea()
         {
-            _damageArea.enabled = false;
         }
     }
 
     public class ProjectileWeapon : Weapon
     {
-        public Vector3 ProjectileSpawnOffset;
         public ObjectPooler ObjectPooler;
 
         public override void Initialize()
@@ -183,30 +180,13 @@ namespace MoreMountains.CorgiEngine
 
         protected override void WeaponUse()
         {
-            SpawnProjectile(transform.position + transform.rotation * ProjectileSpawnOffset);
+            SpawnProjectile(transform.position);
         }
 
         /// <summary>Places a pooled projectile at the spawn position, aimed the way the weapon faces, and turns it on.</summary>
         public virtual GameObject SpawnProjectile(Vector3 spawnPosition, bool triggerObjectActivation = true)
         {
-            GameObject next = ObjectPooler.GetPooledGameObject();
-            next.transform.position = spawnPosition;
-            Projectile projectile = next.GetComponent<Projectile>();
-            if (projectile != null)
-            {
-                projectile.SetWeapon(this);
-                projectile.SetOwner(Owner.gameObject);
-            }
-            next.SetActive(true);
-            if (projectile != null)
-            {
-                projectile.SetDirection(Vector3.right * (Flipped ? -1 : 1), transform.rotation, Owner.IsFacingRight);
-                if (triggerObjectActivation)
-                {
-                    projectile.TriggerOnSpawnComplete();
-                }
-            }
-            return next;
+            return null;
         }
     }
 }

@@ -50,9 +50,6 @@ namespace MoreMountains.Tools
 
     public class PoolableObject : MonoBehaviour
     {
-        public delegate void Events();
-        public event Events OnSpawnComplete;
-
         /// <summary>Seconds before the object turns itself off again; 0 keeps it on.</summary>
         public float LifeTime;
         float _lifeLeft;
@@ -72,7 +69,6 @@ namespace MoreMountains.Tools
 
         public virtual void TriggerOnSpawnComplete()
         {
-            OnSpawnComplete?.Invoke();
         }
     }
 }
