@@ -248,23 +248,17 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
 
     /// <summary>
     /// Takes control away from the player while a window is open: nothing reads the input for the character until
-    /// MarkAsPlayer gives its input manager back.
+    /// MarkAsPlayer gives it the input manager back.
     /// </summary>
     public void UnmarkAsPlayer()
     {
-        if (monster.CharacterRef.LinkedInputManager != null)
-        {
-            playerInput = monster.CharacterRef.LinkedInputManager;
-        }
         monster.CharacterRef.SetInputManager(null);
     }
 
     public void MarkAsPlayer()
     {
-        monster.CharacterRef.SetInputManager(playerInput);
+        monster.CharacterRef.SetInputManager(InputManager.Instance);
     }
-
-    protected InputManager playerInput;
 
     /// <summary>
     /// The stat points that ApplyStatPoints summed from the equipped parts.
