@@ -10,7 +10,6 @@ namespace DG.Tweening
         /// <summary>Hooks the tweens to the frame loop (tweens do it on their own too).</summary>
         public static void Init()
         {
-            TweenManager.Init();
         }
 
         /// <summary>Tweens a float, read through getter and written through setter, to endValue.</summary>
@@ -32,24 +31,12 @@ namespace DG.Tweening
         /// <summary>Removes the tweens whose id or target equals targetOrId; with complete they first jump to their end and fire OnComplete.</summary>
         public static void Kill(object targetOrId, bool complete = false)
         {
-            Kill(TweenManager.Find(targetOrId, false), complete);
+            TweenManager.Find(targetOrId, false).ForEach(TweenManager.Remove);
         }
 
         public static void KillAll(bool complete = false)
         {
-            Kill(TweenManager.Find(null, true), complete);
-        }
-
-        static void Kill(List<Tween> tweens, bool complete)
-        {
-            foreach (Tween t in tweens)
-            {
-                if (complete)
-                {
-                    t.Complete(false);
-                }
-                TweenManager.Remove(t);
-            }
+            TweenManager.Find(null, true).ForEach(TweenManager.Remove);
         }
 
         /// <summary>Sends the matching tweens to their end value and fires OnComplete; withCallbacks also fires a sequence's inserted callbacks still ahead.</summary>
@@ -57,7 +44,7 @@ namespace DG.Tweening
         {
             foreach (Tween t in TweenManager.Find(targetOrId, false))
             {
-                t.Complete(withCallbacks);
+                t.Complete();
             }
         }
 

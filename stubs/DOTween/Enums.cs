@@ -16,8 +16,6 @@ namespace DG.Tweening
         Restart,
         /// <summary>Loops go forward, then back.</summary>
         Yoyo,
-        /// <summary>Each loop continues from where the previous one ended.</summary>
-        Incremental,
     }
 
     public enum RotateMode

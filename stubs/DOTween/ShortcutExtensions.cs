@@ -30,7 +30,7 @@ namespace DG.Tweening
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             var t = new Tweener(target, duration);
-            t.Drive(() => target.localPosition, v => target.localPosition = snapping ? Round(v) : v, endValue, Lerp);
+            t.Drive(() => target.localPosition, v => target.localPosition = v, endValue, Lerp);
             return t;
         }
 
@@ -39,7 +39,7 @@ namespace DG.Tweening
         {
             int jumps = Math.Max(numJumps, 1);
             var s = new Sequence(target, duration);
-            s.Drive(() => target.position, v => target.position = snapping ? Round(v) : v, endValue, (a, b, p) =>
+            s.Drive(() => target.position, v => target.position = v, endValue, (a, b, p) =>
             {
                 float f = p * jumps - MathF.Floor(p * jumps);
                 return Lerp(a, b, p) + Vector3.up * (jumpPower * 4f * f * (1f - f));
@@ -93,7 +93,7 @@ namespace DG.Tweening
                     strength.z * size * UnityEngine.Random.Range(1f - spread, 1f));
             }
             var t = new Tweener(target, duration, Ease.Linear);
-            t.Drive(() => target.localPosition, v => target.localPosition = snapping ? Round(v) : v, Vector3.zero, (start, unused, p) =>
+            t.Drive(() => target.localPosition, v => target.localPosition = v, Vector3.zero, (start, unused, p) =>
             {
                 float s = Mathf.Clamp(p, 0f, 1f) * swings;
                 int i = Math.Min((int)s, swings - 1);
@@ -105,11 +105,6 @@ namespace DG.Tweening
         static Vector3 Lerp(Vector3 a, Vector3 b, float p)
         {
             return a + (b - a) * p;
-        }
-
-        static Vector3 Round(Vector3 v)
-        {
-            return new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z));
         }
 
         /// <summary>An angle difference brought into -180..180 degrees.</summary>

@@ -106,7 +106,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Jumps to the end of the last loop and fires OnComplete; tweens with endless loops are left alone, as in the library.</summary>
-        internal void Complete(bool withCallbacks)
+        internal void Complete()
         {
             if (!alive || loops < 0)
             {
@@ -115,14 +115,6 @@ namespace DG.Tweening
             if (!started)
             {
                 Start();
-                if (!alive)
-                {
-                    return;
-                }
-            }
-            if (withCallbacks)
-            {
-                Passed(elapsed, duration);
                 if (!alive)
                 {
                     return;
@@ -167,8 +159,6 @@ namespace DG.Tweening
             {
                 case LoopType.Yoyo:
                     return loop % 2 == 1 ? Evaluate(1f - t) : Evaluate(t);
-                case LoopType.Incremental:
-                    return loop + Evaluate(t);
                 default:
                     return Evaluate(t);
             }

@@ -15,11 +15,6 @@ namespace DG.Tweening
             FrameLoop.Resetting += Clear;
         }
 
-        /// <summary>Does nothing itself; calling it hooks the manager to the frame loop.</summary>
-        internal static void Init()
-        {
-        }
-
         internal static void Add(Tween tween)
         {
             tweens.Add(tween);

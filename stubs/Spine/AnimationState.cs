@@ -67,7 +67,6 @@ namespace Spine
             if (!entry.started)
             {
                 entry.started = true;
-                entry.OnStart();
                 Start?.Invoke(entry);
                 if (GetCurrent(entry.trackIndex) != entry)
                 {
@@ -91,7 +90,6 @@ namespace Spine
                     if (Passes(loop * duration + time, from, to))
                     {
                         var e = new Spine.Event(eventData);
-                        entry.OnEvent(e);
                         Event?.Invoke(entry, e);
                         if (GetCurrent(entry.trackIndex) != entry)
                         {
@@ -101,7 +99,6 @@ namespace Spine
                 }
                 if (Passes((loop + 1) * duration, from, to) || (entry.Loop && duration <= 0f))
                 {
-                    entry.OnComplete();
                     Complete?.Invoke(entry);
                     if (GetCurrent(entry.trackIndex) != entry)
                     {
@@ -138,24 +135,5 @@ namespace Spine
         /// <summary>Kept only; nothing is blended here.</summary>
         public float MixTime { get; set; }
         public float MixDuration { get; set; }
-
-        public event AnimationState.TrackEntryDelegate Start;
-        public event AnimationState.TrackEntryDelegate Complete;
-        public event AnimationState.TrackEntryEventDelegate Event;
-
-        internal void OnStart()
-        {
-            Start?.Invoke(this);
-        }
-
-        internal void OnComplete()
-        {
-            Complete?.Invoke(this);
-        }
-
-        internal void OnEvent(Spine.Event e)
-        {
-            Event?.Invoke(this, e);
-        }
     }
 }

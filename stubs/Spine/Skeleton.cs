@@ -39,7 +39,7 @@ namespace Spine
         }
 
         /// <summary>The skin set on this skeleton; none is set here, so attachments come from the default skin.</summary>
-        public Skin Skin { get; private set; }
+        public Skin Skin { get { return null; } }
 
         public Bone FindBone(string boneName)
         {
@@ -55,7 +55,7 @@ namespace Spine
         /// <summary>The named attachment of the slot in the current skin, else in the default skin, else null.</summary>
         public Attachment GetAttachment(int slotIndex, string attachmentName)
         {
-            return Skin?.GetAttachment(slotIndex, attachmentName) ?? Data.DefaultSkin?.GetAttachment(slotIndex, attachmentName);
+            return Data.DefaultSkin?.GetAttachment(slotIndex, attachmentName);
         }
 
         /// <summary>Shows the named attachment in the slot; null clears it. An unknown slot or attachment throws.</summary>

@@ -50,10 +50,6 @@ namespace Spine
                     ReadSkin(data, skin.Name, skin.Value as JObject);
                 }
             }
-            foreach (JToken skin in Items(root["skins"]))
-            {
-                ReadSkin(data, (string)skin["name"], skin["attachments"] as JObject);
-            }
             foreach (JProperty animation in (root["animations"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
             {
                 data.animations.Add(ReadAnimation(data, animation.Name, animation.Value));

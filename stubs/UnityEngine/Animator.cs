@@ -1,5 +1,5 @@
 // Stand-in for the engine's Animator and state machine behaviours: the controller's states, each with its behaviours; entering
-// a state calls their OnStateEnter. Bool parameters are kept; no transitions.
+// a state calls their OnStateEnter. Bool parameters are taken and not kept; no transitions.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,16 +19,8 @@ namespace UnityEngine
     {
         readonly Dictionary<string, List<StateMachineBehaviour>> states = new Dictionary<string, List<StateMachineBehaviour>>();
 
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
         public void SetBool(string name, bool value)
         {
-            bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out bool value) && value;
         }
 
         /// <summary>Puts a behaviour on a state of the controller, as the controller asset would hold it.</summary>

@@ -6,18 +6,12 @@ namespace UnityEngine
 {
     public enum LogType
     {
-        Error = 0,
-        Assert = 1,
         Warning = 2,
-        Log = 3,
-        Exception = 4,
     }
 
     public enum StackTraceLogType
     {
-        None = 0,
         ScriptOnly = 1,
-        Full = 2,
     }
 
     public static class Debug

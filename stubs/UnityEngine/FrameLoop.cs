@@ -1,5 +1,5 @@
 // Part of the engine stand-in: the host's frame loop, the only thing that moves time. The example and the tests register scene builders,
-// load scenes and call Step; the loop sends Awake, OnEnable, Start, Update, LateUpdate, OnDisable and OnDestroy and runs the coroutines.
+// load scenes and call Step; the loop sends Awake, OnEnable, Start, Update, LateUpdate and OnDisable and runs the coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,7 +47,6 @@ namespace UnityEngine
             try
             {
                 RunStarts();
-                Broadcast("FixedUpdate");
                 foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
                 {
                     body.Simulate(Time.deltaTime);
@@ -200,30 +199,10 @@ namespace UnityEngine
             return gameObjects.Where(go => !go.isDestroyed && !go.isAsset);
         }
 
-        static List<MonoBehaviour> ActiveBehaviours(GameObject root)
-        {
-            var found = new List<MonoBehaviour>();
-            Collect(root, found);
-            return found;
-        }
-
-        static void Collect(GameObject go, List<MonoBehaviour> found)
-        {
-            if (!go.activeInHierarchy)
-            {
-                return;
-            }
-            found.AddRange(go.components.OfType<MonoBehaviour>());
-            foreach (Transform child in go.transform)
-            {
-                Collect(child.gameObject, found);
-            }
-        }
-
         /// <summary>A game object has become active in the hierarchy: each behaviour gets Awake (once) and OnEnable.</summary>
         internal static void Activate(GameObject go)
         {
-            foreach (MonoBehaviour mb in ActiveBehaviours(go))
+            foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>())
             {
                 Activate(mb);
             }
@@ -264,7 +243,7 @@ namespace UnityEngine
         /// <summary>A game object is about to leave the active hierarchy: OnDisable, and its coroutines stop.</summary>
         internal static void Deactivate(GameObject go)
         {
-            foreach (MonoBehaviour mb in ActiveBehaviours(go))
+            foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>())
             {
                 if (mb.awoken && mb.enabled)
                 {
@@ -318,10 +297,6 @@ namespace UnityEngine
                         Send(mb, "OnDisable");
                     }
                     StopCoroutines(mb);
-                    if (mb.awoken)
-                    {
-                        Send(mb, "OnDestroy");
-                    }
                 }
                 component.gameObject.components.Remove(component);
                 component.isDestroyed = true;
@@ -339,10 +314,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     StopCoroutines(mb);
-                    if (mb.awoken)
-                    {
-                        Send(mb, "OnDestroy");
-                    }
                 }
                 c.isDestroyed = true;
             }

@@ -78,11 +78,6 @@ namespace UnityEngine
             return Clone(original, null, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return Clone(original, parent, true, position, rotation);
-        }
-
         /// <summary>Clones a game object with its children and components (or the game object of a component), as the engine does:
         /// serialized fields are copied, references inside the copied hierarchy point at the copies, then Awake and OnEnable run.</summary>
         static T Clone<T>(T original, Transform parent, bool worldPose, Vector3? position, Quaternion? rotation) where T : Object

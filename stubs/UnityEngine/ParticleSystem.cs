@@ -1,19 +1,16 @@
-// Stand-in for UnityEngine.ParticleSystem: keeps whether it plays, its playback time and whether it emits; nothing is drawn.
+// Stand-in for UnityEngine.ParticleSystem: keeps its playback time and whether it emits; nothing is drawn.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
         public float time;
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Pause()
         {
-            isPlaying = false;
         }
 
         public void Clear()

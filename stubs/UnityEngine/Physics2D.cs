@@ -133,7 +133,6 @@ namespace UnityEngine
         public float angularVelocity;
         public bool isKinematic;
         public float gravityScale = 1f;
-        public float mass = 1f;
         Vector2 pendingForce;
         float pendingTorque;
 
@@ -146,7 +145,7 @@ namespace UnityEngine
         {
             if (mode == ForceMode2D.Impulse)
             {
-                velocity += force / mass;
+                velocity += force;
             }
             else
             {
@@ -164,8 +163,8 @@ namespace UnityEngine
         {
             if (!isKinematic)
             {
-                velocity += (pendingForce / mass + new Vector2(0f, Gravity * gravityScale)) * dt;
-                angularVelocity += pendingTorque / mass * dt;
+                velocity += (pendingForce + new Vector2(0f, Gravity * gravityScale)) * dt;
+                angularVelocity += pendingTorque * dt;
             }
             pendingForce = Vector2.zero;
             pendingTorque = 0f;

@@ -6,7 +6,6 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
-        public float minValue;
         public float maxValue = 1f;
         public UnityEvent<float> onValueChanged = new UnityEvent<float>();
         [SerializeField] float m_Value;
@@ -16,7 +15,7 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set
             {
-                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                float clamped = Mathf.Clamp(value, 0f, maxValue);
                 if (m_Value != clamped)
                 {
                     m_Value = clamped;
