@@ -14,11 +14,7 @@ public static partial class Scenes
     public static void BuildDesertRoseArena()
     {
         (EvoUIManager ui, Player player, DialogueWindow window) = BuildArenaStage();
-        GameObject platform = Child("Platform", null, false);
-        platform.layer = LayerMask.NameToLayer("Platforms");
-        platform.transform.position = new Vector3(10, -0.5f, 0);
-        platform.AddComponent<BoxCollider2D>().size = new Vector2(20, 1);
-        platform.SetActive(true);
+        Platform("Platform", new Vector3(10, -0.5f, 0), new Vector2(20, 1));
 
         DesertRoseBehavior rose = BossMonster<DesertRoseBehavior>("DesertRose", "DR", "desert_rose", new Vector3(10, 0, 0));
         Transform root = rose.transform;
@@ -31,10 +27,8 @@ public static partial class Scenes
         rose.dropValue = 5;
         rose.drops = Add<Drops>("Drops", root);
         rose.drops.partCodes.Add("arm3");
-        rose.minCoinSawnPos = Child("MinCoinPos", root).transform;
-        rose.minCoinSawnPos.localPosition = new Vector3(-2, 1, 0);
-        rose.maxCoinSawnPos = Child("MaxCoinPos", root).transform;
-        rose.maxCoinSawnPos.localPosition = new Vector3(2, 1, 0);
+        rose.minCoinSawnPos = Point("MinCoinPos", root, new Vector3(-2, 1, 0));
+        rose.maxCoinSawnPos = Point("MaxCoinPos", root, new Vector3(2, 1, 0));
         rose.coinHorzForceMultiplier = 0.5f;
         rose.coinVertForceMultiplier = 0.2f;
         rose.lashSfx = new AudioClip { name = "Lash", length = 0.5f };

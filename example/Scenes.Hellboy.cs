@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MoreMountains.CorgiEngine;
-using MoreMountains.Tools;
 using Spine.Unity;
 using UnityEngine;
 
@@ -69,7 +68,7 @@ public static partial class Scenes
         longRange.groupSpawnDelays = new List<float> { 0.4f, 0.3f };
         longRange.spawnPoint = spawnPoint;
         GameObject shot = FrameLoop.CreatePrefab("SahaginProjectile");
-        shot.AddComponent<SahaginProjectile>().damageOnTouch = HostileHitbox(shot);
+        shot.AddComponent<SahaginProjectile>().damageOnTouch = HostileHitbox<BoxCollider2D>(shot);
         longRange.projectilePooler = Pooled<EvoObjectPooler>(Child("LongRangePooler", root), shot);
 
         var scrub = root.gameObject.AddComponent<HellboyBallisticScrub>();
@@ -79,7 +78,7 @@ public static partial class Scenes
         scrub.bulletNum = new List<float> { 3, 4 };
         scrub.spawnPoint = spawnPoint;
         GameObject scrubShot = FrameLoop.CreatePrefab("ScrubProjectile");
-        scrubShot.AddComponent<HellboyScrubProjectile>().damageOnTouch = HostileHitbox(scrubShot);
+        scrubShot.AddComponent<HellboyScrubProjectile>().damageOnTouch = HostileHitbox<BoxCollider2D>(scrubShot);
         scrub.projectilePooler = Pooled<EvoObjectPooler>(Child("ScrubPooler", root), scrubShot);
         GameObject marker = FrameLoop.CreatePrefab("ScrubMarker");
         marker.AddComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/hellboy_marker");
@@ -93,7 +92,7 @@ public static partial class Scenes
             var flame = Add<HellboyFlame>("Flame" + i, root);
             flame.transform.localPosition = new Vector3(-3 - 3 * i, 0, 0);
             flame.flameParticle = flame.gameObject.AddComponent<ParticleSystem>();
-            flame.damageOnTouch = HostileHitbox(Child("Hitbox", flame.transform));
+            flame.damageOnTouch = HostileHitbox<BoxCollider2D>(Child("Hitbox", flame.transform));
             flame.damageOnTouch.transform.localScale = new Vector3(0, 1, 1);
             flame.colliderScaleDuration = 0.3f;
             flame.colliderScaleDelay = 0.2f;
@@ -103,27 +102,5 @@ public static partial class Scenes
 
         var sequence = BossFight<HellboySequence>(root.GetComponent<Boss>(), window, new Vector3(6, 0, 0), "DLG_HELLBOY_NAME", "DLG_HELLBOY_INTRO");
         sequence.stageBlock = StageBlock(new Vector3(2, 0, 0));
-    }
-
-    /// <summary>
-    /// A pooler of prefab on host.
-    /// </summary>
-    static T Pooled<T>(GameObject host, GameObject prefab) where T : SimpleObjectPooler
-    {
-        T pooler = host.AddComponent<T>();
-        pooler.GameObjectToPool = prefab;
-        pooler.PoolSize = 5;
-        return pooler;
-    }
-
-    /// <summary>
-    /// A trigger on host that hurts the player.
-    /// </summary>
-    static MonsterDamageOnTouch HostileHitbox(GameObject host)
-    {
-        host.AddComponent<BoxCollider2D>().isTrigger = true;
-        var damage = host.AddComponent<MonsterDamageOnTouch>();
-        damage.TargetLayerMask = 1 << LayerMask.NameToLayer("Player");
-        return damage;
     }
 }

@@ -96,9 +96,7 @@ public static partial class Scenes
         preview.gameObject.AddComponent<UIMover>();
         preview.slots = new List<BodyPartSlot> { BodyPartSlot.FRONT_ARM, BodyPartSlot.HEAD };
         preview.spineAnims = new List<SkeletonGraphic> { Add<SkeletonGraphic>("FrontArm", preview.transform), Add<SkeletonGraphic>("Head", preview.transform) };
-        var torsoGraphic = new GameObject("Torso", typeof(RectTransform));
-        torsoGraphic.transform.SetParent(preview.transform, false);
-        preview.torsoSpineAnim = torsoGraphic.AddComponent<SkeletonGraphic>();
+        preview.torsoSpineAnim = UI<SkeletonGraphic>("Torso", preview.transform);
         var follower = Add<BoneFollowerGraphic>("HeadFollower", preview.torsoSpineAnim.transform);
         follower.SkeletonRenderer = preview.torsoSpineAnim;
         follower.boneName = "torso";
@@ -123,11 +121,7 @@ public static partial class Scenes
 
     static GameObject Wall(string name, float x)
     {
-        var wall = Add<BoxCollider2D>(name);
-        wall.gameObject.layer = LayerMask.NameToLayer("Platforms");
-        wall.transform.position = new Vector3(x, 3, 0);
-        wall.size = new Vector2(1, 8);
-        return wall.gameObject;
+        return Platform(name, new Vector3(x, 3, 0), new Vector2(1, 8)).gameObject;
     }
 
     /// <summary>

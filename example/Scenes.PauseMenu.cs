@@ -10,11 +10,6 @@ public static partial class Scenes
 {
     static void BuildPauseMenu(EvoUIManager ui)
     {
-        ui.HUD = Child("HUD", ui.transform);
-        ui.clickSfx = new AudioClip { name = "Click", length = 0.2f };
-        ui.cancelSfx = new AudioClip { name = "Cancel", length = 0.2f };
-        ui.confirmSfx = new AudioClip { name = "Confirm", length = 0.2f };
-        ui.errorSfx = new AudioClip { name = "Error", length = 0.2f };
         ui.purchaseSfx = new AudioClip { name = "Purchase", length = 0.5f };
 
         var pause = UI<PauseWindow>("PauseWindow", ui.transform);
@@ -38,14 +33,6 @@ public static partial class Scenes
         pause.exitYesLabel = UI<Text>("Label", pause.confirmExitButton.transform);
         pause.exitNoLabel = UI<Text>("Label", UI<Button>("NoButton", pause.exitPanel.transform).transform);
         pause.gameObject.SetActive(false);
-    }
-
-    /// <summary>A UI object: a game object whose transform is a rect transform, with the component T.</summary>
-    static T UI<T>(string name, Transform parent) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return typeof(T) == typeof(RectTransform) ? go.GetComponent<T>() : go.AddComponent<T>();
     }
 
     static Button UIButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)

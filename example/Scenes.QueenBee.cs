@@ -43,7 +43,7 @@ public static partial class Scenes
         root.AddComponent<WalkDustVFX>().dustParticle = Add<ParticleSystem>("Dust", root.transform);
 
         var sting = root.AddComponent<QueenBeeSting>();
-        sting.damageOnTouch = HostileHitbox(Child("StingHitbox", root.transform));
+        sting.damageOnTouch = HostileHitbox<BoxCollider2D>(Child("StingHitbox", root.transform));
         sting.damageOnTouch.gameObject.SetActive(false);
         sting.attackVfx = FrameLoop.CreatePrefab("StingVfx");
         sting.attackSfx = new AudioClip { name = "StingAttack", length = 0.5f };
@@ -56,7 +56,7 @@ public static partial class Scenes
         Health beeHealth = bee.AddComponent<Health>();
         beeHealth.InitialHealth = beeHealth.MaximumHealth = 3;
         bee.AddComponent<QueenBeeBebe>().disableVfx = FrameLoop.CreatePrefab("BebeVfx");
-        HostileHitbox(Child("Hitbox", bee.transform));
+        HostileHitbox<BoxCollider2D>(Child("Hitbox", bee.transform));
         Pooled<SimpleObjectPooler>(root, bee);
         var swarm = root.AddComponent<QueenBeeSwarm>();
         swarm.vfxPrefab = FrameLoop.CreatePrefab("SummonVfx");
@@ -69,12 +69,5 @@ public static partial class Scenes
 
         var sequence = BossFight<QueenBeeSequence>(root.GetComponent<Boss>(), window, new Vector3(6, 0, 0), "DLG_QUEENBEE_NAME", "DLG_QUEENBEE_INTRO");
         sequence.stageBlock = StageBlock(new Vector3(2, 0, 0));
-    }
-
-    static Transform Point(string name, Transform parent, Vector3 localPosition)
-    {
-        Transform point = Child(name, parent).transform;
-        point.localPosition = localPosition;
-        return point;
     }
 }

@@ -53,11 +53,7 @@ public static partial class Scenes
         (EvoUIManager ui, Player player, DialogueWindow window) = BuildArenaStage();
         Tree("LeftTree", 4);
         Tree("RightTree", 26);
-        GameObject ground = Child("Ground", null, false);
-        ground.layer = LayerMask.NameToLayer("Platforms");
-        ground.transform.position = new Vector3(15, -0.5f, 0);
-        ground.AddComponent<BoxCollider2D>().size = new Vector2(24, 1);
-        ground.SetActive(true);
+        Platform("Ground", new Vector3(15, -0.5f, 0), new Vector2(24, 1));
 
         B behavior = BossMonster<B>(name, code, "ratatoskr", new Vector3(20, 0, 0));
         GameObject go = behavior.gameObject;
@@ -66,10 +62,8 @@ public static partial class Scenes
         go.AddComponent<Animator>();
         go.GetComponent<Monster>().speed = 4;
         var patrol = go.GetComponent<BossAIRandomPatrol>();
-        patrol.minPos = Child("PatrolMin", null).transform;
-        patrol.minPos.position = new Vector3(8, 0, 0);
-        patrol.maxPos = Child("PatrolMax", null).transform;
-        patrol.maxPos.position = new Vector3(22, 0, 0);
+        patrol.minPos = Point("PatrolMin", null, new Vector3(8, 0, 0));
+        patrol.maxPos = Point("PatrolMax", null, new Vector3(22, 0, 0));
         go.AddComponent<WalkDustVFX>().dustParticle = Add<ParticleSystem>("Dust", root);
         Slam(go.AddComponent<RatatoskrSlam>(), "SlamDamage", new Vector2(3, 3), new Vector2(0, 3));
         RatatoskrWallSlam wallSlam = go.AddComponent<RatatoskrWallSlam>();
@@ -99,10 +93,8 @@ public static partial class Scenes
         rat.dropValue = 5;
         rat.drops = Add<Drops>("Drops", root);
         rat.drops.partCodes.Add("tail1");
-        rat.minCoinSawnPos = Child("MinCoinPos", root).transform;
-        rat.minCoinSawnPos.localPosition = new Vector3(-2, 1, 0);
-        rat.maxCoinSawnPos = Child("MaxCoinPos", root).transform;
-        rat.maxCoinSawnPos.localPosition = new Vector3(2, 1, 0);
+        rat.minCoinSawnPos = Point("MinCoinPos", root, new Vector3(-2, 1, 0));
+        rat.maxCoinSawnPos = Point("MaxCoinPos", root, new Vector3(2, 1, 0));
         rat.coinHorzForceMultiplier = 0.5f;
         rat.coinVertForceMultiplier = 0.2f;
         rat.nextLevelBlock = Child("NextLevelBlock", null);
@@ -124,11 +116,7 @@ public static partial class Scenes
     /// </summary>
     static void Tree(string name, float x)
     {
-        GameObject tree = Child(name, null, false);
-        tree.layer = LayerMask.NameToLayer("Platforms");
-        tree.transform.position = new Vector3(x, 6, 0);
-        tree.AddComponent<BoxCollider2D>().size = new Vector2(1, 12);
-        tree.SetActive(true);
+        Platform(name, new Vector3(x, 6, 0), new Vector2(1, 12));
     }
 
     /// <summary>
@@ -147,11 +135,7 @@ public static partial class Scenes
     /// </summary>
     static MonsterDamageOnTouch DamageChild(string name, Transform parent)
     {
-        GameObject go = Child(name, parent, false);
-        go.AddComponent<CircleCollider2D>().isTrigger = true;
-        var damage = go.AddComponent<MonsterDamageOnTouch>();
-        damage.TargetLayerMask = 1 << LayerMask.NameToLayer("Player");
-        return damage;
+        return HostileHitbox<CircleCollider2D>(Child(name, parent, false));
     }
 
     /// <summary>

@@ -33,10 +33,8 @@ public static partial class Scenes
         sahagin.dropValue = 4;
         sahagin.drops = Add<Drops>("Drops", root);
         sahagin.drops.partCodes.Add("arm2");
-        sahagin.minCoinSawnPos = Child("MinCoinPos", root).transform;
-        sahagin.minCoinSawnPos.localPosition = new Vector3(-2, 1, 0);
-        sahagin.maxCoinSawnPos = Child("MaxCoinPos", root).transform;
-        sahagin.maxCoinSawnPos.localPosition = new Vector3(2, 1, 0);
+        sahagin.minCoinSawnPos = Point("MinCoinPos", root, new Vector3(-2, 1, 0));
+        sahagin.maxCoinSawnPos = Point("MaxCoinPos", root, new Vector3(2, 1, 0));
         sahagin.waveSfx = new AudioClip { name = "Wave", length = 1f };
         sahagin.lashSfx = new AudioClip { name = "TongueLash", length = 0.5f };
         sahagin.spitSfx = new AudioClip { name = "MistSpit", length = 0.5f };
@@ -46,10 +44,8 @@ public static partial class Scenes
         root.gameObject.AddComponent<Animator>();
 
         var patrol = root.gameObject.AddComponent<BossAIRandomPatrol>();
-        patrol.minPos = Child("PatrolMin", null).transform;
-        patrol.minPos.position = new Vector3(-2, 0, 0);
-        patrol.maxPos = Child("PatrolMax", null).transform;
-        patrol.maxPos.position = new Vector3(11, 0, 0);
+        patrol.minPos = Point("PatrolMin", null, new Vector3(-2, 0, 0));
+        patrol.maxPos = Point("PatrolMax", null, new Vector3(11, 0, 0));
 
         root.gameObject.AddComponent<SahaginTongueLash>().damageOnTouch = HitZone("Tongue", root, new Vector2(3, 1));
 
@@ -70,9 +66,7 @@ public static partial class Scenes
         caveAttack.caves = new List<Transform>();
         foreach (Vector3 cave in new[] { new Vector3(-3, 5, 0), new Vector3(4, 6, 0), new Vector3(11, 5, 0) })
         {
-            Transform caveMouth = Child("Cave", null).transform;
-            caveMouth.position = cave;
-            caveAttack.caves.Add(caveMouth);
+            caveAttack.caves.Add(Point("Cave", null, cave));
         }
         caveAttack.groupNums = new List<int> { 2, 3 };
         caveAttack.projectilePooler = Add<EvoObjectPooler>("ProjectilePooler");
@@ -81,24 +75,11 @@ public static partial class Scenes
         projectile.AddComponent<SahaginProjectile>().damageOnTouch = projectile.AddComponent<MonsterDamageOnTouch>();
         projectile.GetComponent<MonsterDamageOnTouch>().TargetLayerMask = 1 << LayerMask.NameToLayer("Player");
         caveAttack.projectilePooler.GameObjectToPool = projectile;
-        caveAttack.spawnPoint = Child("SpawnPoint", root).transform;
-        caveAttack.spawnPoint.localPosition = new Vector3(0, 1, 0);
+        caveAttack.spawnPoint = Point("SpawnPoint", root, new Vector3(0, 1, 0));
 
         SahaginSequence sequence = BossFight<SahaginSequence>(sahagin.GetComponent<Boss>(), window, new Vector3(3, 0, 0),
             "DLG_SAHAGIN_NAME", "DLG_SAHAGIN_1");
         sequence.stageBlock = StageBlock(new Vector3(-5, 0, 0));
-    }
-
-    /// <summary>
-    /// Ground of the platforms' layer, centred on position.
-    /// </summary>
-    static BoxCollider2D Platform(string name, Vector3 position, Vector2 size)
-    {
-        var platform = Add<BoxCollider2D>(name);
-        platform.gameObject.layer = LayerMask.NameToLayer("Platforms");
-        platform.transform.position = position;
-        platform.size = size;
-        return platform;
     }
 
     /// <summary>
@@ -107,11 +88,8 @@ public static partial class Scenes
     static MonsterDamageOnTouch HitZone(string name, Transform host, Vector2 size)
     {
         GameObject zone = Child(name, host, false);
-        var box = zone.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = size;
-        var damage = zone.AddComponent<MonsterDamageOnTouch>();
-        damage.TargetLayerMask = 1 << LayerMask.NameToLayer("Player");
+        MonsterDamageOnTouch damage = HostileHitbox<BoxCollider2D>(zone);
+        zone.GetComponent<BoxCollider2D>().size = size;
         return damage;
     }
 

@@ -41,10 +41,8 @@ public static partial class Scenes
         sigrun.GetComponent<Boss>().deathSfx = new AudioClip { name = "SigrunDeath", length = 2f };
 
         var patrol = root.gameObject.AddComponent<BossAIRandomFlyPatrol>();
-        patrol.minPos = Child("FlyMin", null).transform;
-        patrol.minPos.position = new Vector3(2, 4, 0);
-        patrol.maxPos = Child("FlyMax", null).transform;
-        patrol.maxPos.position = new Vector3(18, 7, 0);
+        patrol.minPos = Point("FlyMin", null, new Vector3(2, 4, 0));
+        patrol.maxPos = Point("FlyMax", null, new Vector3(18, 7, 0));
 
         var layEgg = root.gameObject.AddComponent<SigrunLayEgg>();
         layEgg.eggPooler = Add<EvoObjectPooler>("EggPooler");
@@ -62,10 +60,8 @@ public static partial class Scenes
             "DLG_SIGRUN_NAME", "DLG_SIGRUN_1");
         sequence.stageBlock = StageBlock(new Vector3(-2, 0, 0));
         sequence.ending = Child("Ending", null, false);
-        sequence.endingPlayerPos = Child("EndingPlayerPos", null).transform;
-        sequence.endingPlayerPos.position = new Vector3(16, 0, 0);
-        sequence.endingCamPos = Child("EndingCamPos", null).transform;
-        sequence.endingCamPos.position = new Vector3(16, 3, 0);
+        sequence.endingPlayerPos = Point("EndingPlayerPos", null, new Vector3(16, 0, 0));
+        sequence.endingCamPos = Point("EndingCamPos", null, new Vector3(16, 3, 0));
         sequence.camTweenDuration = 2;
         sequence.gameObject.AddComponent<CustomSceneLoader>().sceneName = Title;
     }

@@ -72,8 +72,7 @@ public static partial class Scenes
         window.titleLabel = Add<Text>("Title", window.transform);
         window.totalCostLabel = Add<Text>("TotalCost", window.transform);
         window.evoPointLabel = Add<Text>("EvoPoints", window.transform);
-        window.selectorsParent = new GameObject("Selectors", typeof(RectTransform)).GetComponent<RectTransform>();
-        window.selectorsParent.SetParent(window.transform, false);
+        window.selectorsParent = UI<RectTransform>("Selectors", window.transform);
         window.normalColor = new Color(1, 1, 1);
         window.highlightColor = new Color(1, 1, 0.5f);
         window.selectors = new List<EvolvePartSelector>();

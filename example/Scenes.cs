@@ -47,6 +47,33 @@ public static partial class Scenes
         return go;
     }
 
+    static Transform Point(string name, Transform parent, Vector3 localPosition)
+    {
+        Transform point = Child(name, parent).transform;
+        point.localPosition = localPosition;
+        return point;
+    }
+
+    /// <summary>A UI object: a game object whose transform is a rect transform, with the component T.</summary>
+    static T UI<T>(string name, Transform parent) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return typeof(T) == typeof(RectTransform) ? go.GetComponent<T>() : go.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// Ground of the platforms' layer, centred on position.
+    /// </summary>
+    static BoxCollider2D Platform(string name, Vector3 position, Vector2 size)
+    {
+        var platform = Add<BoxCollider2D>(name);
+        platform.gameObject.layer = LayerMask.NameToLayer("Platforms");
+        platform.transform.position = position;
+        platform.size = size;
+        return platform;
+    }
+
     static void AddStrings()
     {
         var strings = Add<StringsFactory>("StringsFactory");
@@ -137,10 +164,29 @@ public static partial class Scenes
 
     static SimpleObjectPooler Pooler(string name, GameObject pooled)
     {
-        var pooler = FrameLoop.CreatePrefab(name).AddComponent<SimpleObjectPooler>();
-        pooler.GameObjectToPool = pooled;
+        return Pooled<SimpleObjectPooler>(FrameLoop.CreatePrefab(name), pooled);
+    }
+
+    /// <summary>
+    /// A pooler of prefab on host.
+    /// </summary>
+    static T Pooled<T>(GameObject host, GameObject prefab) where T : SimpleObjectPooler
+    {
+        T pooler = host.AddComponent<T>();
+        pooler.GameObjectToPool = prefab;
         pooler.PoolSize = 5;
         return pooler;
+    }
+
+    /// <summary>
+    /// A trigger of collider C on host that hurts the player.
+    /// </summary>
+    static MonsterDamageOnTouch HostileHitbox<C>(GameObject host) where C : Collider2D
+    {
+        host.AddComponent<C>().isTrigger = true;
+        var damage = host.AddComponent<MonsterDamageOnTouch>();
+        damage.TargetLayerMask = 1 << LayerMask.NameToLayer("Player");
+        return damage;
     }
 
     static GameObject CoinPrefab()
