@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
@@ -8,18 +10,8 @@ using Xunit;
 /// </summary>
 public abstract class BossFightTest : GameTest
 {
-    protected static Player Player => EvoManager.Instance.player;
-    protected static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
     protected static Health BossHealth => CGSingleton<BossSequence>.Instance.boss.GetComponent<Health>();
-    protected static string Anim => CGSingleton<BossSequence>.Instance.boss.Monster.torso.spineAnim.state.GetCurrent(0).Animation.Name;
-
-    protected static void Press(string button)
-    {
-        FrameLoop.SetButton(button, true);
-        Run(0.05f);
-        FrameLoop.SetButton(button, false);
-        Run(0.05f);
-    }
+    protected static string Anim => CGSingleton<BossSequence>.Instance.boss.Monster.torso.spineAnim.AnimationName;
 
     protected static void RunUntil(Func<bool> done)
     {
@@ -35,8 +27,19 @@ public abstract class BossFightTest : GameTest
     /// </summary>
     protected static void Trigger()
     {
-        FrameLoop.SendMessage(UnityEngine.Object.FindObjectOfType<BossTrigger>().gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
-        Press("Interact");
+        Interact<BossTrigger>();
+    }
+
+    /// <summary>
+    /// Writes the level's save file of scene, holding the bosses killed and the drops claimed.
+    /// </summary>
+    protected void WriteSceneSave(string scene, List<string> killed = null, List<string> claimed = null)
+    {
+        Directory.CreateDirectory(saveFolder);
+        File.WriteAllText(SaveFile(scene + ".sav"), JsonUtility.ToJson(new SceneData
+        {
+            killedBosses = killed ?? new List<string>(), claimedBossDrops = claimed ?? new List<string>()
+        }, false));
     }
 
     /// <summary>
@@ -45,8 +48,7 @@ public abstract class BossFightTest : GameTest
     /// </summary>
     protected void LoadBeaten(string scene, string enemyCode, Func<GameObject> stageBlock)
     {
-        System.IO.Directory.CreateDirectory(saveFolder);
-        System.IO.File.WriteAllText(SaveFile(scene + ".sav"), "{\"killedBosses\":[\"" + enemyCode + "\"]}");
+        WriteSceneSave(scene, new List<string> { enemyCode });
         Load(scene);
         BossSequence sequence = CGSingleton<BossSequence>.Instance;
         Assert.False(sequence.gameObject.activeSelf);

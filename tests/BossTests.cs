@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
@@ -9,19 +8,10 @@ using Xunit;
 /// <summary>
 /// The Desert Rose's fight in its arena, as the example builds it, and the boss framework it runs on.
 /// </summary>
-public class BossTests : GameTest
+public class BossTests : BossFightTest
 {
-    static Player Player => EvoManager.Instance.player;
-    static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
     static DesertRoseBehavior Rose => Object.FindObjectOfType<DesertRoseBehavior>();
-    static Health RoseHealth => Rose.GetComponent<Health>();
-    static string RoseAnim => Rose.GetComponent<Monster>().torso.spineAnim.AnimationName;
     static float Bar => UI.bossHealthBar.progressBar.foregroundBar.GetComponent<Image>().fillAmount;
-
-    static GameObject Find(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
-    }
 
     static void Enter(string zone)
     {
@@ -33,25 +23,13 @@ public class BossTests : GameTest
         Rose.burrs[i].healthSyncher.evoHealth.Damage(30, Player.gameObject, 0f, 0f);
     }
 
-    static void Press(string button)
-    {
-        FrameLoop.SetButton(button, true);
-        Run(0.05f);
-        FrameLoop.SetButton(button, false);
-        Run(0.05f);
-    }
-
     /// <summary>
     /// Loads the arena with the level's save file holding what is given, walks into the trigger and lets the intro run
     /// (the wake-up ends it at 2.5 s), with the rose idling waitTime seconds in each phase.
     /// </summary>
     void StartFight(float waitTime = 1f, List<string> killed = null, List<string> claimed = null)
     {
-        Directory.CreateDirectory(saveFolder);
-        File.WriteAllText(SaveFile(Scenes.DesertRoseArena + ".sav"), JsonUtility.ToJson(new SceneData
-        {
-            killedBosses = killed ?? new List<string>(), claimedBossDrops = claimed ?? new List<string>()
-        }, false));
+        WriteSceneSave(Scenes.DesertRoseArena, killed, claimed);
         Load(Scenes.DesertRoseArena);
         if (Rose == null)
         {
@@ -79,7 +57,7 @@ public class BossTests : GameTest
         Assert.True(UI.bossHealthBar.gameObject.activeSelf);
         Assert.Equal(1f, Bar);
         Assert.True(Rose.enabled);
-        Assert.Equal("idle", RoseAnim);
+        Assert.Equal("idle", Anim);
     }
 
     [Fact]
@@ -87,12 +65,12 @@ public class BossTests : GameTest
     {
         StartFight();
         Run(0.8f);
-        Assert.Equal("idle", RoseAnim);
+        Assert.Equal("idle", Anim);
         Run(0.3f);
-        Assert.Equal("attack", RoseAnim);
+        Assert.Equal("attack", Anim);
         Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == Rose.lashSfx);
         Run(1f);
-        Assert.Equal("idle", RoseAnim);
+        Assert.Equal("idle", Anim);
     }
 
     [Fact]
@@ -112,7 +90,7 @@ public class BossTests : GameTest
         HitBurr(1);
         Assert.Equal(BurrState.FALLING, Rose.burrs[1].CurrentState);
         Run(0.1f);
-        Assert.Equal(970, RoseHealth.CurrentHealth);
+        Assert.Equal(970, BossHealth.CurrentHealth);
         Assert.Equal(0.97f, Bar, 3);
 
         FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
@@ -121,7 +99,7 @@ public class BossTests : GameTest
         Assert.Equal("run", burr.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName);
         HitBurr(0);
         Run(0.1f);
-        Assert.Equal(940, RoseHealth.CurrentHealth);
+        Assert.Equal(940, BossHealth.CurrentHealth);
     }
 
     [Fact]
@@ -134,7 +112,7 @@ public class BossTests : GameTest
             HitBurr(i);
             HitBurr(i);
         }
-        for (int i = 0; i < 300 && RoseAnim != "attack2"; i++)
+        for (int i = 0; i < 300 && Anim != "attack2"; i++)
         {
             Run(FrameTime);
         }
@@ -160,18 +138,18 @@ public class BossTests : GameTest
     {
         StartFight(waitTime: 2f);
         Rose.minWaitTimes[1] = Rose.maxWaitTimes[1] = 0.5f;
-        RoseHealth.Damage(500, Player.gameObject, 0f, 0f);
+        BossHealth.Damage(500, Player.gameObject, 0f, 0f);
         Assert.Equal(0.5f, Bar);
         // The phase-1 wait applies from the next idle, after the attack that ends the phase-0 wait.
         Run(3.1f);
-        Assert.Equal("idle", RoseAnim);
+        Assert.Equal("idle", Anim);
         Run(0.5f);
-        Assert.Equal("attack", RoseAnim);
+        Assert.Equal("attack", Anim);
 
         DesertRoseSequence sequence = Object.FindObjectOfType<DesertRoseSequence>();
-        RoseHealth.Damage(500, Player.gameObject, 0f, 0f);
+        BossHealth.Damage(500, Player.gameObject, 0f, 0f);
         Assert.False(UI.bossHealthBar.gameObject.activeSelf);
-        Assert.Equal("die", RoseAnim);
+        Assert.Equal("die", Anim);
         DialogueWindow window = Object.FindObjectOfType<DialogueWindow>();
         Assert.Equal("My petals... wither...", window.dialogueText.text);
         Assert.False(sequence.gameObject.activeSelf);
@@ -203,7 +181,7 @@ public class BossTests : GameTest
         StartFight(waitTime: 10f, claimed: new List<string> { "DR" });
         Assert.False(Object.FindObjectOfType<DialogueWindow>() != null);
         Assert.True(Rose.enabled);
-        RoseHealth.Damage(1000, Player.gameObject, 0f, 0f);
+        BossHealth.Damage(1000, Player.gameObject, 0f, 0f);
         Press("Submit");
         Assert.True(SaveManager.Instance.IsBossKilled("DR"));
         Assert.Empty(Object.FindObjectsOfType<EvoCoin>());
@@ -216,12 +194,12 @@ public class BossTests : GameTest
         StartFight(waitTime: 10f);
         DesertRoseSequence sequence = Object.FindObjectOfType<DesertRoseSequence>();
         HitBurr(0);
-        RoseHealth.Damage(300, Player.gameObject, 0f, 0f);
+        BossHealth.Damage(300, Player.gameObject, 0f, 0f);
         EvoManager.Instance.PlayDeathVfx();
         Run(1.1f);
         Assert.False(sequence.stageBlock.activeSelf);
         Assert.False(Rose.enabled);
-        Assert.Equal(1000, RoseHealth.CurrentHealth);
+        Assert.Equal(1000, BossHealth.CurrentHealth);
         Assert.Equal(Rose.transform, Rose.burrs[0].transform.parent);
         Assert.Equal((BurrState.ATTACHED, 1), (Rose.burrs[0].CurrentState, Rose.burrs[1].attachCount));
         Assert.False(Rose.floras[0].activeSelf);

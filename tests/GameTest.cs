@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using MoreMountains.CorgiEngine;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -10,6 +11,9 @@ public abstract class GameTest : IDisposable
 {
     protected const float FrameTime = 1f / 60f;
     protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "evo-tests", Guid.NewGuid().ToString("N"));
+
+    protected static Player Player => EvoManager.Instance.player;
+    protected static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
 
     protected GameTest()
     {
@@ -34,6 +38,36 @@ public abstract class GameTest : IDisposable
         {
             FrameLoop.Step(FrameTime);
         }
+    }
+
+    protected static void Press(string button)
+    {
+        FrameLoop.SetButton(button, true);
+        Run(0.05f);
+        FrameLoop.SetButton(button, false);
+        Run(0.05f);
+    }
+
+    protected static void PressKey(KeyCode key)
+    {
+        FrameLoop.SetKey(key, true);
+        Run(0.05f);
+        FrameLoop.SetKey(key, false);
+        Run(0.05f);
+    }
+
+    /// <summary>
+    /// Walks into the zone and presses interact.
+    /// </summary>
+    protected static void Interact(GameObject zone)
+    {
+        FrameLoop.SendMessage(zone, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press("Interact");
+    }
+
+    protected static void Interact<T>() where T : Component
+    {
+        Interact(UnityEngine.Object.FindObjectOfType<T>().gameObject);
     }
 
     protected static void Load(string scene)

@@ -4,13 +4,11 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class LocalisationTests
+public class LocalisationTests : GameTest
 {
     [Fact]
     public void LabelsAndStringsFollowTheCurrentLanguage()
     {
-        FrameLoop.Reset();
-        StringsFactory.currentLanguage = SystemLanguage.English;
         Text yes = null, unknown = null;
         FrameLoop.RegisterScene("Strings", () =>
         {
@@ -42,6 +40,5 @@ public class LocalisationTests
         StringsFactory.currentLanguage = (SystemLanguage)1;
         strings.InitStrings();
         Assert.Equal("Yes", strings.GetString("UI_YES"));
-        StringsFactory.currentLanguage = SystemLanguage.English;
     }
 }

@@ -24,22 +24,6 @@ public class PauseMenuTests : GameTest
         return Object.FindObjectOfType<PauseWindow>();
     }
 
-    static void Press(string button)
-    {
-        FrameLoop.SetButton(button, true);
-        Run(0.05f);
-        FrameLoop.SetButton(button, false);
-        Run(0.05f);
-    }
-
-    static void PressKey(KeyCode key)
-    {
-        FrameLoop.SetKey(key, true);
-        Run(0.05f);
-        FrameLoop.SetKey(key, false);
-        Run(0.05f);
-    }
-
     static int Played(string clip)
     {
         return Object.FindObjectsOfType<AudioSource>().Count(s => s.clip != null && s.clip.name == clip);

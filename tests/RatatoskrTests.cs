@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DG.Tweening;
 using MoreMountains.CorgiEngine;
@@ -11,38 +10,10 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// The fights of Ratatoskr and Ratatoskr Prime in their arenas, as the example builds them.
 /// </summary>
-public class RatatoskrTests : GameTest
+public class RatatoskrTests : BossFightTest
 {
-    static Player Player => EvoManager.Instance.player;
     static RatatoskrBehavior Rat => Object.FindObjectOfType<RatatoskrBehavior>();
     static RatatoskrPrimeBehavior Prime => Object.FindObjectOfType<RatatoskrPrimeBehavior>();
-
-    static GameObject Find(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
-    }
-
-    static string Anim(Component boss)
-    {
-        return boss.GetComponent<Monster>().torso.spineAnim.AnimationName;
-    }
-
-    static void Press(string button)
-    {
-        FrameLoop.SetButton(button, true);
-        Run(0.05f);
-        FrameLoop.SetButton(button, false);
-        Run(0.05f);
-    }
-
-    static void RunUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 1200 && !done(); i++)
-        {
-            FrameLoop.Step(FrameTime);
-        }
-        Assert.True(done());
-    }
 
     static void Near(Vector3 expected, Vector3 actual)
     {
@@ -60,11 +31,7 @@ public class RatatoskrTests : GameTest
     /// </summary>
     void StartFight<T>(string scene, Action<T> setup, List<string> killed = null, List<string> claimed = null) where T : MonoBehaviour
     {
-        Directory.CreateDirectory(saveFolder);
-        File.WriteAllText(SaveFile(scene + ".sav"), JsonUtility.ToJson(new SceneData
-        {
-            killedBosses = killed ?? new List<string>(), claimedBossDrops = claimed ?? new List<string>()
-        }, false));
+        WriteSceneSave(scene, killed, claimed);
         Load(scene);
         dynamic boss = Object.FindObjectOfType<T>();
         if (boss == null)
@@ -95,10 +62,10 @@ public class RatatoskrTests : GameTest
     {
         StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, SlamThenWallSlam);
         Assert.True(Rat.enabled);
-        Assert.True(Object.FindObjectOfType<EvoUIManager>().bossHealthBar.gameObject.activeSelf);
+        Assert.True(UI.bossHealthBar.gameObject.activeSelf);
         Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
 
-        RunUntil(() => Anim(Rat) == "slam");
+        RunUntil(() => Anim == "slam");
         Assert.False(Rat.GetComponent<Character>().IsFacingRight);
         GameObject damage = Rat.GetComponent<RatatoskrSlam>().damageTouch.gameObject;
         Assert.True(damage.activeSelf);
@@ -120,17 +87,17 @@ public class RatatoskrTests : GameTest
     {
         StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, SlamThenWallSlam);
         Rat.GetComponent<Health>().Damage(60, Player.gameObject, 0f, 0f);
-        Assert.Equal(0.4f, Object.FindObjectOfType<EvoUIManager>().bossHealthBar.progressBar.foregroundBar
+        Assert.Equal(0.4f, UI.bossHealthBar.progressBar.foregroundBar
             .GetComponent<UnityEngine.UI.Image>().fillAmount);
 
-        RunUntil(() => Anim(Rat) == "run");
+        RunUntil(() => Anim == "run");
         // The tree's right side is at 4.5, the boss half a unit wide.
         RunUntil(() => Rat.transform.position.y > 0);
         Assert.Equal(5, Rat.transform.position.x, 1);
-        RunUntil(() => Anim(Rat) == "jump");
+        RunUntil(() => Anim == "jump");
         Assert.Equal(4, Rat.transform.position.y, 2);
         Assert.True(Rat.GetComponent<Character>().IsFacingRight);
-        RunUntil(() => Anim(Rat) == "slam");
+        RunUntil(() => Anim == "slam");
         // The player stands at 0, so the jump goes the least distance out: 3.
         Near(new Vector3(8, 5, 0), Rat.transform.position);
         Assert.True(Find("WallSlamDamage").activeSelf);
@@ -150,7 +117,7 @@ public class RatatoskrTests : GameTest
         AcornBombProjectile acorn = null;
         RunUntil(() => (acorn = Object.FindObjectOfType<AcornBombProjectile>()) != null);
         Assert.Equal(new Vector3(20, 0, 0), Rat.transform.position);
-        Assert.Equal("toss", Anim(Rat));
+        Assert.Equal("toss", Anim);
 
         RunUntil(() => (acorn.transform.position - Player.transform.position).magnitude < 0.5f);
         Health health = Player.GetComponent<Health>();
@@ -189,11 +156,11 @@ public class RatatoskrTests : GameTest
             prime.GetComponent<RatatoskrPogoSlam>().maxjumpCount = 3;
         });
         int dives = 0;
-        string last = Anim(Prime);
+        string last = Anim;
         RunUntil(() =>
         {
-            dives += Anim(Prime) == "slam" && last != "slam" ? 1 : 0;
-            last = Anim(Prime);
+            dives += Anim == "slam" && last != "slam" ? 1 : 0;
+            last = Anim;
             return dives > 0 && Prime.GetComponent<CorgiController>().enabled;
         });
         Assert.Equal(2, dives);
@@ -218,7 +185,7 @@ public class RatatoskrTests : GameTest
         RunUntil(() => Prime.GetComponent<CorgiController>().enabled);
         Assert.InRange(Prime.transform.position.x, 6.4f, 6.6f);
         // A second rain is swapped for the only other attack with odds: the slam.
-        RunUntil(() => Anim(Prime) == "jump");
+        RunUntil(() => Anim == "jump");
     }
 
     [Fact]
@@ -247,7 +214,7 @@ public class RatatoskrTests : GameTest
         RatatoskrSequence sequence = Object.FindObjectOfType<RatatoskrSequence>();
         GameObject rat = Rat.gameObject, block = Rat.nextLevelBlock, checkPoint = Rat.checkPoint, npc = Rat.ratatoskrNpc;
         rat.GetComponent<Health>().Damage(100, Player.gameObject, 0f, 0f);
-        Assert.False(Object.FindObjectOfType<EvoUIManager>().bossHealthBar.gameObject.activeSelf);
+        Assert.False(UI.bossHealthBar.gameObject.activeSelf);
         Assert.False(sequence.gameObject.activeSelf);
         Assert.False(sequence.stageBlock.activeSelf);
         Assert.True(sequence.postBattleBgmPlayer.GetComponent<AudioSource>().isPlaying);

@@ -11,7 +11,6 @@ using Xunit;
 public class SahaginTests : BossFightTest
 {
     static SahaginBehavior Sahagin => UnityEngine.Object.FindObjectOfType<SahaginBehavior>();
-    static new string Anim => Sahagin.GetComponent<Monster>().torso.spineAnim.AnimationName;
 
     /// <summary>
     /// Loads the arena, lets Sahagin walk 0.5 s each time and attack only as attack says in phase 0 (lash, mist, cave in)

@@ -7,21 +7,6 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-    static Player Player => EvoManager.Instance.player;
-    static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
-
-    /// <summary>
-    /// Walks into the named zone and presses interact.
-    /// </summary>
-    static void Interact(string zone)
-    {
-        FrameLoop.SendMessage(Find(zone), "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
-        FrameLoop.SetButton("Interact", true);
-        Run(0.05f);
-        FrameLoop.SetButton("Interact", false);
-        Run(0.05f);
-    }
-
     static GameObject Find(string name)
     {
         return FrameLoop.SceneObjects().First(go => go.name == name);
@@ -44,7 +29,7 @@ public class ShopTests : GameTest
     {
         Load(Scenes.Level0);
         Player.evolvePoints = 60;
-        Interact("Merchant");
+        Interact(Find("Merchant"));
         ShopWindow window = UI.shopWindow;
         Assert.True(window.gameObject.activeSelf);
         Assert.Equal(new[] { "Woodland", "60/50", "Cavern", "60/50" },
@@ -63,7 +48,7 @@ public class ShopTests : GameTest
         Assert.False(window.gameObject.activeSelf);
         Assert.True(UI.HUD.activeSelf);
         Player.evolvePoints = 50;
-        Interact("Merchant");
+        Interact(Find("Merchant"));
         Assert.True(window.buttons[1].interactable);
         Assert.False(window.buttons[0].gameObject.activeSelf);
     }
@@ -77,11 +62,11 @@ public class ShopTests : GameTest
         Assert.Equal(new[] { "Woodland", "40", "Cavern", "50" }, new[] { woodland.nameText.text, woodland.costText.text, cavern.nameText.text, cavern.costText.text });
         Player.evolvePoints = 45;
 
-        Interact("ShopItem1");
+        Interact(Find("ShopItem1"));
         Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == UI.errorSfx);
         Assert.False(UI.messageBox.gameObject.activeSelf);
 
-        Interact("ShopItem0");
+        Interact(Find("ShopItem0"));
         Assert.True(UI.messageBox.gameObject.activeSelf);
         Assert.Equal(new[] { "Buy <b>Woodland</b> for", "40" }, UI.messageBox.textList.Take(2).Select(t => t.text));
         Assert.False(Controllable);
@@ -91,7 +76,7 @@ public class ShopTests : GameTest
         Assert.Equal(45, Player.evolvePoints);
         Assert.DoesNotContain("1-0", Player.dnaList);
 
-        Interact("ShopItem0");
+        Interact(Find("ShopItem0"));
         UI.messageBox.yesButton.onClick.Invoke();
         Assert.True(Controllable);
         Assert.Equal(5, Player.evolvePoints);
@@ -111,7 +96,7 @@ public class ShopTests : GameTest
     public void TheDnaShrineGivesItsDnaOnceAndIsGoneAfterwards()
     {
         Load(Scenes.Level0);
-        Interact("DnaShrine");
+        Interact(Find("DnaShrine"));
         Assert.Contains("2-0", Saved().dnaList);
         Assert.True(Player.IsNewPart(BodyPartType.ARM, "arm3"));
         Assert.True(Player.IsNewPart(BodyPartType.LEG, "leg1"));
@@ -143,7 +128,7 @@ public class ShopTests : GameTest
         Load(Scenes.Level0);
         Player.evolvePoints = 25;
         Color[] before = Player.Monster.skinColors.ToArray();
-        Interact("ColorShrine");
+        Interact(Find("ColorShrine"));
         Assert.Equal(new[] { "Change your colours for", "10" }, UI.messageBox.textList.Take(2).Select(t => t.text));
         UI.messageBox.yesButton.onClick.Invoke();
         Run(0.3f);
@@ -153,7 +138,7 @@ public class ShopTests : GameTest
         Assert.True(Controllable);
 
         Player.evolvePoints = 5;
-        Interact("ColorShrine");
+        Interact(Find("ColorShrine"));
         Assert.False(UI.messageBox.yesButton.interactable);
         Assert.Same(UI.messageBox.noButton, UI.messageBox.firstButton);
         UI.messageBox.noButton.onClick.Invoke();

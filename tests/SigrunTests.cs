@@ -10,7 +10,6 @@ using Xunit;
 public class SigrunTests : BossFightTest
 {
     static SigrunBehavior Sigrun => UnityEngine.Object.FindObjectOfType<SigrunBehavior>();
-    static new string Anim => Sigrun.GetComponent<Monster>().torso.spineAnim.AnimationName;
 
     /// <summary>
     /// Loads the arena with three hatchlings in all, in one wave, and a flight of 0.5 s between waits, and starts the

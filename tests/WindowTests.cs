@@ -9,26 +9,6 @@ using Xunit;
 
 public class WindowTests : GameTest
 {
-    static Player Player => EvoManager.Instance.player;
-    static EvoUIManager UI => (EvoUIManager)GUIManager.Instance;
-
-    /// <summary>
-    /// Walks into the zone and presses interact.
-    /// </summary>
-    static void Interact<T>() where T : Component
-    {
-        FrameLoop.SendMessage(Object.FindObjectOfType<T>().gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
-        Press("Interact");
-    }
-
-    static void Press(string button)
-    {
-        FrameLoop.SetButton(button, true);
-        Run(0.05f);
-        FrameLoop.SetButton(button, false);
-        Run(0.05f);
-    }
-
     static bool Played(AudioClip clip)
     {
         return Object.FindObjectsOfType<AudioSource>().Any(s => s.clip == clip);
@@ -262,10 +242,7 @@ public class WindowTests : GameTest
 
         for (int left = 2; left >= 0; left--)
         {
-            FrameLoop.SetKey(KeyCode.Space, true);
-            Run(0.05f);
-            FrameLoop.SetKey(KeyCode.Space, false);
-            Run(0.05f);
+            PressKey(KeyCode.Space);
             Assert.Equal(left, Player.wildEvolveCount);
         }
         Assert.False(prompt.gameObject.activeSelf);
