@@ -156,6 +156,8 @@ public static partial class Scenes
         sequencer.speedLines = Child("SpeedLines", camera.transform, false);
 
         Player player = BuildPlayer(new Vector3(0, 0, 0));
+        // The player's death plays the death effect, which brings the player back.
+        player.GetComponent<Health>().OnDeath = evo.PlayDeathVfx;
         level.PlayerCharacter = player.GetComponent<Character>();
         level.PointsOfEntry = new List<Transform> { Child("Start", null).transform, Child("Checkpoint", null).transform };
         level.PointsOfEntry[1].position = new Vector3(20, 0, 0);

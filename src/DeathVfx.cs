@@ -1,3 +1,4 @@
+using MoreMountains.CorgiEngine;
 using UnityEngine;
 
 /// <summary>
@@ -15,6 +16,7 @@ public class DeathVfx : MonoBehaviour
         CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(delegate
         {
             gameObject.SetActive(false);
+            LevelManager.Instance.RespawnPlayer();
             if (onSpawn != null)
             {
                 onSpawn();

@@ -74,6 +74,16 @@ public abstract class BossFightTest : GameTest
         Assert.Equal(3, Active<EvoCoin>());
     }
 
+    /// <summary>
+    /// The player, brought down to 1 health, is hit by the hitbox and dies.
+    /// </summary>
+    protected static void KillPlayerWith(Component hitbox)
+    {
+        Player.GetComponent<Health>().CurrentHealth = 1;
+        FrameLoop.SendMessage(hitbox.gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Assert.False(Player.gameObject.activeSelf);
+    }
+
     protected static int Active<T>() where T : Component => Array.FindAll(UnityEngine.Object.FindObjectsOfType<T>(), c => c.gameObject.activeInHierarchy).Length;
 
     protected static GameObject Find(string name)

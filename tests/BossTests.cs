@@ -195,8 +195,15 @@ public class BossTests : BossFightTest
         DesertRoseSequence sequence = Object.FindObjectOfType<DesertRoseSequence>();
         HitBurr(0);
         BossHealth.Damage(300, Player.gameObject, 0f, 0f);
-        EvoManager.Instance.PlayDeathVfx();
+        Player.transform.position = new Vector3(8, 0, 0);
+        KillPlayerWith(Rose.burrs[1].damageOnTouch);
         Run(1.1f);
+        // The player is back whole and in control where the level starts it.
+        Assert.True(Player.gameObject.activeSelf);
+        Health health = Player.GetComponent<Health>();
+        Assert.Equal(health.MaximumHealth, health.CurrentHealth);
+        Assert.Equal(Vector3.zero, Player.transform.position);
+        Assert.Equal(CharacterStates.CharacterConditions.Normal, Player.GetComponent<Character>().ConditionState.CurrentState);
         Assert.False(sequence.stageBlock.activeSelf);
         Assert.False(Rose.enabled);
         Assert.Equal(1000, BossHealth.CurrentHealth);

@@ -179,7 +179,9 @@ public class HellboyTests : BossFightTest
     {
         FightWithPhaseOdds();
         hellboy.gem.evoHealth.Damage(495, null, 0, 0);
-        EvoManager.Instance.PlayDeathVfx();
+        HellboyFlame flame = hellboy.GetComponent<HellboyFlamethrower>().flames[0];
+        RunUntil(() => flame.gameObject.activeInHierarchy);
+        KillPlayerWith(flame.damageOnTouch);
         Run(1.1f);
         Assert.False(hellboy.enabled);
         Assert.False(StageBlock.activeSelf);

@@ -118,7 +118,7 @@ public class QueenBeeTests : BossFightTest
         Fight(0, 0);
         RunUntil(() => Mover.bebes.Count == 3);
         BossHealth.Damage(300, Player.gameObject, 0, 0);
-        EvoManager.Instance.PlayDeathVfx();
+        KillPlayerWith(Mover.bebes[0].GetComponentInChildren<MonsterDamageOnTouch>());
         Run(1.1f);
         Assert.False(queen.enabled);
         Assert.False(StageBlock.activeSelf);

@@ -278,8 +278,8 @@ public class RatatoskrTests : BossFightTest
         StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, SlamThenWallSlam);
         RatatoskrSequence sequence = Object.FindObjectOfType<RatatoskrSequence>();
         Rat.GetComponent<Health>().Damage(30, Player.gameObject, 0f, 0f);
-        Run(0.3f);
-        EvoManager.Instance.PlayDeathVfx();
+        RunUntil(() => Anim == "slam");
+        KillPlayerWith(Rat.GetComponent<RatatoskrSlam>().damageTouch);
         Run(1.1f);
         Assert.False(Rat.enabled);
         Assert.False(sequence.stageBlock.activeSelf);

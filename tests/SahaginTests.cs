@@ -141,8 +141,8 @@ public class SahaginTests : BossFightTest
         StartFight(new[] { 1f, 0f, 0f }, phase1: new[] { 0f, 1f, 0f });
         Run(0.2f);
         BossHealth.Damage(60, Player.gameObject, 0f, 0f);
-        Run(1f);
-        EvoManager.Instance.PlayDeathVfx();
+        RunUntil(() => Active<SahaginMist>() > 0);
+        KillPlayerWith(UnityEngine.Object.FindObjectsOfType<SahaginMist>().First(m => m.gameObject.activeInHierarchy).damageOnTouch);
         Run(1.1f);
         Assert.False(Sahagin.enabled);
         Assert.Null(Find("StageBlock"));

@@ -85,9 +85,8 @@ public class SigrunTests : BossFightTest
         HatchAndKill();
         HatchAndKill();
         HatchAndKill();
-        Run(3.2f);
-        Assert.Equal("prone", Anim);
-        EvoManager.Instance.PlayDeathVfx();
+        Run(2f);
+        KillPlayerWith(Sigrun.damageOnTouch);
         Run(1.1f);
         Assert.False(Sigrun.enabled);
         Assert.Equal(1000, BossHealth.CurrentHealth);

@@ -1,5 +1,5 @@
 // Stand-in for the platformer kit's managers: input (buttons and axes read each frame), the game (pause, points of entry), the
-// level (start and end events, going to another level), sound (volumes, the background music and its fade-out; sources are kept, nothing is heard), the GUI (the HUD and
+// level (start and end events, respawning the dead player, going to another level), sound (volumes, the background music and its fade-out; sources are kept, nothing is heard), the GUI (the HUD and
 // the pause screen), the loading scene manager and the camera.
 using System.Collections;
 using System.Collections.Generic;
@@ -105,18 +105,42 @@ namespace MoreMountains.CorgiEngine
         /// <summary>At the level's start: the player goes to its stored point of entry, then the "Load" game event and LevelStart.</summary>
         protected virtual void Start()
         {
-            string levelName = SceneManager.GetActiveScene().name;
-            PointsOfEntryStorage entry = GameManager.Instance.PointsOfEntry.Find(p => p.LevelName == levelName);
-            if (entry != null && PlayerCharacter != null && entry.PointOfEntryIndex < PointsOfEntry.Count)
+            PointsOfEntryStorage entry = StoredPointOfEntry();
+            if (entry != null)
             {
-                PlayerCharacter.transform.position = PointsOfEntry[entry.PointOfEntryIndex].position;
-                if (PlayerCharacter.IsFacingRight != (entry.FacingDirection == Character.FacingDirections.Right))
+                PutPlayerAt(entry.PointOfEntryIndex, entry.FacingDirection);
+            }
+            MMEventManager.TriggerEvent(new MMGameEvent("Load"));
+            MMEventManager.TriggerEvent(new CorgiEngineEvent(CorgiEngineEventTypes.LevelStart));
+        }
+
+        /// <summary>Brings the dead player back whole and in control, at the level's stored point of entry, or at its first
+        /// one.</summary>
+        public virtual void RespawnPlayer()
+        {
+            PointsOfEntryStorage entry = StoredPointOfEntry();
+            PlayerCharacter.gameObject.SetActive(true);
+            PlayerCharacter.GetComponent<Health>().Revive();
+            PlayerCharacter.GetComponent<CorgiController>().SetForce(Vector2.zero);
+            PutPlayerAt(entry != null ? entry.PointOfEntryIndex : 0, entry != null ? entry.FacingDirection : Character.FacingDirections.Right);
+        }
+
+        protected virtual PointsOfEntryStorage StoredPointOfEntry()
+        {
+            string levelName = SceneManager.GetActiveScene().name;
+            return GameManager.Instance.PointsOfEntry.Find(p => p.LevelName == levelName);
+        }
+
+        protected virtual void PutPlayerAt(int index, Character.FacingDirections facingDirection)
+        {
+            if (PlayerCharacter != null && index < PointsOfEntry.Count)
+            {
+                PlayerCharacter.transform.position = PointsOfEntry[index].position;
+                if (PlayerCharacter.IsFacingRight != (facingDirection == Character.FacingDirections.Right))
                 {
                     PlayerCharacter.Flip();
                 }
             }
-            MMEventManager.TriggerEvent(new MMGameEvent("Load"));
-            MMEventManager.TriggerEvent(new CorgiEngineEvent(CorgiEngineEventTypes.LevelStart));
         }
 
         /// <summary>Ends the level (LevelEnd, then the "Save" game event) and loads the next one.</summary>
