@@ -53,6 +53,7 @@ public class PartTemplate : MonoBehaviour
         spineAnim = GetComponent<SkeletonAnimation>();
         loop = false;
         paused = false;
+        animSpeed = 1;
         prevItemCode = null;
 
         moveAnims = new List<string>();

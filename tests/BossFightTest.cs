@@ -31,6 +31,18 @@ public abstract class BossFightTest : GameTest
     }
 
     /// <summary>
+    /// A hit of the player's main weapon on target.
+    /// </summary>
+    protected static void Hit(Component target)
+    {
+        FrameLoop.SetButton("Shoot", true);
+        Run(0.05f);
+        FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
+        FrameLoop.SetButton("Shoot", false);
+        Run(1f);
+    }
+
+    /// <summary>
     /// Writes the level's save file of scene, holding the bosses killed and the drops claimed.
     /// </summary>
     protected void WriteSceneSave(string scene, List<string> killed = null, List<string> claimed = null)

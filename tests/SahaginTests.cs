@@ -49,6 +49,16 @@ public class SahaginTests : BossFightTest
     }
 
     [Fact]
+    public void AHitDuringTheTongueLashPausesItOnlyAMomentAndTheWalkGoesOn()
+    {
+        StartFight(new[] { 1f, 0f, 0f });
+        RunUntil(() => Anim == "attack_tongue");
+        Hit(Sahagin);
+        Assert.True(BossHealth.CurrentHealth < 100);
+        RunUntil(() => Sahagin.GetComponent<CorgiController>().enabled);
+    }
+
+    [Fact]
     public void TheMistWallRunsToTheNearerWallRaisesThreeMistsOneAfterAnotherAndTheLastOneEndsTheAttack()
     {
         StartFight(new[] { 0f, 1f, 0f });
