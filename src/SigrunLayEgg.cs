@@ -39,8 +39,8 @@ public class SigrunLayEgg : MonoBehaviour
         if (pendingBossDamage > 0)
         {
             // Damage from kills is summed in onKill and applied here in a single Damage call per
-            // frame.
-            boss.Monster.healthRef.Damage(pendingBossDamage, gameObject, bossMonsterFlickerDuration, bossMonsterFlickerDuration);
+            // frame, with no invincibility, so that every kill counts.
+            boss.Monster.healthRef.Damage(pendingBossDamage, gameObject, bossMonsterFlickerDuration, 0);
             pendingBossDamage = 0;
         }
     }

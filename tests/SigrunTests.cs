@@ -12,13 +12,13 @@ public class SigrunTests : BossFightTest
     static SigrunBehavior Sigrun => UnityEngine.Object.FindObjectOfType<SigrunBehavior>();
 
     /// <summary>
-    /// Loads the arena with three hatchlings in all, in one wave, and a flight of 0.5 s between waits, and starts the
-    /// fight past its intro.
+    /// Loads the arena with three hatchlings (or as many as given) in all, three a wave, and a flight of 0.5 s between
+    /// waits, and starts the fight past its intro.
     /// </summary>
-    void StartFight()
+    void StartFight(int hatchlings = 3)
     {
         Load(Scenes.SigrunArena);
-        Sigrun.totalMonsterNum = 3;
+        Sigrun.totalMonsterNum = hatchlings;
         Sigrun.minFlyTimes = Sigrun.maxFlyTimes = new List<float> { 0.5f, 0.5f };
         Sigrun.idleProbs = new List<float> { 0f, 0f };
         Trigger();
@@ -76,6 +76,25 @@ public class SigrunTests : BossFightTest
         Assert.Equal(new Vector2(3, 2), Sigrun.boxCollider2D.size);
         Assert.False(Sigrun.damageOnTouch.gameObject.activeSelf);
         Assert.False(Sigrun.lightRays.activeSelf);
+    }
+
+    [Fact]
+    public void TwoKillsWithinASecondBothTakeTheirShare()
+    {
+        // 2 HP a hatchling, so that one hit of the player kills it.
+        StartFight(500);
+        List<Monster> hatchlings = new List<Monster>();
+        for (int i = 0; i < 2; i++)
+        {
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<SigrunEgg>() != null);
+            SigrunEgg egg = UnityEngine.Object.FindObjectOfType<SigrunEgg>();
+            FrameLoop.SendMessage(egg.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+            hatchlings.Add(egg.Monster);
+        }
+        Hit(hatchlings[0], 0.5f);
+        Hit(hatchlings[1], 0.1f);
+        Assert.False(hatchlings[1].gameObject.activeSelf);
+        Assert.Equal(996, BossHealth.CurrentHealth);
     }
 
     [Fact]
