@@ -123,6 +123,7 @@ public class QueenBeeBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEven
         {
             boss.Monster.CharacterRef.Flip();
         }
+        StopSfx();
     }
 
     public void SetBossSequence(BossSequence sequence)
@@ -220,6 +221,8 @@ public class QueenBeeBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEven
         switch(currentState)
         {
             case BossState.WALK:
+                // The walk's buzz ends with it.
+                StopSfx();
                 // A roll at or below idleProbs idles. Example: 0.25 idles after a quarter of
                 // walks.
                 if (MathUtil.LessThanOrEqualTo(UnityEngine.Random.Range(0f, 1f), idleProbs[phase]))
@@ -360,6 +363,7 @@ public class QueenBeeBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEven
             // Check if the boss is dead
             if (MathUtil.LessThanOrEqualTo(damageEvent.CurrentHealth, 0))
             {
+                StopSfx();
                 PersistentSingleton<SoundManager>.Instance.PlaySound(boss.deathSfx, transform, false, 1, true);
                 if (currentState == BossState.ATTACK)
                 {

@@ -71,6 +71,23 @@ public class QueenBeeTests : BossFightTest
     }
 
     [Fact]
+    public void TheBuzzOfAWalkStopsWhenTheWalkEndsAndWhenTheQueenDies()
+    {
+        Fight(0, 1);
+        int Buzzing() => Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == queen.buzzSfx && s.isPlaying);
+        RunUntil(() => Buzzing() == 1);
+        RunUntil(() => Anim == "fly_attack");
+        Assert.Equal(0, Buzzing());
+
+        // Down to her last point, she dies of a hit in her next walk.
+        RunUntil(() => Buzzing() == 1);
+        BossHealth.CurrentHealth = 1;
+        Hit(queen, 0.1f);
+        Assert.Equal(0, BossHealth.CurrentHealth);
+        Assert.Equal(0, Buzzing());
+    }
+
+    [Fact]
     public void TheSwarmFillsUpWandersInItsBoxEmptiesWhenKilledAndAFullSwarmForcesTheSting()
     {
         Fight(0, 0);
