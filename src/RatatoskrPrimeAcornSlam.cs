@@ -204,6 +204,8 @@ public class RatatoskrPrimeAcornSlam : MonoBehaviour
             { 
                 postComplete = () => 
                 { 
+                    // A boss that an interrupt has taken off the wall stays down.
+                    if (!climb) { return; }
                     attackDone = true;
                     Descend();
                 }; 
@@ -260,6 +262,7 @@ public class RatatoskrPrimeAcornSlam : MonoBehaviour
 
         // Nudges the boss off the wall if interrupted while still on it.
         if (climb) { transform.position += new Vector3(wallFallOffset, 0, 0); }
+        climb = false;
 
         dustVFX.SetEmissionGrounded(false);
         em.enabled = false;

@@ -189,6 +189,26 @@ public class RatatoskrTests : BossFightTest
     }
 
     [Fact]
+    public void KilledDuringItsAcornRainThePrimeStaysWhereItFellWhileTheLastAcornsLand()
+    {
+        StartFight(Scenes.RatatoskrPrimeArena, PrimeOdds(2, 0, 1));
+        RunUntil(() => Object.FindObjectOfType<AcornBomb>() != null);
+        List<AcornBomb> acorns = Object.FindObjectsOfType<AcornBomb>().ToList();
+        // Down to its last point, it dies of a hit up the tree.
+        Prime.GetComponent<Health>().CurrentHealth = 1;
+        Hit(Prime, 0.1f);
+        RunUntil(() => Object.FindObjectOfType<DialogueWindow>() != null);
+        Assert.Equal("The tree... is yours...", Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
+        Vector3 fellAt = Prime.transform.position;
+        bool facingRight = Prime.GetComponent<Character>().IsFacingRight;
+
+        RunUntil(() => acorns.All(acorn => !acorn.gameObject.activeSelf));
+        Run(2f);
+        Assert.Equal(fellAt, Prime.transform.position);
+        Assert.Equal(facingRight, Prime.GetComponent<Character>().IsFacingRight);
+    }
+
+    [Fact]
     public void ThePrimesWalkSoundPlaysOnceAStepAfterManyWalks()
     {
         StartFight(Scenes.RatatoskrPrimeArena, PrimeOdds(2, 2, 2, 1));
