@@ -6,6 +6,7 @@ using Xunit;
 public class QueenBeeTests : BossFightTest
 {
     QueenBeeBehavior queen;
+    int Buzzing => Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == queen.buzzSfx && s.isPlaying);
     GameObject StageBlock => ((QueenBeeSequence)CGSingleton<BossSequence>.Instance).stageBlock;
     QueenBeeSwarmMover Mover => queen.GetComponent<QueenBeeSwarm>().swarmMover;
 
@@ -74,17 +75,16 @@ public class QueenBeeTests : BossFightTest
     public void TheBuzzOfAWalkStopsWhenTheWalkEndsAndWhenTheQueenDies()
     {
         Fight(0, 1);
-        int Buzzing() => Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == queen.buzzSfx && s.isPlaying);
-        RunUntil(() => Buzzing() == 1);
+        RunUntil(() => Buzzing == 1);
         RunUntil(() => Anim == "fly_attack");
-        Assert.Equal(0, Buzzing());
+        Assert.Equal(0, Buzzing);
 
         // Down to her last point, she dies of a hit in her next walk.
-        RunUntil(() => Buzzing() == 1);
+        RunUntil(() => Buzzing == 1);
         BossHealth.CurrentHealth = 1;
         Hit(queen, 0.1f);
         Assert.Equal(0, BossHealth.CurrentHealth);
-        Assert.Equal(0, Buzzing());
+        Assert.Equal(0, Buzzing);
     }
 
     [Fact]
@@ -135,6 +135,7 @@ public class QueenBeeTests : BossFightTest
         Fight(0, 0);
         RunUntil(() => Mover.bebes.Count == 3);
         BossHealth.Damage(300, Player.gameObject, 0, 0);
+        RunUntil(() => Buzzing == 1);
         KillPlayerWith(Mover.bebes[0].GetComponentInChildren<MonsterDamageOnTouch>());
         Run(1.1f);
         Assert.False(queen.enabled);
@@ -142,6 +143,7 @@ public class QueenBeeTests : BossFightTest
         Assert.Equal(400, BossHealth.CurrentHealth);
         Assert.Equal(new Vector3(14, -4, 0), queen.transform.position);
         Assert.Empty(Mover.bebes);
+        Assert.Equal(0, Buzzing);
 
         Trigger();
         Assert.False(UI.GetComponentInChildren<DialogueWindow>(true).gameObject.activeSelf);
