@@ -133,6 +133,12 @@ public class PauseWindow : MonoBehaviour
                 ((EvoUIManager)GUIManager.Instance).PlayCancelSfx();
                 // Sends the engine UnPause event rather than turning this object off directly.
                 MMEventManager.TriggerEvent(new CorgiEngineEvent(CorgiEngineEventTypes.UnPause));
+                if (pauseButton.State.CurrentState == MMInput.ButtonStates.ButtonDown)
+                {
+                    // The press is spent here, or the player's pause ability, which has the input back within this
+                    // frame, pauses again.
+                    pauseButton.State.ChangeState(MMInput.ButtonStates.ButtonPressed);
+                }
             }
         }
     }

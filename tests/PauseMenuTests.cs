@@ -67,6 +67,16 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
+    public void PauseAgainClosesTheMenu()
+    {
+        PauseWindow window = Pause();
+        Press("Pause");
+        Assert.False(window.gameObject.activeSelf);
+        Assert.False(GameManager.Instance.Paused);
+        Assert.NotNull(player.GetComponent<Character>().LinkedInputManager);
+    }
+
+    [Fact]
     public void EachTabShowsItsPanelAloneAndHighlightsItself()
     {
         PauseWindow window = Pause();
