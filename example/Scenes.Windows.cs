@@ -48,10 +48,12 @@ public static partial class Scenes
         travel.texts = new List<Text>();
         foreach (string scene in travel.sceneNames)
         {
-            Button button = Add<Button>(scene, travel.transform);
+            int index = travel.buttons.Count;
+            Button button = UIButton(scene, travel.transform, () => travel.LoadScene(index));
             travel.buttons.Add(button);
             travel.texts.Add(Add<Text>("Label", button.transform));
         }
+        UIButton("Close", travel.transform, travel.HideWindow);
         travel.gameObject.SetActive(false);
         ui.travelWindow = travel;
 
@@ -85,16 +87,17 @@ public static partial class Scenes
             selector.partLabel = Add<Text>("Part", selector.transform);
             selector.dnaNameLabel = Add<Text>("DnaName", selector.transform);
             selector.dnaCostLabel = Add<Text>("DnaCost", selector.transform);
-            selector.button = Add<Button>("Button", selector.transform);
+            int index = window.selectors.Count;
+            selector.button = UIButton("Button", selector.transform, () => window.NextChoice(index));
             selector.dnaIcon = Child("Icon", selector.button.transform);
             window.selectors.Add(selector);
             window.partImages.Add(Add<Image>(type + "Image", window.transform));
         }
-        window.evolveButton = Add<Button>("Evolve", window.transform);
-        window.closeButton = Add<Button>("Close", window.transform);
-        window.acceptButton = Add<Button>("Accept", window.transform);
+        window.evolveButton = UIButton("Evolve", window.transform, window.PreviewEvolve);
+        window.closeButton = UIButton("Close", window.transform, window.OnCloseButtonClicked);
+        window.acceptButton = UIButton("Accept", window.transform, window.AcceptEvolve);
         window.acceptButton.gameObject.SetActive(false);
-        window.devolveButton = Add<Button>("Revert", window.transform);
+        window.devolveButton = UIButton("Revert", window.transform, window.RevertEvolve);
         window.devolveButton.gameObject.SetActive(false);
         window.vfxPrefab = FrameLoop.CreatePrefab("EvolveVFX");
 

@@ -228,9 +228,9 @@ public class EvolveWindow : MonoBehaviour
 		{
 			player.Library.MarkAsEquipped(bodyPart.Value.itemCode);
 		}
-		player.SavePlayer();
 
 		player.SubtractEvoPoint(totalCost);
+		player.SavePlayer();
 		evoPointLabel.text = player.evolvePoints.ToString();
 		
 		((EvoUIManager)EvoUIManager.Instance).HideEvolveWindow();

@@ -26,13 +26,13 @@ public class WindowTests : GameTest
         EvolveWindow window = UI.evolveWindow;
         foreach (BodyPartType type in woodland)
         {
-            window.NextChoice(window.selectors.FindIndex(s => s.type == type));
+            window.selectors.Find(s => s.type == type).button.onClick.Invoke();
         }
         return window;
     }
 
     [Fact]
-    public void TheShrineListsOwnedDnaPerPartAndEvolvesWithEnoughPoints()
+    public void TheShrineListsOwnedDnaPerPartAndEvolvesWithEnoughPointsAndSavesAfterTheCost()
     {
         EvolveWindow window = OpenShrine(100);
         EvolvePartSelector legs = window.selectors.Find(s => s.type == BodyPartType.LEG);
@@ -44,13 +44,13 @@ public class WindowTests : GameTest
         Assert.Equal("100", window.evoPointLabel.text);
 
         // Woodland has legs but no head: the head's choice wraps back to Grassland.
-        window.NextChoice(window.selectors.IndexOf(legs));
-        window.NextChoice(window.selectors.IndexOf(head));
+        legs.button.onClick.Invoke();
+        head.button.onClick.Invoke();
         Assert.Equal(new[] { "Woodland", "8" }, new[] { legs.dnaNameLabel.text, legs.dnaCostLabel.text });
         Assert.Equal("Grassland", head.dnaNameLabel.text);
         Assert.Equal("43", window.totalCostLabel.text);
 
-        window.PreviewEvolve();
+        window.evolveButton.onClick.Invoke();
         Assert.True(Played(UI.progressSfx));
         Run(2.3f);
         Assert.Equal("leg2", Player.Monster.parts[BodyPartSlot.FRONT_LEG].itemCode);
@@ -59,23 +59,24 @@ public class WindowTests : GameTest
         Run(2.8f);
         Assert.True(window.acceptButton.gameObject.activeSelf);
 
-        window.AcceptEvolve();
+        window.acceptButton.onClick.Invoke();
         Assert.Equal(57, Player.evolvePoints);
         Assert.False(window.gameObject.activeSelf);
-        Assert.Contains("leg2", File.ReadAllText(SaveFile(SaveManager.SAVE_FILENAME)));
+        SaveData saved = JsonUtility.FromJson<SaveData>(File.ReadAllText(SaveFile(SaveManager.SAVE_FILENAME)));
+        Assert.Equal(("leg2", 57), (saved.partCodes[1], saved.playerEvoPoint));
         Assert.Contains("leg2", Player.Library.partsEquipped);
     }
 
     [Fact]
-    public void RevertingCostsHalfAndBringsTheOldPartsBackAndTooFewPointsOnlyBeeps()
+    public void RevertingCostsHalfAndBringsTheOldPartsBackTooFewPointsOnlyBeepAndCloseLeaves()
     {
         EvolveWindow window = OpenShrine(100, BodyPartType.LEG, BodyPartType.WING);
-        window.PreviewEvolve();
+        window.evolveButton.onClick.Invoke();
         Run(5.1f);
         Assert.Equal("wing1", Player.Monster.parts[BodyPartSlot.FRONT_WING].itemCode);
 
         // A cost of 46 takes 23 at once; the old parts and their DNA come back 0.2 s later.
-        window.RevertEvolve();
+        window.devolveButton.onClick.Invoke();
         Assert.Equal(77, Player.evolvePoints);
         Run(0.3f);
         Assert.Equal("leg1", Player.Monster.parts[BodyPartSlot.FRONT_LEG].itemCode);
@@ -85,13 +86,17 @@ public class WindowTests : GameTest
         Assert.True(window.selectorsParent.gameObject.activeSelf);
 
         Player.evolvePoints = 45;
-        window.PreviewEvolve();
+        window.evolveButton.onClick.Invoke();
         Assert.True(Played(UI.errorSfx));
         Assert.False(Played(UI.progressSfx));
         Assert.True(window.selectorsParent.gameObject.activeSelf);
         Run(2.5f);
         Assert.Equal("leg1", Player.Monster.parts[BodyPartSlot.FRONT_LEG].itemCode);
         Assert.Equal(45, Player.evolvePoints);
+
+        window.closeButton.onClick.Invoke();
+        Assert.False(window.gameObject.activeSelf);
+        Assert.True(UI.HUD.activeSelf);
     }
 
     [Fact]
@@ -99,7 +104,7 @@ public class WindowTests : GameTest
     {
         EvolveWindow window = OpenShrine(100, BodyPartType.LEG, BodyPartType.EARS, BodyPartType.MOUTH, BodyPartType.WING);
         StatPanel stats = window.statPanel;
-        window.PreviewEvolve();
+        window.evolveButton.onClick.Invoke();
         Run(2.6f);
         Assert.True(stats.gameObject.activeSelf);
         Assert.Equal(0.12f, stats.hpSlider.value, 3);
@@ -151,7 +156,10 @@ public class WindowTests : GameTest
         Assert.Equal(new[] { true, false }, travel.buttons.Select(b => b.interactable));
         Assert.Same(travel.buttons[0].gameObject, EventSystem.current.currentSelectedGameObject);
 
-        travel.LoadScene(0);
+        travel.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
+        Assert.False(travel.gameObject.activeSelf);
+        Interact<TravelShrine>();
+        travel.buttons[0].onClick.Invoke();
         PointsOfEntryStorage entry = GameManager.Instance.PointsOfEntry.Single();
         Assert.Equal(("Level0", 0, Character.FacingDirections.Right), (entry.LevelName, entry.PointOfEntryIndex, entry.FacingDirection));
         Run(0.5f);
