@@ -31,7 +31,7 @@ public static partial class Scenes
         pause.msgConfirmText = UI<Text>("ConfirmText", pause.exitPanel.transform);
         pause.confirmExitButton = UIButton("YesButton", pause.exitPanel.transform, pause.LoadTitleScreen);
         pause.exitYesLabel = UI<Text>("Label", pause.confirmExitButton.transform);
-        pause.exitNoLabel = UI<Text>("Label", UI<Button>("NoButton", pause.exitPanel.transform).transform);
+        pause.exitNoLabel = UI<Text>("Label", UIButton("NoButton", pause.exitPanel.transform, pause.OnUnpauseButtonClicked).transform);
         pause.gameObject.SetActive(false);
     }
 
@@ -67,7 +67,7 @@ public static partial class Scenes
 
         // The row template, the first row of the content; the shop clones it for each part on sale.
         var row = UI<PartShopButton>("PartRow", shop.scroller.mContent);
-        row.gameObject.AddComponent<Button>();
+        row.gameObject.AddComponent<Button>().onClick.AddListener(row.Evolve);
         row.evolvePanel = panel;
         row.scroller = shop.scroller;
         row.partName = UI<Text>("Name", row.transform);

@@ -61,7 +61,7 @@ public class PauseMenuTests : GameTest
         // Paused again, the unpause button closes it too.
         window = Pause();
         Assert.True(window.gameObject.activeSelf);
-        window.OnUnpauseButtonClicked();
+        window.transform.Find("UnpauseButton").GetComponent<Button>().onClick.Invoke();
         Assert.False(window.gameObject.activeSelf);
         Assert.False(GameManager.Instance.Paused);
     }
@@ -150,13 +150,13 @@ public class PauseMenuTests : GameTest
         Assert.Equal(0f, panel.partShop.scroller.mScrollRect.verticalNormalizedPosition);
 
         player.evolvePoints = 7;
-        rows[1].Evolve();
+        rows[1].Button.onClick.Invoke();
         Assert.Equal(1, Played("Error"));
         Assert.Equal(7, player.evolvePoints);
         Assert.True(panel.partShop.gameObject.activeSelf);
 
         player.evolvePoints = 20;
-        rows[1].Evolve();
+        rows[1].Button.onClick.Invoke();
         Assert.Equal(1, Played("Purchase"));
         Assert.Equal("12", panel.evoPointsValue.text);
         Assert.False(panel.gameObject.activeSelf);
@@ -202,9 +202,15 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
-    public void ExitToTitleSavesUnpausesAndLoadsTheTitleAfterTheFade()
+    public void ExitToTitleSavesUnpausesAndLoadsTheTitleAfterTheFadeAndNoClosesTheMenu()
     {
         PauseWindow window = Pause();
+        window.exitButton.onClick.Invoke();
+        window.exitPanel.transform.Find("NoButton").GetComponent<Button>().onClick.Invoke();
+        Assert.False(window.gameObject.activeSelf);
+        Assert.False(GameManager.Instance.Paused);
+
+        Pause();
         player.evolvePoints = 42;
         SaveManager.Instance.SavePlayer(player);
         window.exitButton.onClick.Invoke();

@@ -96,6 +96,8 @@ namespace UnityEngine
                     return map.TryGetValue(o, out Object copy) ? copy : o;
                 case string _:
                     return value;
+                case Events.UnityEvent unityEvent:
+                    return unityEvent.Copy(map);
                 case Array array:
                     var newArray = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (int i = 0; i < array.Length; i++)
