@@ -202,6 +202,18 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
+    public void WithAControllerConnectedTheControlsHelpShowsTheControllerPage()
+    {
+        FrameLoop.ConnectJoystick("Gamepad");
+        PauseWindow window = Pause();
+        window.settingsButton.onClick.Invoke();
+        window.settingsPanel.controlButton.onClick.Invoke();
+        InstructionsWindow help = window.settingsPanel.instructionsPanel.GetComponent<InstructionsWindow>();
+        Assert.True(help.controllerModePanels[0].gameObject.activeSelf);
+        Assert.False(help.keyboardModePanels[0].gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ExitToTitleSavesUnpausesAndLoadsTheTitleAfterTheFadeAndNoClosesTheMenu()
     {
         PauseWindow window = Pause();

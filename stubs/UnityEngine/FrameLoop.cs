@@ -130,6 +130,12 @@ namespace UnityEngine
             Input.SetAxis(axisName, value);
         }
 
+        /// <summary>Connects a controller of that name, which Input.GetJoystickNames lists until Reset.</summary>
+        public static void ConnectJoystick(string name)
+        {
+            Input.ConnectJoystick(name);
+        }
+
         /// <summary>Sends a message with its argument to every behaviour of the game object, as the engine does for a trigger or collision.</summary>
         public static void SendMessage(GameObject target, string message, object argument)
         {

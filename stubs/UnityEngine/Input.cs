@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input: keys (mouse buttons among them), buttons and axes hold the states that the host sets through FrameLoop; a press is "down"
-// during the first frame after it.
+// Stand-in for UnityEngine.Input: keys (mouse buttons among them), buttons, axes and connected joysticks hold the states that the host sets through
+// FrameLoop; a press is "down" during the first frame after it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,6 +22,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> pressedFrame = new Dictionary<string, int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly List<string> joysticks = new List<string>();
 
         internal static void SetHeld(string control, bool held)
         {
@@ -40,10 +41,16 @@ namespace UnityEngine
             axes[axisName] = value;
         }
 
+        internal static void ConnectJoystick(string name)
+        {
+            joysticks.Add(name);
+        }
+
         internal static void Clear()
         {
             pressedFrame.Clear();
             axes.Clear();
+            joysticks.Clear();
         }
 
         static bool Held(string control)
@@ -75,7 +82,7 @@ namespace UnityEngine
 
         public static string[] GetJoystickNames()
         {
-            return new string[0];
+            return joysticks.ToArray();
         }
     }
 }
