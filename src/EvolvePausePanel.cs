@@ -348,6 +348,8 @@ public class EvolvePausePanel : MonoBehaviour
         // refresh.
         int healthUpdate = playerHealth.MaximumHealth - (int)(playerHealth.MaximumHealth * prevHealthPercentage);
         playerHealth.GetHealth(-healthUpdate, this.gameObject);
+        // The new parts go into the save data, as the points already have.
+        CGSingleton<SaveManager>.Instance.SavePlayer(player);
         Init(player);
     }
 

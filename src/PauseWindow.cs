@@ -233,6 +233,7 @@ public class PauseWindow : MonoBehaviour
     }
     public void ShowStatPanel()
     {
+        statPanel.UpdateStats(player, false);
         UnhighlightButton(evolveButton);
         HighlightButton(statButton);
         UnhighlightButton(settingsButton);

@@ -59,6 +59,11 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
         SaveManager saveManager = CGSingleton<SaveManager>.Instance;
         saveManager.LoadPlayer(this);
         RefreshParts();
+        // The library names the parts the player wears.
+        foreach (KeyValuePair<BodyPartSlot, BodyPart> part in monster.parts)
+        {
+            library.MarkAsEquipped(part.Value.itemCode);
+        }
         saveManager.LoadPlayerPartDna(this);
         saveManager.LoadPlayerHealth(this);
     }

@@ -24,6 +24,21 @@ public class PauseMenuTests : GameTest
         return Object.FindObjectOfType<PauseWindow>();
     }
 
+    /// <summary>Pauses a saved game with the Woodland DNA and 20 points, and buys the Hoof legs in the leg shop.</summary>
+    PauseWindow QuickEvolveToHoof()
+    {
+        Load(Scenes.Level0);
+        player = EvoManager.Instance.player;
+        player.AddDna("1-0");
+        player.evolvePoints = 20;
+        player.SavePlayer();
+        PauseWindow window = Pause();
+        window.evolvePanel.legsButton.onClick.Invoke();
+        window.evolvePanel.partShop.GetComponentsInChildren<PartShopButton>()[1].Button.onClick.Invoke();
+        Run(1.1f);
+        return window;
+    }
+
     static int Played(string clip)
     {
         return Object.FindObjectsOfType<AudioSource>().Count(s => s.clip != null && s.clip.name == clip);
@@ -172,6 +187,14 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
+    public void AfterAQuickEvolveTheStatTabShowsTheNewStats()
+    {
+        PauseWindow window = QuickEvolveToHoof();
+        window.statButton.onClick.Invoke();
+        Assert.Equal(8, window.statPanel.speedFillSlot.Count);
+    }
+
+    [Fact]
     public void SettingsChangeTheVolumesAndTheControlsHelpClosesOnEscape()
     {
         PauseWindow window = Pause();
@@ -214,20 +237,19 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
-    public void ExitToTitleSavesUnpausesAndLoadsTheTitleAfterTheFadeAndNoClosesTheMenu()
+    public void ExitToTitleSavesAQuickEvolveUnpausesAndLoadsTheTitleAfterTheFadeAndNoClosesTheMenu()
     {
-        PauseWindow window = Pause();
+        PauseWindow window = QuickEvolveToHoof();
         window.exitButton.onClick.Invoke();
         window.exitPanel.transform.Find("NoButton").GetComponent<Button>().onClick.Invoke();
         Assert.False(window.gameObject.activeSelf);
         Assert.False(GameManager.Instance.Paused);
 
         Pause();
-        player.evolvePoints = 42;
-        SaveManager.Instance.SavePlayer(player);
         window.exitButton.onClick.Invoke();
         window.confirmExitButton.onClick.Invoke();
-        Assert.Equal(42, JsonUtility.FromJson<SaveData>(File.ReadAllText(SaveFile(SaveManager.SAVE_FILENAME))).playerEvoPoint);
+        SaveData saved = JsonUtility.FromJson<SaveData>(File.ReadAllText(SaveFile(SaveManager.SAVE_FILENAME)));
+        Assert.Equal(("leg2", 12), (saved.partCodes[1], saved.playerEvoPoint));
         Assert.False(GameManager.Instance.Paused);
         Assert.False(window.gameObject.activeSelf);
         Run(1.4f);

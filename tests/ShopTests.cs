@@ -109,17 +109,28 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void ThePartLibraryNamesEquippedPartsPerTypeAndDnaAndHidesTheRest()
+    public void ThePartLibraryNamesTheWornPartsPerTypeAndDnaAndHidesTheRestAlsoAfterALoad()
     {
+        string[] expected = { "", "Grassland", "• Claw", "Woodland", "• ????", "", "Grassland", "• Paw", "Woodland", "• ????" };
         Load(Scenes.Level0);
         Player.AddDna("1-0");
-        Player.Library.MarkAsEquipped("arm1");
+        Assert.Equal(expected, LibraryLines());
+        Player.SavePlayer();
+        Load(Scenes.Level0);
+        Assert.Equal(expected, LibraryLines());
+    }
+
+    /// <summary>The part library's lines on the pause menu's stat page, shown twice over.</summary>
+    static string[] LibraryLines()
+    {
+        Press("Pause");
         PauseWindow pause = UI.PauseScreen.GetComponent<PauseWindow>();
         pause.statButton.onClick.Invoke();
         pause.statButton.onClick.Invoke();
         Transform library = pause.statPanel.transform.Find("PartLibrary");
         string[] lines = library.GetComponentsInChildren<Text>(true).OrderBy(t => t.transform.GetSiblingIndex()).Select(t => t.text.Trim()).ToArray();
-        Assert.Equal(new[] { "", "Grassland", "• Claw", "Woodland", "• ????", "", "Grassland", "• ????", "Woodland", "• ????" }, lines);
+        Press("Pause");
+        return lines;
     }
 
     [Fact]
