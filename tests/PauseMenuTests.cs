@@ -24,6 +24,21 @@ public class PauseMenuTests : GameTest
         return Object.FindObjectOfType<PauseWindow>();
     }
 
+    /// <summary>Pauses a saved game with the Woodland DNA and 20 points, and buys the Hoof legs in the leg shop.</summary>
+    PauseWindow QuickEvolveToHoof()
+    {
+        Load(Scenes.Level0);
+        player = EvoManager.Instance.player;
+        player.AddDna("1-0");
+        player.evolvePoints = 20;
+        player.SavePlayer();
+        PauseWindow window = Pause();
+        window.evolvePanel.legsButton.onClick.Invoke();
+        window.evolvePanel.partShop.GetComponentsInChildren<PartShopButton>()[1].Button.onClick.Invoke();
+        Run(1.1f);
+        return window;
+    }
+
     static int Played(string clip)
     {
         return Object.FindObjectsOfType<AudioSource>().Count(s => s.clip != null && s.clip.name == clip);
@@ -61,9 +76,19 @@ public class PauseMenuTests : GameTest
         // Paused again, the unpause button closes it too.
         window = Pause();
         Assert.True(window.gameObject.activeSelf);
-        window.OnUnpauseButtonClicked();
+        window.transform.Find("UnpauseButton").GetComponent<Button>().onClick.Invoke();
         Assert.False(window.gameObject.activeSelf);
         Assert.False(GameManager.Instance.Paused);
+    }
+
+    [Fact]
+    public void PauseAgainClosesTheMenu()
+    {
+        PauseWindow window = Pause();
+        Press("Pause");
+        Assert.False(window.gameObject.activeSelf);
+        Assert.False(GameManager.Instance.Paused);
+        Assert.NotNull(player.GetComponent<Character>().LinkedInputManager);
     }
 
     [Fact]
@@ -140,13 +165,13 @@ public class PauseMenuTests : GameTest
         Assert.Equal(0f, panel.partShop.scroller.mScrollRect.verticalNormalizedPosition);
 
         player.evolvePoints = 7;
-        rows[1].Evolve();
+        rows[1].Button.onClick.Invoke();
         Assert.Equal(1, Played("Error"));
         Assert.Equal(7, player.evolvePoints);
         Assert.True(panel.partShop.gameObject.activeSelf);
 
         player.evolvePoints = 20;
-        rows[1].Evolve();
+        rows[1].Button.onClick.Invoke();
         Assert.Equal(1, Played("Purchase"));
         Assert.Equal("12", panel.evoPointsValue.text);
         Assert.False(panel.gameObject.activeSelf);
@@ -159,6 +184,14 @@ public class PauseMenuTests : GameTest
         Assert.True(panel.partShop.gameObject.activeSelf);
         Assert.Equal("Hoof", panel.legsPartLabel.text);
         Assert.Equal("Hoof", panel.partShop.GetComponentsInChildren<PartShopButton>()[0].partName.text);
+    }
+
+    [Fact]
+    public void AfterAQuickEvolveTheStatTabShowsTheNewStats()
+    {
+        PauseWindow window = QuickEvolveToHoof();
+        window.statButton.onClick.Invoke();
+        Assert.Equal(8, window.statPanel.speedFillSlot.Count);
     }
 
     [Fact]
@@ -192,14 +225,31 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
-    public void ExitToTitleSavesUnpausesAndLoadsTheTitleAfterTheFade()
+    public void WithAControllerConnectedTheControlsHelpShowsTheControllerPage()
     {
+        FrameLoop.ConnectJoystick("Gamepad");
         PauseWindow window = Pause();
-        player.evolvePoints = 42;
-        SaveManager.Instance.SavePlayer(player);
+        window.settingsButton.onClick.Invoke();
+        window.settingsPanel.controlButton.onClick.Invoke();
+        InstructionsWindow help = window.settingsPanel.instructionsPanel.GetComponent<InstructionsWindow>();
+        Assert.True(help.controllerModePanels[0].gameObject.activeSelf);
+        Assert.False(help.keyboardModePanels[0].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ExitToTitleSavesAQuickEvolveUnpausesAndLoadsTheTitleAfterTheFadeAndNoClosesTheMenu()
+    {
+        PauseWindow window = QuickEvolveToHoof();
+        window.exitButton.onClick.Invoke();
+        window.exitPanel.transform.Find("NoButton").GetComponent<Button>().onClick.Invoke();
+        Assert.False(window.gameObject.activeSelf);
+        Assert.False(GameManager.Instance.Paused);
+
+        Pause();
         window.exitButton.onClick.Invoke();
         window.confirmExitButton.onClick.Invoke();
-        Assert.Equal(42, JsonUtility.FromJson<SaveData>(File.ReadAllText(SaveFile(SaveManager.SAVE_FILENAME))).playerEvoPoint);
+        SaveData saved = JsonUtility.FromJson<SaveData>(File.ReadAllText(SaveFile(SaveManager.SAVE_FILENAME)));
+        Assert.Equal(("leg2", 12), (saved.partCodes[1], saved.playerEvoPoint));
         Assert.False(GameManager.Instance.Paused);
         Assert.False(window.gameObject.activeSelf);
         Run(1.4f);
