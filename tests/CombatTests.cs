@@ -99,6 +99,29 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void AfterAJumpAndAnAttackThatHitsInTheAirThePlayerLandsAndJumpsAgain()
+    {
+        LoadLevelWithEnemy();
+        Player player = EvoManager.Instance.player;
+        CorgiController controller = player.Monster.ControllerRef;
+        Collider2D area = player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().GetComponent<Collider2D>();
+
+        Press("Jump");
+        FrameLoop.SetButton("Shoot", true);
+        Run(0.05f);
+        FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", enemy.GetComponent<Collider2D>());
+        FrameLoop.SetButton("Shoot", false);
+        Run(0.8f);
+        Assert.False(controller.State.IsGrounded);
+        Assert.Equal(CharacterStates.MovementStates.Idle, player.Monster.CharacterRef.MovementState.CurrentState);
+
+        Run(1f);
+        Assert.True(controller.State.IsGrounded);
+        Press("Jump");
+        Assert.True(player.transform.position.y > 0.5f);
+    }
+
+    [Fact]
     public void AHitPauseCutShortByLeavingTheLevelWorksAgainInTheNextLevel()
     {
         Load(Scenes.Level0);

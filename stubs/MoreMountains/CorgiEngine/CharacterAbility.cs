@@ -99,9 +99,12 @@ namespace MoreMountains.CorgiEngine
 
         public override void ProcessAbility()
         {
-            if (_controller.State.IsGrounded && _controller.Speed.y <= 0f && _movement.CurrentState == CharacterStates.MovementStates.Jumping)
+            if (_controller.State.IsGrounded && _controller.Speed.y <= 0f)
             {
-                _movement.ChangeState(CharacterStates.MovementStates.Idle);
+                if (_movement.CurrentState == CharacterStates.MovementStates.Jumping)
+                {
+                    _movement.ChangeState(CharacterStates.MovementStates.Idle);
+                }
                 ResetNumberOfJumps();
             }
         }
