@@ -196,27 +196,27 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
-    public void TheTorsoTiltKeepsArmsWithoutTouchBonesAndGivesUpOnAnArmThatNeverReaches()
+    public void TheTorsoTiltBringsTheArmDownToTheGroundAndGivesUpOnAnArmThatNeverReaches()
     {
         LoadLevel();
         TorsoTilt tilt = player.GetComponent<TorsoTilt>();
-        int calls = 0;
-        tilt.InvokeTilt(() => calls++);
-        Run(0.1f);
-        Assert.Equal(1, calls);
+        var arm = tilt.goArm.GetComponent<SkeletonAnimation>();
+        PressKey(KeyCode.T);
+        Run(0.5f);
         Assert.False(tilt.ReplaceArm);
         Assert.False(tilt.IsBusy);
-        Assert.Equal(0, tilt.goTorso.transform.localEulerAngles.z);
+        Assert.InRange(tilt.goTorso.transform.localEulerAngles.z, 1f, 60f);
+        Assert.InRange(arm.Skeleton.FindBone("GroundTouch").GetWorldPosition(arm.transform).y - tilt.goLeg.transform.position.y, -0.015f, 0.015f);
 
-        // An arm whose ground point is above the legs: the torso tilts, the point only rises, and the arm is given up.
-        var arm = tilt.goArm.GetComponent<SkeletonAnimation>();
+        // An arm whose ground point is far below the legs: the torso tilts back 60 degrees, the point stays under the ground,
+        // and the arm is given up.
         arm.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/arm_long");
         arm.Initialize(true);
-        FrameLoop.SetKey(KeyCode.T, true);
+        int calls = 0;
+        tilt.InvokeTilt(() => calls++);
         Run(0.3f);
-        FrameLoop.SetKey(KeyCode.T, false);
         Assert.True(tilt.IsBusy);
-        Assert.InRange(tilt.goTorso.transform.localEulerAngles.z, 5f, 60f);
+        Assert.InRange(tilt.goTorso.transform.localEulerAngles.z, 300f, 355f);
         Run(1.5f);
         Assert.True(tilt.ReplaceArm);
         Assert.False(tilt.IsBusy);

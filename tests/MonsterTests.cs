@@ -44,7 +44,8 @@ public class MonsterTests : GameTest
         Run(0.5f);
         Assert.Equal("tL", monster.torso.itemCode);
         Assert.Equal("leg2", monster.parts[BodyPartSlot.FRONT_LEG].itemCode);
-        Assert.Equal(0f, monster.torso.transform.localEulerAngles.z, 1);
+        // Quad arms shorter than the legs tilt the torso forward, toward the ground.
+        Assert.InRange(monster.torso.transform.localEulerAngles.z, 1f, 60f);
 
         // A forced torso wins over the parts' sizes.
         monster.forcedTorsoCode = "tT";
