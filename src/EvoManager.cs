@@ -60,7 +60,7 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
     protected List<Rigidbody2D> projectiles;
     protected Dictionary<int, Vector2> prevProjectileVelocities;
     protected Dictionary<int, float> prevProjectileAngularVelocities;
-    protected List<string> tweenIds;
+    protected List<string> tweenIds = new List<string>();
     protected List<ParticleSystem> particles;
     protected bool prevCamControllerEnabled;
 

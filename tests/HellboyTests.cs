@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -33,6 +35,17 @@ public class HellboyTests : BossFightTest
         FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
         FrameLoop.SetButton("Shoot", false);
         Run(1f);
+    }
+
+    [Fact]
+    public void TheArenaLoadsWithoutErrors()
+    {
+        TextWriter stderr = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(log);
+        Load(Scenes.HellboyArena);
+        Console.SetError(stderr);
+        Assert.Equal("", log.ToString());
     }
 
     [Fact]
