@@ -53,8 +53,8 @@ public static partial class Scenes
 
     /// <summary>
     /// The fight of a boss: its sequence T, with the intro dialogue (the boss's name, then its lines) and the music of
-    /// the fight and of after it, and the trigger at triggerPos that starts it. The sequence is made first, as the
-    /// trigger finds it when it comes on.
+    /// the fight and of after it, and the trigger at triggerPos that starts it, under the sequence, which switches it off
+    /// with itself once the boss is beaten. The sequence is made first, as the trigger finds it when it comes on.
     /// </summary>
     static T BossFight<T>(Boss boss, DialogueWindow window, Vector3 triggerPos, string nameKey, params string[] lineKeys) where T : BossSequence
     {
@@ -66,7 +66,9 @@ public static partial class Scenes
         sequence.bossBgmPlayer.bgm = new AudioClip { name = "BossBgm", length = 60f };
         sequence.postBattleBgmPlayer = Add<BgmPlayer>("PostBattleBgm", go.transform);
         sequence.postBattleBgmPlayer.bgm = new AudioClip { name = "StageBgm", length = 60f };
-        Zone<BossTrigger>("BossTrigger", triggerPos, false).AutoActivation = true;
+        BossTrigger trigger = Zone<BossTrigger>("BossTrigger", triggerPos, false);
+        trigger.AutoActivation = true;
+        trigger.transform.parent = go.transform;
         return sequence;
     }
 

@@ -43,8 +43,8 @@ public abstract class BossFightTest : GameTest
     }
 
     /// <summary>
-    /// Loads the arena with its boss killed in the level's save: the sequence, the boss, the stage block and the bar
-    /// stay off.
+    /// Loads the arena with its boss killed in the level's save: the sequence with its trigger, the boss, the stage block
+    /// and the bar stay off.
     /// </summary>
     protected void LoadBeaten(string scene, string enemyCode, Func<GameObject> stageBlock)
     {
@@ -52,6 +52,7 @@ public abstract class BossFightTest : GameTest
         Load(scene);
         BossSequence sequence = CGSingleton<BossSequence>.Instance;
         Assert.False(sequence.gameObject.activeSelf);
+        Assert.Null(Find("BossTrigger"));
         Assert.False(sequence.boss.gameObject.activeSelf);
         Assert.False(stageBlock().activeSelf);
         Assert.False(UI.bossHealthBar.gameObject.activeSelf);

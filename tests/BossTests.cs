@@ -220,6 +220,7 @@ public class BossTests : BossFightTest
         Assert.Null(Rose);
         Assert.Null(Object.FindObjectOfType<DesertRoseSequence>());
         Assert.Null(Find("StageBlock"));
+        Assert.Null(Find("BossTrigger"));
         Assert.False(UI.bossHealthBar.gameObject.activeSelf);
     }
 
