@@ -53,8 +53,9 @@ public static partial class Scenes
 
     /// <summary>
     /// The fight of a boss: its sequence T, with the intro dialogue (the boss's name, then its lines) and the music of
-    /// the fight and of after it, and the trigger at triggerPos that starts it, under the sequence, which switches it off
-    /// with itself once the boss is beaten. The sequence is made first, as the trigger finds it when it comes on.
+    /// the fight and of after it (players of their own, which play on once the sequence is off), and the trigger at
+    /// triggerPos that starts it, under the sequence, which switches it off with itself once the boss is beaten. The
+    /// sequence is made first, as the trigger finds it when it comes on.
     /// </summary>
     static T BossFight<T>(Boss boss, DialogueWindow window, Vector3 triggerPos, string nameKey, params string[] lineKeys) where T : BossSequence
     {
@@ -62,9 +63,9 @@ public static partial class Scenes
         Dialogue(go, window, nameKey, lineKeys);
         T sequence = go.AddComponent<T>();
         sequence.boss = boss;
-        sequence.bossBgmPlayer = Add<BgmPlayer>("BossBgm", go.transform);
+        sequence.bossBgmPlayer = Add<BgmPlayer>("BossBgm");
         sequence.bossBgmPlayer.bgm = new AudioClip { name = "BossBgm", length = 60f };
-        sequence.postBattleBgmPlayer = Add<BgmPlayer>("PostBattleBgm", go.transform);
+        sequence.postBattleBgmPlayer = Add<BgmPlayer>("PostBattleBgm");
         sequence.postBattleBgmPlayer.bgm = new AudioClip { name = "StageBgm", length = 60f };
         BossTrigger trigger = Zone<BossTrigger>("BossTrigger", triggerPos, false);
         trigger.AutoActivation = true;

@@ -1,4 +1,4 @@
-// Stand-in for the engine's audio: clips have a length, sources keep what is set on them; nothing is played.
+// Stand-in for the engine's audio: clips have a length, sources keep what is set on them and stop when their object goes off; nothing is played.
 namespace UnityEngine
 {
     public class AudioClip : Object

@@ -240,9 +240,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A game object is about to leave the active hierarchy: OnDisable, and its coroutines stop.</summary>
+        /// <summary>A game object is about to leave the active hierarchy: OnDisable, and its coroutines and audio sources stop.</summary>
         internal static void Deactivate(GameObject go)
         {
+            foreach (AudioSource source in go.GetComponentsInChildren<AudioSource>())
+            {
+                source.Stop();
+            }
             foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>())
             {
                 if (mb.awoken && mb.enabled)
