@@ -26,9 +26,9 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A boss: a monster of the enemies' layer whose body is its torso, with the skeleton SkeletonData/skeleton; its
-    /// stats come from the boss table under enemyCode. Its behaviour T waits switched off for the sequence, as the scene
-    /// holds it (it never hears OnEnable until then).
+    /// A boss: a monster of the enemies' layer that hits do not knock back, whose body is its torso, with the skeleton
+    /// SkeletonData/skeleton; its stats come from the boss table under enemyCode. Its behaviour T waits switched off for
+    /// the sequence, as the scene holds it (it never hears OnEnable until then).
     /// </summary>
     static T BossMonster<T>(string name, string enemyCode, string skeleton, Vector3 position) where T : MonoBehaviour
     {
@@ -42,6 +42,7 @@ public static partial class Scenes
         root.AddComponent<CharacterHorizontalMovement>();
         root.AddComponent<CharacterPause>();
         var monster = root.AddComponent<Monster>();
+        monster.applyKnockBack = false;
         monster.torso = Part<Torso>("Torso", Child("Body", root.transform).transform);
         monster.torso.GetComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/" + skeleton);
         root.AddComponent<Boss>().enemyCode = enemyCode;

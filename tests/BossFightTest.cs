@@ -23,6 +23,18 @@ public abstract class BossFightTest : GameTest
     }
 
     /// <summary>
+    /// A hit of the player's main weapon on target.
+    /// </summary>
+    protected static void Hit(Component target)
+    {
+        FrameLoop.SetButton("Shoot", true);
+        Run(0.05f);
+        FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
+        FrameLoop.SetButton("Shoot", false);
+        Run(1f);
+    }
+
+    /// <summary>
     /// Walks into the boss trigger and presses interact.
     /// </summary>
     protected static void Trigger()

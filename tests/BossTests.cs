@@ -74,6 +74,15 @@ public class BossTests : BossFightTest
     }
 
     [Fact]
+    public void ThePlayersHitsHurtTheRoseWithoutShovingIt()
+    {
+        StartFight(waitTime: 10f);
+        Hit(Rose);
+        Assert.True(BossHealth.CurrentHealth < 1000);
+        Assert.Equal(10f, Rose.transform.position.x, 3);
+    }
+
+    [Fact]
     public void HitBurrsFallOpenTheirFlorasPassLaterHitsToTheRoseAndLandOnThePlatform()
     {
         StartFight(waitTime: 10f);

@@ -25,18 +25,6 @@ public class HellboyTests : BossFightTest
         RunUntil(() => hellboy.enabled);
     }
 
-    /// <summary>
-    /// A hit of the player's main weapon on target.
-    /// </summary>
-    static void Hit(Component target)
-    {
-        FrameLoop.SetButton("Shoot", true);
-        Run(0.05f);
-        FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
-        FrameLoop.SetButton("Shoot", false);
-        Run(1f);
-    }
-
     [Fact]
     public void TheArenaLoadsWithoutErrors()
     {
