@@ -94,7 +94,8 @@ public static partial class Scenes
         GameObject go = Child("Burr" + i, rose.transform, false);
         go.layer = LayerMask.NameToLayer("Enemies");
         go.AddComponent<BoxCollider2D>().isTrigger = true;
-        go.AddComponent<Rigidbody2D>();
+        // A kinematic body: the burr moves itself, following its bone and falling at its own speed.
+        go.AddComponent<Rigidbody2D>().isKinematic = true;
         go.AddComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/burr");
         var follower = go.AddComponent<BoneFollower>();
         follower.SkeletonRenderer = roseSkeleton;

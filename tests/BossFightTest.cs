@@ -23,15 +23,15 @@ public abstract class BossFightTest : GameTest
     }
 
     /// <summary>
-    /// A hit of the player's main weapon on target.
+    /// A hit of the player's main weapon on target, then a run of the given seconds.
     /// </summary>
-    protected static void Hit(Component target)
+    protected static void Hit(Component target, float after = 1f)
     {
         FrameLoop.SetButton("Shoot", true);
         Run(0.05f);
         FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
         FrameLoop.SetButton("Shoot", false);
-        Run(1f);
+        Run(after);
     }
 
     /// <summary>

@@ -112,6 +112,18 @@ public class BossTests : BossFightTest
     }
 
     [Fact]
+    public void AHitBurrStaysOnThePlatformItLandsOn()
+    {
+        StartFight(waitTime: 10f);
+        DesertRoseBurr burr = Rose.burrs[0];
+        Hit(burr, 0f);
+        RunUntil(() => burr.transform.position.y <= burr.landOffsetY);
+        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        Run(1f);
+        Assert.Equal(burr.landOffsetY, burr.transform.position.y, 3);
+    }
+
+    [Fact]
     public void WithEveryBurrFallenTheRoseShowersNeedlesAndEachOpenFloraShootsASpikeThatDiesAfterItsLifeSpan()
     {
         StartFight();
