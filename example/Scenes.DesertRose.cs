@@ -66,14 +66,14 @@ public static partial class Scenes
         intro.fixedCamPos = new Vector2(8, 2);
         intro.animationDelay = 0.5f;
 
-        BossPedestal pedestal = Zone<BossPedestal>("BossPedestal", new Vector3(14, 0, 0), false);
+        BossPedestal pedestal = Zone<BossPedestal>("BossPedestal", new Vector3(14, 0, 0));
         pedestal.AutoActivation = true;
         pedestal.defaultPos = new Vector3(14, 0, 0);
         pedestal.activatedPos = new Vector3(14, 3, 0);
         pedestal.bossCode = "DR";
         pedestal.pedestalCode = "DR_pedestal";
 
-        BossBlockingPedestal gate = Zone<BossBlockingPedestal>("BossBlockingPedestal", new Vector3(17, 0, 0), false);
+        BossBlockingPedestal gate = Zone<BossBlockingPedestal>("BossBlockingPedestal", new Vector3(17, 0, 0));
         gate.AutoActivation = true;
         gate.pedestalSprite = Child("Sprite", gate.transform);
         gate.puff = Child("Puff", gate.transform, false);

@@ -246,18 +246,20 @@ public class BossTests : BossFightTest
     }
 
     [Fact]
-    public void PedestalsOpenOnlyOnceTheBossIsDeadAndStayOpenAtTheNextLoad()
+    public void PedestalsWalkedOverInTheFightOpenOnceTheBossIsDeadAndStayOpenAtTheNextLoad()
     {
-        Load(Scenes.DesertRoseArena);
-        Enter("BossPedestal");
-        Run(2f);
-        Assert.Equal(new Vector3(14, 0, 0), Find("BossPedestal").transform.position);
-
-        FrameLoop.Reset();
-        StartFight(killed: new List<string> { "DR" });
+        StartFight(waitTime: 10f);
         Enter("BossPedestal");
         Enter("BossBlockingPedestal");
         BossBlockingPedestal gate = Object.FindObjectOfType<BossBlockingPedestal>();
+        Run(2f);
+        Assert.Equal(new Vector3(14, 0, 0), Find("BossPedestal").transform.position);
+        Assert.True(gate.pedestalSprite.activeSelf);
+
+        BossHealth.Damage(1000, Player.gameObject, 0f, 0f);
+        Press("Submit");
+        Enter("BossPedestal");
+        Enter("BossBlockingPedestal");
         Run(2.1f);
         Assert.Equal(new Vector3(14, 3, 0), Find("BossPedestal").transform.localPosition);
         Assert.True(Find("Puff").activeSelf);
