@@ -101,6 +101,7 @@ public static partial class Scenes
         }
 
         var sequence = BossFight<HellboySequence>(root.GetComponent<Boss>(), window, new Vector3(6, 0, 0), "DLG_HELLBOY_NAME", "DLG_HELLBOY_INTRO");
-        sequence.stageBlock = StageBlock(new Vector3(2, 0, 0));
+        // The arena reaches far enough left for the ballistic scrubs, which land 12 to 18 left of Hellboy.
+        sequence.stageBlock = StageBlock(new Vector3(-6, 0, 0));
     }
 }

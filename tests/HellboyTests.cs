@@ -114,6 +114,7 @@ public class HellboyTests : BossFightTest
         Assert.Equal("entry", first.marker.state.GetCurrent(0).Animation.Name);
         Vector3 landing = first.marker.transform.position;
         Assert.InRange(landing.x, 14 - 18, 14 - 12);
+        Assert.InRange(landing.x, StageBlock.transform.position.x, hellboy.blocker.position.x);
 
         FrameLoop.SendMessage(first.damageOnTouch.gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
         Run(0.15f);
