@@ -26,9 +26,9 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A boss: a monster of the enemies' layer whose body is its torso, with the skeleton SkeletonData/skeleton; its
-    /// stats come from the boss table under enemyCode. Its behaviour T waits switched off for the sequence, as the scene
-    /// holds it (it never hears OnEnable until then).
+    /// A boss: a monster of the enemies' layer that hits do not knock back, whose body is its torso, with the skeleton
+    /// SkeletonData/skeleton; its stats come from the boss table under enemyCode. Its behaviour T waits switched off for
+    /// the sequence, as the scene holds it (it never hears OnEnable until then).
     /// </summary>
     static T BossMonster<T>(string name, string enemyCode, string skeleton, Vector3 position) where T : MonoBehaviour
     {
@@ -42,6 +42,7 @@ public static partial class Scenes
         root.AddComponent<CharacterHorizontalMovement>();
         root.AddComponent<CharacterPause>();
         var monster = root.AddComponent<Monster>();
+        monster.applyKnockBack = false;
         monster.torso = Part<Torso>("Torso", Child("Body", root.transform).transform);
         monster.torso.GetComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/" + skeleton);
         root.AddComponent<Boss>().enemyCode = enemyCode;
@@ -53,8 +54,9 @@ public static partial class Scenes
 
     /// <summary>
     /// The fight of a boss: its sequence T, with the intro dialogue (the boss's name, then its lines) and the music of
-    /// the fight and of after it, and the trigger at triggerPos that starts it. The sequence is made first, as the
-    /// trigger finds it when it comes on.
+    /// the fight and of after it (players of their own, which play on once the sequence is off), and the trigger at
+    /// triggerPos that starts it, under the sequence, which switches it off with itself once the boss is beaten. The
+    /// sequence is made first, as the trigger finds it when it comes on.
     /// </summary>
     static T BossFight<T>(Boss boss, DialogueWindow window, Vector3 triggerPos, string nameKey, params string[] lineKeys) where T : BossSequence
     {
@@ -62,11 +64,13 @@ public static partial class Scenes
         Dialogue(go, window, nameKey, lineKeys);
         T sequence = go.AddComponent<T>();
         sequence.boss = boss;
-        sequence.bossBgmPlayer = Add<BgmPlayer>("BossBgm", go.transform);
+        sequence.bossBgmPlayer = Add<BgmPlayer>("BossBgm");
         sequence.bossBgmPlayer.bgm = new AudioClip { name = "BossBgm", length = 60f };
-        sequence.postBattleBgmPlayer = Add<BgmPlayer>("PostBattleBgm", go.transform);
+        sequence.postBattleBgmPlayer = Add<BgmPlayer>("PostBattleBgm");
         sequence.postBattleBgmPlayer.bgm = new AudioClip { name = "StageBgm", length = 60f };
-        Zone<BossTrigger>("BossTrigger", triggerPos, false).AutoActivation = true;
+        BossTrigger trigger = Zone<BossTrigger>("BossTrigger", triggerPos, false);
+        trigger.AutoActivation = true;
+        trigger.transform.parent = go.transform;
         return sequence;
     }
 

@@ -23,23 +23,23 @@ public abstract class BossFightTest : GameTest
     }
 
     /// <summary>
-    /// Walks into the boss trigger and presses interact.
+    /// A hit of the player's main weapon on target, then a run of the given seconds.
     /// </summary>
-    protected static void Trigger()
-    {
-        Interact<BossTrigger>();
-    }
-
-    /// <summary>
-    /// A hit of the player's main weapon on target, and then seconds of play.
-    /// </summary>
-    protected static void Hit(Component target, float seconds = 1f)
+    protected static void Hit(Component target, float after = 1f)
     {
         FrameLoop.SetButton("Shoot", true);
         Run(0.05f);
         FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
         FrameLoop.SetButton("Shoot", false);
-        Run(seconds);
+        Run(after);
+    }
+
+    /// <summary>
+    /// Walks into the boss trigger and presses interact.
+    /// </summary>
+    protected static void Trigger()
+    {
+        Interact<BossTrigger>();
     }
 
     /// <summary>
@@ -55,8 +55,8 @@ public abstract class BossFightTest : GameTest
     }
 
     /// <summary>
-    /// Loads the arena with its boss killed in the level's save: the sequence, the boss, the stage block and the bar
-    /// stay off.
+    /// Loads the arena with its boss killed in the level's save: the sequence with its trigger, the boss, the stage block
+    /// and the bar stay off.
     /// </summary>
     protected void LoadBeaten(string scene, string enemyCode, Func<GameObject> stageBlock)
     {
@@ -64,6 +64,7 @@ public abstract class BossFightTest : GameTest
         Load(scene);
         BossSequence sequence = CGSingleton<BossSequence>.Instance;
         Assert.False(sequence.gameObject.activeSelf);
+        Assert.Null(Find("BossTrigger"));
         Assert.False(sequence.boss.gameObject.activeSelf);
         Assert.False(stageBlock().activeSelf);
         Assert.False(UI.bossHealthBar.gameObject.activeSelf);

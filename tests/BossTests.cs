@@ -74,6 +74,15 @@ public class BossTests : BossFightTest
     }
 
     [Fact]
+    public void ThePlayersHitsHurtTheRoseWithoutShovingIt()
+    {
+        StartFight(waitTime: 10f);
+        Hit(Rose);
+        Assert.True(BossHealth.CurrentHealth < 1000);
+        Assert.Equal(10f, Rose.transform.position.x, 3);
+    }
+
+    [Fact]
     public void HitBurrsFallOpenTheirFlorasPassLaterHitsToTheRoseAndLandOnThePlatform()
     {
         StartFight(waitTime: 10f);
@@ -100,6 +109,18 @@ public class BossTests : BossFightTest
         HitBurr(0);
         Run(0.1f);
         Assert.Equal(940, BossHealth.CurrentHealth);
+    }
+
+    [Fact]
+    public void AHitBurrStaysOnThePlatformItLandsOn()
+    {
+        StartFight(waitTime: 10f);
+        DesertRoseBurr burr = Rose.burrs[0];
+        Hit(burr, 0f);
+        RunUntil(() => burr.transform.position.y <= burr.landOffsetY);
+        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        Run(1f);
+        Assert.Equal(burr.landOffsetY, burr.transform.position.y, 3);
     }
 
     [Fact]
@@ -227,22 +248,25 @@ public class BossTests : BossFightTest
         Assert.Null(Rose);
         Assert.Null(Object.FindObjectOfType<DesertRoseSequence>());
         Assert.Null(Find("StageBlock"));
+        Assert.Null(Find("BossTrigger"));
         Assert.False(UI.bossHealthBar.gameObject.activeSelf);
     }
 
     [Fact]
-    public void PedestalsOpenOnlyOnceTheBossIsDeadAndStayOpenAtTheNextLoad()
+    public void PedestalsWalkedOverInTheFightOpenOnceTheBossIsDeadAndStayOpenAtTheNextLoad()
     {
-        Load(Scenes.DesertRoseArena);
-        Enter("BossPedestal");
-        Run(2f);
-        Assert.Equal(new Vector3(14, 0, 0), Find("BossPedestal").transform.position);
-
-        FrameLoop.Reset();
-        StartFight(killed: new List<string> { "DR" });
+        StartFight(waitTime: 10f);
         Enter("BossPedestal");
         Enter("BossBlockingPedestal");
         BossBlockingPedestal gate = Object.FindObjectOfType<BossBlockingPedestal>();
+        Run(2f);
+        Assert.Equal(new Vector3(14, 0, 0), Find("BossPedestal").transform.position);
+        Assert.True(gate.pedestalSprite.activeSelf);
+
+        BossHealth.Damage(1000, Player.gameObject, 0f, 0f);
+        Press("Submit");
+        Enter("BossPedestal");
+        Enter("BossBlockingPedestal");
         Run(2.1f);
         Assert.Equal(new Vector3(14, 3, 0), Find("BossPedestal").transform.localPosition);
         Assert.True(Find("Puff").activeSelf);

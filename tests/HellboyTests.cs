@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -21,6 +23,17 @@ public class HellboyTests : BossFightTest
         Press("Submit");
         Press("Submit");
         RunUntil(() => hellboy.enabled);
+    }
+
+    [Fact]
+    public void TheArenaLoadsWithoutErrors()
+    {
+        TextWriter stderr = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(log);
+        Load(Scenes.HellboyArena);
+        Console.SetError(stderr);
+        Assert.Equal("", log.ToString());
     }
 
     [Fact]
@@ -101,6 +114,7 @@ public class HellboyTests : BossFightTest
         Assert.Equal("entry", first.marker.state.GetCurrent(0).Animation.Name);
         Vector3 landing = first.marker.transform.position;
         Assert.InRange(landing.x, 14 - 18, 14 - 12);
+        Assert.InRange(landing.x, StageBlock.transform.position.x, hellboy.blocker.position.x);
 
         FrameLoop.SendMessage(first.damageOnTouch.gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
         Run(0.15f);
