@@ -108,7 +108,7 @@ namespace MoreMountains.CorgiEngine
             PointsOfEntryStorage entry = StoredPointOfEntry();
             if (entry != null)
             {
-                PutPlayerAt(entry.PointOfEntryIndex, entry.FacingDirection);
+                PutPlayerAt(entry);
             }
             MMEventManager.TriggerEvent(new MMGameEvent("Load"));
             MMEventManager.TriggerEvent(new CorgiEngineEvent(CorgiEngineEventTypes.LevelStart));
@@ -118,11 +118,10 @@ namespace MoreMountains.CorgiEngine
         /// one.</summary>
         public virtual void RespawnPlayer()
         {
-            PointsOfEntryStorage entry = StoredPointOfEntry();
             PlayerCharacter.gameObject.SetActive(true);
             PlayerCharacter.GetComponent<Health>().Revive();
             PlayerCharacter.GetComponent<CorgiController>().SetForce(Vector2.zero);
-            PutPlayerAt(entry != null ? entry.PointOfEntryIndex : 0, entry != null ? entry.FacingDirection : Character.FacingDirections.Right);
+            PutPlayerAt(StoredPointOfEntry() ?? new PointsOfEntryStorage { FacingDirection = Character.FacingDirections.Right });
         }
 
         protected virtual PointsOfEntryStorage StoredPointOfEntry()
@@ -131,12 +130,12 @@ namespace MoreMountains.CorgiEngine
             return GameManager.Instance.PointsOfEntry.Find(p => p.LevelName == levelName);
         }
 
-        protected virtual void PutPlayerAt(int index, Character.FacingDirections facingDirection)
+        protected virtual void PutPlayerAt(PointsOfEntryStorage entry)
         {
-            if (PlayerCharacter != null && index < PointsOfEntry.Count)
+            if (PlayerCharacter != null && entry.PointOfEntryIndex < PointsOfEntry.Count)
             {
-                PlayerCharacter.transform.position = PointsOfEntry[index].position;
-                if (PlayerCharacter.IsFacingRight != (facingDirection == Character.FacingDirections.Right))
+                PlayerCharacter.transform.position = PointsOfEntry[entry.PointOfEntryIndex].position;
+                if (PlayerCharacter.IsFacingRight != (entry.FacingDirection == Character.FacingDirections.Right))
                 {
                     PlayerCharacter.Flip();
                 }
