@@ -122,6 +122,42 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void TheClawsAreaReachesAnEnemyStandingInFrontOfThePlayerOnEitherSide()
+    {
+        Monster[] beetles = new Monster[2];
+        Builders.LoadLevel(() =>
+        {
+            beetles[0] = Builders.Enemy("Beetle", new Vector3(2.5f, 0, 0));
+            beetles[1] = Builders.Enemy("Beetle", new Vector3(-2.5f, 0, 0));
+        });
+        Player.partCodes = new System.Collections.Generic.List<string> { "arm1", "leg1", "ears1", "mouth2", "head1", "tail1", "horns1", "wing0" };
+        Run(0.5f);
+        foreach (Monster beetle in beetles)
+        {
+            beetle.LoadBodyParts(Builders.EnemyParts);
+        }
+        Run(0.5f);
+
+        foreach (Monster beetle in beetles)
+        {
+            // The second beetle is behind the player, who turns to face it.
+            FrameLoop.SetAxis("Horizontal", beetle.transform.position.x > 0 ? 0 : -1);
+            Run(FrameTime);
+            FrameLoop.SetAxis("Horizontal", 0);
+            Run(1f);
+            Collider2D area = Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().GetComponent<Collider2D>();
+            Bounds box = beetle.GetComponent<Collider2D>().bounds;
+            FrameLoop.SetButton("Shoot", true);
+            Run(0.05f);
+            FrameLoop.SetButton("Shoot", false);
+            Assert.True(area.bounds.max.x > box.min.x && area.bounds.min.x < box.max.x && area.bounds.max.y > box.min.y && area.bounds.min.y < box.max.y,
+                area.bounds.min + ".." + area.bounds.max + " misses " + box.min + ".." + box.max);
+            FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", beetle.GetComponent<Collider2D>());
+            Assert.Equal(10 - MathUtil.GetPlayerAttack(2), beetle.healthRef.CurrentHealth);
+        }
+    }
+
+    [Fact]
     public void AHitPauseCutShortByLeavingTheLevelWorksAgainInTheNextLevel()
     {
         Load(Scenes.Level0);
