@@ -343,6 +343,7 @@ public class EvolvePausePanel : MonoBehaviour
         player.partCodes.RemoveAt(partIndex);
         player.partCodes.Insert(partIndex, newPartName);
         player.RefreshParts();
+        player.Library.MarkAsEquipped(newPartName);
         // Damage needed to restore the old ratio at the new maximum, e.g. 30/60 = 0.5, new max 80,
         // so 80 - 40 = 40 damage leaves 40/80. This assumes health is at maximum after the
         // refresh.

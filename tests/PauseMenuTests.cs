@@ -187,11 +187,12 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
-    public void AfterAQuickEvolveTheStatTabShowsTheNewStats()
+    public void AfterAQuickEvolveTheStatTabShowsTheNewStatsAndNamesTheNewPartInTheLibrary()
     {
         PauseWindow window = QuickEvolveToHoof();
         window.statButton.onClick.Invoke();
         Assert.Equal(8, window.statPanel.speedFillSlot.Count);
+        Assert.Contains("• Hoof", window.statPanel.transform.Find("PartLibrary").GetComponentsInChildren<Text>(true).Select(t => t.text.Trim()));
     }
 
     [Fact]
