@@ -89,6 +89,24 @@ public class HellboyTests : BossFightTest
         Assert.Equal("idle", Anim);
     }
 
+    [Fact]
+    public void AGemHitJustBeforeTheGemGoesOffLeavesItOpenToHitsAtTheNextProne()
+    {
+        Fight(0, 1, 1);
+        RunUntil(() => Anim == "prone");
+        // After a first hit's pause, a hit's invulnerability (1.1 s) outlasts what is left of the prone.
+        Hit(hellboy.gem);
+        Run(2.2f);
+        Hit(hellboy.gem, 0);
+        int health = BossHealth.CurrentHealth;
+        RunUntil(() => !hellboy.gem.gameObject.activeSelf);
+        Assert.True(hellboy.gem.evoHealth.Invulnerable);
+
+        RunUntil(() => Anim == "prone");
+        Hit(hellboy.gem);
+        Assert.True(BossHealth.CurrentHealth < health);
+    }
+
     static float[] Angles() => UnityEngine.Object.FindObjectsOfType<SahaginProjectile>().Where(p => p.gameObject.activeInHierarchy)
         .Select(p => p.transform.localEulerAngles.z).OrderBy(a => a).ToArray();
 

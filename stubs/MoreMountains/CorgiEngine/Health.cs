@@ -23,13 +23,13 @@ namespace MoreMountains.CorgiEngine
             CurrentHealth = InitialHealth;
         }
 
-        /// <summary>A dead object switched on again, such as one taken from a pool, comes back whole and open to damage.</summary>
+        /// <summary>An object switched on is open to damage again; a dead one, such as one taken from a pool, comes back whole.</summary>
         protected virtual void OnEnable()
         {
+            Invulnerable = false;
             if (CurrentHealth <= 0)
             {
                 CurrentHealth = InitialHealth;
-                Invulnerable = false;
             }
         }
 
