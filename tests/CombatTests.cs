@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using MoreMountains.CorgiEngine;
 using Spine.Unity;
@@ -130,7 +131,7 @@ public class CombatTests : GameTest
             beetles[0] = Builders.Enemy("Beetle", new Vector3(2.5f, 0, 0));
             beetles[1] = Builders.Enemy("Beetle", new Vector3(-2.5f, 0, 0));
         });
-        Player.partCodes = new System.Collections.Generic.List<string> { "arm1", "leg1", "ears1", "mouth2", "head1", "tail1", "horns1", "wing0" };
+        Player.partCodes = new List<string> { "arm1", "leg1", "ears1", "mouth2", "head1", "tail1", "horns1", "wing0" };
         Run(0.5f);
         foreach (Monster beetle in beetles)
         {
