@@ -79,6 +79,7 @@ public class QueenBeeSwarmMover : MonoBehaviour {
 
     public void Interrupt() {
         foreach (var bebe in bebes) {
+            bebe.GetComponent<QueenBeeBebe>().StopMovement();
             bebe.SetActive(false);
         }
         bebes.Clear();

@@ -155,6 +155,17 @@ public class QueenBeeTests : BossFightTest
     }
 
     [Fact]
+    public void TheBeesPutAwayByARetryStopFlying()
+    {
+        Fight(0, 0);
+        RunUntil(() => Mover.bebes.Count == 5);
+        var bees = Mover.bebes.ToList();
+        KillPlayerWith(bees[0].GetComponentInChildren<MonsterDamageOnTouch>());
+        Run(1.1f);
+        Assert.All(bees, b => Assert.False(b.activeSelf || DG.Tweening.DOTween.IsTweening(b.transform)));
+    }
+
+    [Fact]
     public void ABossKilledBeforeStaysOffAtLoad()
     {
         LoadBeaten(Scenes.QueenBeeArena, "QB", () => StageBlock);
