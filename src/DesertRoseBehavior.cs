@@ -429,6 +429,7 @@ public class DesertRoseBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEv
                     needleShower.Interrupt();
                     spineAnim.state.SetAnimation(0, idleAnim, true);
                 }
+                foreach (DesertRoseBurr burr in burrs) burr.Reset();
                 DeathSequence();
             }
             else

@@ -197,6 +197,22 @@ public class BossTests : BossFightTest
     }
 
     [Fact]
+    public void TheRosesDeathEndsHerFallenBurrs()
+    {
+        StartFight(waitTime: 10f);
+        DesertRoseBurr burr = Rose.burrs[0];
+        HitBurr(0);
+        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        BossHealth.Damage(1000, Player.gameObject, 0f, 0f);
+        Run(5f);
+        Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.clip == burr.walkSfx && s.isPlaying);
+        Assert.Equal(0, Active<HomingProjectile>());
+        Press("Submit");
+        Run(0.6f);
+        Assert.False(burr.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
     public void ARefightWithTheDropClaimedSkipsTheIntroAndGivesNoRewards()
     {
         StartFight(waitTime: 10f, claimed: new List<string> { "DR" });
