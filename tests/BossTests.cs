@@ -201,10 +201,11 @@ public class BossTests : BossFightTest
     {
         StartFight(waitTime: 10f);
         DesertRoseBurr burr = Rose.burrs[0];
-        HitBurr(0);
+        Hit(burr, 0f);
+        RunUntil(() => burr.transform.position.y <= burr.landOffsetY);
         FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
-        BossHealth.Damage(1000, Player.gameObject, 0f, 0f);
-        Run(5f);
+        BossHealth.CurrentHealth = 1;
+        Hit(Rose, 5f);
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.clip == burr.walkSfx && s.isPlaying);
         Assert.Equal(0, Active<HomingProjectile>());
         Press("Submit");
