@@ -126,6 +126,7 @@ public class HellboyBallisticScrub : MonoBehaviour {
 	public void Interrupt() {
 		// Clearing postRoutine first stops an interrupted attack from advancing the boss state.
 		postRoutine = null;
+		timer = null;
 		EndAction (null);
 	}
 }

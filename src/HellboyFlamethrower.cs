@@ -89,6 +89,7 @@ public class HellboyFlamethrower : MonoBehaviour {
 	public void Interrupt() {
 		// Clearing postRoutine first keeps an interrupted attack from advancing the boss state.
 		postRoutine = null;
+		timer = null;
 		Extinguish (null);
 	}
 }

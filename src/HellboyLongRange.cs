@@ -133,6 +133,7 @@ public class HellboyLongRange : MonoBehaviour
     public void Interrupt()
     {
         postRoutine = null;
+        timer = null;
         EndAction(null);
     }
 }

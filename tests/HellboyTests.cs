@@ -219,6 +219,23 @@ public class HellboyTests : BossFightTest
         Assert.Equal(470, BossHealth.CurrentHealth);
     }
 
+    [Theory]
+    [InlineData(1f, 1f)]
+    [InlineData(0f, 1f)]
+    [InlineData(0f, 0f)]
+    public void ARetryDuringAnAttackLeavesHellboyAsleepPastTheAttackTime(float longRange, float scrub)
+    {
+        Fight(longRange, scrub, 1);
+        MonsterDamageOnTouch hitbox = null;
+        RunUntil(() => (hitbox = UnityEngine.Object.FindObjectsOfType<MonsterDamageOnTouch>().FirstOrDefault(d =>
+            d.gameObject.activeInHierarchy && d.transform.lossyScale.x > 0 && (d.TargetLayerMask & 1 << LayerMask.NameToLayer("Player")) != 0)) != null);
+        KillPlayerWith(hitbox);
+        Run(1.1f);
+        Assert.Equal("sleep", Anim);
+        Run(3f);
+        Assert.Equal("sleep", Anim);
+    }
+
     [Fact]
     public void ABossKilledBeforeStaysOffAtLoad()
     {
