@@ -79,6 +79,7 @@ public static partial class Scenes
         scrub.spawnPoint = spawnPoint;
         GameObject scrubShot = FrameLoop.CreatePrefab("ScrubProjectile");
         scrubShot.AddComponent<HellboyScrubProjectile>().damageOnTouch = HostileHitbox<BoxCollider2D>(scrubShot);
+        scrubShot.AddComponent<MoreMountains.Tools.PoolableObject>().LifeTime = 3;
         scrub.projectilePooler = Pooled<EvoObjectPooler>(Child("ScrubPooler", root), scrubShot);
         GameObject marker = FrameLoop.CreatePrefab("ScrubMarker");
         marker.AddComponent<SkeletonAnimation>().skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/hellboy_marker");

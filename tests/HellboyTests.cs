@@ -146,6 +146,23 @@ public class HellboyTests : BossFightTest
     }
 
     [Fact]
+    public void ALandedScrubGoesOffWithItsMarkerAfterItsLifeTime()
+    {
+        Fight(0, 1, 1);
+        RunUntil(() => Active<HellboyScrubProjectile>() == 1);
+        HellboyScrubProjectile first = UnityEngine.Object.FindObjectsOfType<HellboyScrubProjectile>().Single(p => p.gameObject.activeInHierarchy);
+        Spine.Unity.SkeletonAnimation marker = first.marker;
+        Run(2.9f);
+        Assert.True(first.gameObject.activeSelf);
+        Assert.Equal("loop", marker.AnimationName);
+        Run(0.2f);
+        Assert.False(first.gameObject.activeSelf);
+        Assert.Equal("exit", marker.AnimationName);
+        Run(0.5f);
+        Assert.False(marker.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheFlamesBlazeWithTheBossAttackAndGoOutAfterTheAttackTime()
     {
         Fight(0, 0, 1);
