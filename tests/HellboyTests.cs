@@ -146,6 +146,23 @@ public class HellboyTests : BossFightTest
     }
 
     [Fact]
+    public void ALandedScrubGoesOffWithItsMarkerAfterItsLifeTime()
+    {
+        Fight(0, 1, 1);
+        RunUntil(() => Active<HellboyScrubProjectile>() == 1);
+        HellboyScrubProjectile first = UnityEngine.Object.FindObjectsOfType<HellboyScrubProjectile>().Single(p => p.gameObject.activeInHierarchy);
+        Spine.Unity.SkeletonAnimation marker = first.marker;
+        Run(2.9f);
+        Assert.True(first.gameObject.activeSelf);
+        Assert.Equal("loop", marker.AnimationName);
+        Run(0.2f);
+        Assert.False(first.gameObject.activeSelf);
+        Assert.Equal("exit", marker.AnimationName);
+        Run(0.5f);
+        Assert.False(marker.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheFlamesBlazeWithTheBossAttackAndGoOutAfterTheAttackTime()
     {
         Fight(0, 0, 1);
@@ -217,6 +234,23 @@ public class HellboyTests : BossFightTest
         RunUntil(() => Anim == "prone");
         hellboy.gem.evoHealth.Damage(30, null, 0, 0);
         Assert.Equal(470, BossHealth.CurrentHealth);
+    }
+
+    [Theory]
+    [InlineData(1f, 1f)]
+    [InlineData(0f, 1f)]
+    [InlineData(0f, 0f)]
+    public void ARetryDuringAnAttackLeavesHellboyAsleepPastTheAttackTime(float longRange, float scrub)
+    {
+        Fight(longRange, scrub, 1);
+        MonsterDamageOnTouch hitbox = null;
+        RunUntil(() => (hitbox = UnityEngine.Object.FindObjectsOfType<MonsterDamageOnTouch>().FirstOrDefault(d =>
+            d.gameObject.activeInHierarchy && d.transform.lossyScale.x > 0 && (d.TargetLayerMask & 1 << LayerMask.NameToLayer("Player")) != 0)) != null);
+        KillPlayerWith(hitbox);
+        Run(1.1f);
+        Assert.Equal("sleep", Anim);
+        Run(3f);
+        Assert.Equal("sleep", Anim);
     }
 
     [Fact]
