@@ -52,7 +52,6 @@ public class RatatoskrAcornToss : MonoBehaviour {
         // The post is where the boss stood at Start; each attack returns here.
         startingPos = transform.position;
         tweenId = "AcornToss" + gameObject.GetInstanceID();
-        spineAnim.state.Event += HandleEvent;
         EvoManager.Instance.AddTween(tweenId);
     }
 
@@ -126,11 +125,14 @@ public class RatatoskrAcornToss : MonoBehaviour {
 
     public void HandleEvent(TrackEntry entry, Spine.Event e) {
         if (e.Data.Name == "shoot") {
+            // Unhooked at once, so a replay of the toss (a hit's resume) throws no second acorn.
+            spineAnim.state.Event -= HandleEvent;
             TossAcorn();
         }
     }
 
     public void PrepareToss() {
+        spineAnim.state.Event += HandleEvent;
         spineAnim.state.SetAnimation(0, "idle", false);
         CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(() => {
             spineAnim.state.SetAnimation(0, "toss", false);
@@ -158,6 +160,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
     public void EndAttack() {
         walk = false;
         DOTween.Kill(tweenId);
+        spineAnim.state.Event -= HandleEvent;
         // Resets any rotation left by the jump.
         transform.localEulerAngles = Vector3.zero;
         boss.Monster.EnableCorgi(GetInstanceID());

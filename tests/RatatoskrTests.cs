@@ -131,6 +131,30 @@ public class RatatoskrTests : BossFightTest
         Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
     }
 
+    [Fact]
+    public void AClawHitInTheWalkAfterATossThrowsNoStrayAcornAndTheWalkRunsItsTime()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            rat.slamProbs = rat.wallSlamProbs = Two(2, 2);
+            rat.acornTossProbs = Two(1, 1);
+            rat.minWalkTimes = rat.maxWalkTimes = Two(3, 3);
+        });
+        RunUntil(() => Object.FindObjectOfType<AcornBombProjectile>() != null);
+        RunUntil(() => Object.FindObjectOfType<AcornBombProjectile>() == null);
+        Run(0.1f);
+        Assert.Equal("toss", Anim);
+
+        Hit(Rat, 0f);
+        // No acorn flies, and the next toss's run back waits for the end of the 3 s walk.
+        for (float t = 0; t < 2.5f; t += FrameTime)
+        {
+            FrameLoop.Step(FrameTime);
+            Assert.Null(Object.FindObjectOfType<AcornBombProjectile>());
+            Assert.NotEqual("run", Anim);
+        }
+    }
+
     /// <summary>
     /// The Prime slams, pogo slams, rains acorns or wall slams by the lowest of the thresholds given.
     /// </summary>
