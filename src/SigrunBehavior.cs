@@ -171,6 +171,8 @@ public class SigrunBehavior : MonoBehaviour,
         layEgg.Interrupt();
         patrol.enabled = false;
         patrol.Reset();
+        DOTween.Kill(transform);
+        spineAnim.state.Complete -= Prone;
         transform.position = startingPos;
         boss.Monster.PlayAnimation(sleepAnim, true);
         boss.Monster.healthRef.ResetHealthToMaxHealth();

@@ -125,6 +125,26 @@ public class SigrunTests : BossFightTest
         Assert.Equal(0f, Sigrun.transform.position.y, 2);
     }
 
+    /// <summary>
+    /// At 0.5 s into her descent the move still runs at the reset; at 1.9 s it has ended and her landing waits to end.
+    /// </summary>
+    [Theory]
+    [InlineData(0.5f)]
+    [InlineData(1.9f)]
+    public void ADeathOnHerDescentLeavesHerAsleepPastTheSleepsFirstLoop(float intoDescent)
+    {
+        StartFight();
+        HatchAndKill();
+        HatchAndKill();
+        HatchAndKill();
+        Run(intoDescent - 0.1f);
+        KillPlayerWith(Sigrun.damageOnTouch);
+        Run(3f);
+        Assert.Equal("sleep", Anim);
+        Assert.Equal(new Vector3(10, 0, 0), Sigrun.transform.position);
+        Assert.Equal(Vector2.zero, Sigrun.boxCollider2D.size);
+    }
+
     [Fact]
     public void HerDefeatWalksThePlayerToTheEndingMovesTheCameraFadesTheMusicAndStartsTheNewGamePlus()
     {
