@@ -473,7 +473,7 @@ public class SigrunBehavior : MonoBehaviour,
             }
             
             // Descend once all enemies are cleared, regardless of phase.
-            if (!lastHit && monsterRemainingCount == 0 && layEgg.trackedObjects.Count == 0)
+            if (!lastHit && currentState != BossState.ATTACK && monsterRemainingCount == 0 && layEgg.trackedObjects.Count == 0)
             {
                 // Triggers once the last egg has hatched and all hatchlings are gone. lastHit
                 // stops repeats after landing.

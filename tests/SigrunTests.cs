@@ -30,12 +30,20 @@ public class SigrunTests : BossFightTest
     /// </summary>
     static void HatchAndKill()
     {
+        Monster hatchling = Hatch();
+        hatchling.healthRef.Damage(hatchling.healthRef.CurrentHealth, Player.gameObject, 0f, 0f);
+        Run(0.1f);
+    }
+
+    /// <summary>
+    /// Waits for the next egg and lands it on the platform; gives what hatches from it.
+    /// </summary>
+    static Monster Hatch()
+    {
         RunUntil(() => UnityEngine.Object.FindObjectOfType<SigrunEgg>() != null);
         SigrunEgg egg = UnityEngine.Object.FindObjectOfType<SigrunEgg>();
         FrameLoop.SendMessage(egg.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
-        Monster hatchling = egg.Monster;
-        hatchling.healthRef.Damage(hatchling.healthRef.CurrentHealth, Player.gameObject, 0f, 0f);
-        Run(0.1f);
+        return egg.Monster;
     }
 
     [Fact]
@@ -95,6 +103,26 @@ public class SigrunTests : BossFightTest
         Hit(hatchlings[1], 0.1f);
         Assert.False(hatchlings[1].gameObject.activeSelf);
         Assert.Equal(996, BossHealth.CurrentHealth);
+    }
+
+    [Fact]
+    public void KillsWhileHerLastEggIsDueLeaveHerDescentToTheLastHatchlingsKill()
+    {
+        StartFight();
+        List<Monster> hatchlings = new List<Monster> { Hatch(), Hatch() };
+        // Her last egg is laid 1 s after the second drops, and drops 1.8 s later.
+        Run(1.5f);
+        foreach (Monster hatchling in hatchlings)
+        {
+            hatchling.healthRef.CurrentHealth = 1;
+            Hit(hatchling, 0.1f);
+        }
+        Assert.Equal("lay_egg", Anim);
+        HatchAndKill();
+        Run(2f);
+        Assert.Equal(0f, Sigrun.transform.position.y, 2);
+        Run(1.1f);
+        Assert.Equal("prone", Anim);
     }
 
     [Fact]
