@@ -30,12 +30,20 @@ public class SigrunTests : BossFightTest
     /// </summary>
     static void HatchAndKill()
     {
+        Monster hatchling = Hatch();
+        hatchling.healthRef.Damage(hatchling.healthRef.CurrentHealth, Player.gameObject, 0f, 0f);
+        Run(0.1f);
+    }
+
+    /// <summary>
+    /// Waits for the next egg and lands it on the platform; gives what hatches from it.
+    /// </summary>
+    static Monster Hatch()
+    {
         RunUntil(() => UnityEngine.Object.FindObjectOfType<SigrunEgg>() != null);
         SigrunEgg egg = UnityEngine.Object.FindObjectOfType<SigrunEgg>();
         FrameLoop.SendMessage(egg.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
-        Monster hatchling = egg.Monster;
-        hatchling.healthRef.Damage(hatchling.healthRef.CurrentHealth, Player.gameObject, 0f, 0f);
-        Run(0.1f);
+        return egg.Monster;
     }
 
     [Fact]
@@ -98,6 +106,26 @@ public class SigrunTests : BossFightTest
     }
 
     [Fact]
+    public void KillsWhileHerLastEggIsDueLeaveHerDescentToTheLastHatchlingsKill()
+    {
+        StartFight();
+        List<Monster> hatchlings = new List<Monster> { Hatch(), Hatch() };
+        // Her last egg is laid 1 s after the second drops, and drops 1.8 s later.
+        Run(1.5f);
+        foreach (Monster hatchling in hatchlings)
+        {
+            hatchling.healthRef.CurrentHealth = 1;
+            Hit(hatchling, 0.1f);
+        }
+        Assert.Equal("lay_egg", Anim);
+        HatchAndKill();
+        Run(2f);
+        Assert.Equal(0f, Sigrun.transform.position.y, 2);
+        Run(1.1f);
+        Assert.Equal("prone", Anim);
+    }
+
+    [Fact]
     public void ThePlayersDeathPutsHerBackToSleepAndTheRetryCanBeWonAgain()
     {
         StartFight();
@@ -123,6 +151,26 @@ public class SigrunTests : BossFightTest
         Run(3.2f);
         Assert.Equal("prone", Anim);
         Assert.Equal(0f, Sigrun.transform.position.y, 2);
+    }
+
+    /// <summary>
+    /// At 0.5 s into her descent the move still runs at the reset; at 1.9 s it has ended and her landing waits to end.
+    /// </summary>
+    [Theory]
+    [InlineData(0.5f)]
+    [InlineData(1.9f)]
+    public void ADeathOnHerDescentLeavesHerAsleepPastTheSleepsFirstLoop(float intoDescent)
+    {
+        StartFight();
+        HatchAndKill();
+        HatchAndKill();
+        HatchAndKill();
+        Run(intoDescent - 0.1f);
+        KillPlayerWith(Sigrun.damageOnTouch);
+        Run(3f);
+        Assert.Equal("sleep", Anim);
+        Assert.Equal(new Vector3(10, 0, 0), Sigrun.transform.position);
+        Assert.Equal(Vector2.zero, Sigrun.boxCollider2D.size);
     }
 
     [Fact]
