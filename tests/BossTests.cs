@@ -24,6 +24,18 @@ public class BossTests : BossFightTest
     }
 
     /// <summary>
+    /// Hits the first burr off the rose and lands it on the platform.
+    /// </summary>
+    static DesertRoseBurr FellBurr()
+    {
+        DesertRoseBurr burr = Rose.burrs[0];
+        Hit(burr, 0f);
+        RunUntil(() => burr.transform.position.y <= burr.landOffsetY);
+        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        return burr;
+    }
+
+    /// <summary>
     /// Loads the arena with the level's save file holding what is given, walks into the trigger and lets the intro run
     /// (the wake-up ends it at 2.5 s), with the rose idling waitTime seconds in each phase.
     /// </summary>
@@ -115,10 +127,7 @@ public class BossTests : BossFightTest
     public void AHitBurrStaysOnThePlatformItLandsOn()
     {
         StartFight(waitTime: 10f);
-        DesertRoseBurr burr = Rose.burrs[0];
-        Hit(burr, 0f);
-        RunUntil(() => burr.transform.position.y <= burr.landOffsetY);
-        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        DesertRoseBurr burr = FellBurr();
         Run(1f);
         Assert.Equal(burr.landOffsetY, burr.transform.position.y, 3);
     }
@@ -200,10 +209,7 @@ public class BossTests : BossFightTest
     public void TheRosesDeathEndsHerFallenBurrs()
     {
         StartFight(waitTime: 10f);
-        DesertRoseBurr burr = Rose.burrs[0];
-        Hit(burr, 0f);
-        RunUntil(() => burr.transform.position.y <= burr.landOffsetY);
-        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        DesertRoseBurr burr = FellBurr();
         BossHealth.CurrentHealth = 1;
         Hit(Rose, 5f);
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.clip == burr.walkSfx && s.isPlaying);
