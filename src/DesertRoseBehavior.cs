@@ -142,6 +142,8 @@ public class DesertRoseBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEv
         // on hits boss bypasses
         burr.healthSyncher.evoHealth.onDamage += () =>
         {
+            // A hit on a burr after the rose's death, even in the frame that killed her, changes nothing.
+            if (bossHealth.CurrentHealth <= 0) return;
             Hashtable blinkData = new Hashtable();
             // Each blink lasts 0.4 / 8 = 0.05 s, over 8 yoyo loops.
             blinkData.Add("duration", BLINK_LOOP_DURATION / BLINK_LOOP_COUNT);

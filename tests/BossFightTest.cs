@@ -23,13 +23,19 @@ public abstract class BossFightTest : GameTest
     }
 
     /// <summary>
-    /// A hit of the player's main weapon on target, then a run of the given seconds.
+    /// A hit of the player's main weapon on target, and in the same frame after it on each of alsoTouched, then a run
+    /// of the given seconds.
     /// </summary>
-    protected static void Hit(Component target, float after = 1f)
+    protected static void Hit(Component target, float after = 1f, params Component[] alsoTouched)
     {
         FrameLoop.SetButton("Shoot", true);
         Run(0.05f);
-        FrameLoop.SendMessage(Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
+        GameObject weapon = Player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().gameObject;
+        FrameLoop.SendMessage(weapon, "OnTriggerEnter2D", target.GetComponent<Collider2D>());
+        foreach (Component touched in alsoTouched)
+        {
+            FrameLoop.SendMessage(weapon, "OnTriggerEnter2D", touched.GetComponent<Collider2D>());
+        }
         FrameLoop.SetButton("Shoot", false);
         Run(after);
     }

@@ -31,8 +31,16 @@ public class BossTests : BossFightTest
         DesertRoseBurr burr = Rose.burrs[0];
         Hit(burr, 0f);
         RunUntil(() => burr.transform.position.y <= burr.landOffsetY);
-        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
+        Land(burr);
         return burr;
+    }
+
+    /// <summary>
+    /// The platform's contact with the burr, as the engine sends it once a falling burr comes down onto it.
+    /// </summary>
+    static void Land(DesertRoseBurr burr)
+    {
+        FrameLoop.SendMessage(burr.gameObject, "OnTriggerEnter2D", Find("Platform").GetComponent<Collider2D>());
     }
 
     /// <summary>
@@ -211,7 +219,13 @@ public class BossTests : BossFightTest
         StartFight(waitTime: 10f);
         DesertRoseBurr burr = FellBurr();
         BossHealth.CurrentHealth = 1;
-        Hit(Rose, 5f);
+        // The killing bite touches the fallen burr too, after the rose.
+        Hit(Rose, 1f, burr);
+        if (burr.transform.position.y <= burr.landOffsetY)
+        {
+            Land(burr);
+        }
+        Run(4f);
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.clip == burr.walkSfx && s.isPlaying);
         Assert.Equal(0, Active<HomingProjectile>());
         Press("Submit");

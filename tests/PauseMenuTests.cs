@@ -24,16 +24,16 @@ public class PauseMenuTests : GameTest
         return Object.FindObjectOfType<PauseWindow>();
     }
 
-    /// <summary>Pauses a saved game with the Woodland DNA and 20 points, and buys the Hoof legs in the leg shop.</summary>
-    PauseWindow QuickEvolveToHoof()
+    /// <summary>Pauses a saved game with the given DNA and 20 points, and buys the second part in the slot's shop.</summary>
+    PauseWindow QuickEvolve(string dna, BodyPartType slot)
     {
         Load(Scenes.Level0);
         player = EvoManager.Instance.player;
-        player.AddDna("1-0");
+        player.AddDna(dna);
         player.evolvePoints = 20;
         player.SavePlayer();
         PauseWindow window = Pause();
-        window.evolvePanel.legsButton.onClick.Invoke();
+        window.evolvePanel.GetButton(slot).onClick.Invoke();
         window.evolvePanel.partShop.GetComponentsInChildren<PartShopButton>()[1].Button.onClick.Invoke();
         Run(1.1f);
         return window;
@@ -187,9 +187,10 @@ public class PauseMenuTests : GameTest
     }
 
     [Fact]
-    public void AfterAQuickEvolveTheStatTabShowsTheNewStatsAndNamesTheNewPartInTheLibrary()
+    public void AfterAQuickEvolveTheStatTabShowsTheNewStatsAndNamesThePartsTheTorsoSwappedInTheLibrary()
     {
-        PauseWindow window = QuickEvolveToHoof();
+        // The Long Head brings the Long Torso, which swaps the Paw for the Hoof.
+        PauseWindow window = QuickEvolve("2-0", BodyPartType.HEAD);
         window.statButton.onClick.Invoke();
         Assert.Equal(8, window.statPanel.speedFillSlot.Count);
         Assert.Contains("• Hoof", window.statPanel.transform.Find("PartLibrary").GetComponentsInChildren<Text>(true).Select(t => t.text.Trim()));
@@ -240,7 +241,7 @@ public class PauseMenuTests : GameTest
     [Fact]
     public void ExitToTitleSavesAQuickEvolveUnpausesAndLoadsTheTitleAfterTheFadeAndNoClosesTheMenu()
     {
-        PauseWindow window = QuickEvolveToHoof();
+        PauseWindow window = QuickEvolve("1-0", BodyPartType.LEG);
         window.exitButton.onClick.Invoke();
         window.exitPanel.transform.Find("NoButton").GetComponent<Button>().onClick.Invoke();
         Assert.False(window.gameObject.activeSelf);
