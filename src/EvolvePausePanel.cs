@@ -343,11 +343,7 @@ public class EvolvePausePanel : MonoBehaviour
         player.partCodes.RemoveAt(partIndex);
         player.partCodes.Insert(partIndex, newPartName);
         player.RefreshParts();
-        // Every part worn is marked, as the torso's restriction may have swapped in others.
-        foreach (BodyPart part in player.Monster.parts.Values)
-        {
-            player.Library.MarkAsEquipped(part.itemCode);
-        }
+        player.MarkWornPartsAsEquipped();
         // Damage needed to restore the old ratio at the new maximum, e.g. 30/60 = 0.5, new max 80,
         // so 80 - 40 = 40 damage leaves 40/80. This assumes health is at maximum after the
         // refresh.

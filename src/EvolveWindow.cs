@@ -224,10 +224,7 @@ public class EvolveWindow : MonoBehaviour
 
 	public void AcceptEvolve()
 	{
-		foreach(KeyValuePair<BodyPartSlot, BodyPart> bodyPart in player.Monster.parts)
-		{
-			player.Library.MarkAsEquipped(bodyPart.Value.itemCode);
-		}
+		player.MarkWornPartsAsEquipped();
 
 		player.SubtractEvoPoint(totalCost);
 		player.SavePlayer();

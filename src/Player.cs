@@ -59,11 +59,7 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
         SaveManager saveManager = CGSingleton<SaveManager>.Instance;
         saveManager.LoadPlayer(this);
         RefreshParts();
-        // The library names the parts the player wears.
-        foreach (KeyValuePair<BodyPartSlot, BodyPart> part in monster.parts)
-        {
-            library.MarkAsEquipped(part.Value.itemCode);
-        }
+        MarkWornPartsAsEquipped();
         saveManager.LoadPlayerPartDna(this);
         saveManager.LoadPlayerHealth(this);
     }
@@ -99,6 +95,17 @@ public class Player : MonoBehaviour, MMEventListener<CorgiEngineEvent>
         monster.LoadBodyParts(partCodes);
         ApplyStatPoints();
         monster.ResetStats();
+    }
+
+    /// <summary>
+    /// The library names every part the monster wears, the ones its torso swapped in included.
+    /// </summary>
+    public void MarkWornPartsAsEquipped()
+    {
+        foreach (KeyValuePair<BodyPartSlot, BodyPart> part in monster.parts)
+        {
+            library.MarkAsEquipped(part.Value.itemCode);
+        }
     }
 
     /// <summary>
