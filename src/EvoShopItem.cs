@@ -17,6 +17,8 @@ public class EvoShopItem : EvoButtonActivated
 	protected ShopUIManager shopUI;
 	protected Hashtable dna;
 	protected int cost;
+	protected Color nameColor;
+	protected Color costColor;
 	
 	public virtual void Start()
 	{
@@ -32,6 +34,8 @@ public class EvoShopItem : EvoButtonActivated
 		cost = (int)dna["shopPrice"];
 		nameText.text = (string)dna["poolName"];
 		costText.text = ((int)cost).ToString();
+		nameColor = nameText.color;
+		costColor = costText.color;
 	}
 	
 	public override void TriggerButtonAction()
@@ -61,10 +65,15 @@ public class EvoShopItem : EvoButtonActivated
 	{
 		if (player.evolvePoints < cost)
 		{
-			// Greys out the labels when the player can't afford the item; nothing here sets the
-			// colours back.
+			// Greys out the labels when the player can't afford the item; otherwise they get their
+			// own colours back.
 			nameText.color = new Color32(0x5E, 0x5E,0x5E,0xFF);
 			costText.color = new Color32(0x5E, 0x5E,0x5E,0xFF);
+		}
+		else
+		{
+			nameText.color = nameColor;
+			costText.color = costColor;
 		}
 
 		base.ShowPrompt();
