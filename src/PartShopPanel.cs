@@ -117,10 +117,8 @@ public class PartShopPanel : MonoBehaviour {
         if (Input.GetKey(KeyCode.Escape)) { HideWindow(); return; }
         if (Input.GetKey(KeyCode.Tab)) { HideWindow(); return; }
         if (Input.GetKey(KeyCode.LeftArrow)) { HideWindow(); return; }
-        // With no return here, more than one branch can fire in the same frame, and HideWindow
-        // then runs more than once.
-        if (Input.GetKey(KeyCode.A)) { HideWindow(); }
-        if (Input.GetButton("Cancel")) { HideWindow(); }
+        if (Input.GetKey(KeyCode.A)) { HideWindow(); return; }
+        if (Input.GetButton("Cancel")) { HideWindow(); return; }
         // A negative raw horizontal axis, such as stick or d-pad left, closes the window just like
         // the Left Arrow key.
         if (Input.GetAxisRaw(MoreMountains.CorgiEngine.InputManager.Instance._axisHorizontal) < 0f) { HideWindow(); }
