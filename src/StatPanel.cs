@@ -168,14 +168,17 @@ public class StatPanel : MonoBehaviour
         SetSpecialAttackText(player.characterSkill);
         SetPassiveText(player.characterSkill);
 
+        // An unfinished earlier fade is completed first, so each label holds its own colour again.
+        DOTween.Complete(this);
+
         // color change main attack
         Color cMain = mainAtackText.color;
-        // The target colour is read before clearing; if the label is already clear from an
-        // unfinished earlier fade, the target is clear too and the label stays invisible.
+        // The target colour is read before clearing.
         mainAtackText.color = Color.clear;
         Color attackTextColor = mainAtackText.color;
 
         DOTween.To(() => attackTextColor, c => attackTextColor = c, cMain, duration)
+            .SetId(this)
             .SetDelay(delay)
             .OnUpdate(() =>
             {
@@ -192,6 +195,7 @@ public class StatPanel : MonoBehaviour
         Color attackTypeTextColor = specialAttackText.color;
 
         DOTween.To(() => attackTypeTextColor, c => attackTypeTextColor = c, cSp, duration)
+            .SetId(this)
             .SetDelay(delay)
             .OnUpdate(() =>
             {
@@ -208,6 +212,7 @@ public class StatPanel : MonoBehaviour
         Color otherAbilityTextColor = passiveText.color;
 
         DOTween.To(() => otherAbilityTextColor, c => otherAbilityTextColor = c, co, duration)
+            .SetId(this)
             .SetDelay(delay)
             .OnUpdate(() =>
             {
