@@ -60,6 +60,7 @@ public class MonsterDamageOnTouch : DamageOnTouch
         flipped = health.transform.position.x < transform.position.x;
 
         bool applyKnockback = true;
+        _colliderCorgiController = null;
         Monster victim = GetMonster(health);
 
         // 피격 모션

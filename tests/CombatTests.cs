@@ -56,6 +56,26 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void AHitOnSomethingWithoutAControllerAfterAnEnemyPushesNoOne()
+    {
+        LoadLevelWithEnemy();
+        Player player = EvoManager.Instance.player;
+        // Between the enemy at x 2 and the evolve egg at x 6.
+        player.transform.position = new Vector3(4, 0, 0);
+        EvoCache cache = Object.FindObjectOfType<EvoCache>();
+        Collider2D area = player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().GetComponent<Collider2D>();
+        FrameLoop.SetButton("Shoot", true);
+        Run(0.05f);
+        FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", enemy.GetComponent<Collider2D>());
+        Vector2 pushed = enemy.ControllerRef.Speed;
+        Assert.True(pushed.x < 0);
+
+        FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", cache.GetComponent<Collider2D>());
+        Assert.Equal(5 - MathUtil.GetPlayerAttack(2), cache.CurrentHealth);
+        Assert.Equal(pushed, enemy.ControllerRef.Speed);
+    }
+
+    [Fact]
     public void AnEnemyHitPausesTheGameAfterItsDelayAndRestoresItAfterItsDuration()
     {
         LoadLevelWithEnemy();
