@@ -47,7 +47,7 @@ public class MonsterMeleeWeapon : MeleeWeapon
         }
 
         CreateDamageArea();
-        DisableDamageArea();
+        _damageArea.enabled = false;
 
         triggerHashes = new List<int>();
     }

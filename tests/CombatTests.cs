@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using MoreMountains.CorgiEngine;
 using Spine.Unity;
@@ -73,6 +74,19 @@ public class CombatTests : GameTest
         FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", cache.GetComponent<Collider2D>());
         Assert.Equal(5 - MathUtil.GetPlayerAttack(2), cache.CurrentHealth);
         Assert.Equal(pushed, enemy.ControllerRef.Speed);
+    }
+
+    [Fact]
+    public void AWeaponWhoseAreaIsForcedStartsWithTheAreaOff()
+    {
+        Monster biter = null;
+        Builders.LoadLevel(() => biter = Builders.Enemy("Biter", new Vector3(2, 0, 0)));
+        biter.GetComponent<CharacterHandlePartWeapon>().biteWeapon.forcedEnableState = true;
+        Run(0.5f);
+        biter.LoadBodyParts(Builders.EnemyParts);
+        Run(0.5f);
+        Weapon bite = biter.parts[BodyPartSlot.MOUTH].weapons.Values.Single();
+        Assert.False(bite.GetComponentInChildren<MonsterDamageOnTouch>().GetComponent<Collider2D>().enabled);
     }
 
     [Fact]
