@@ -39,17 +39,16 @@ public class MonsterWalker : MonoBehaviour
             if(walkDirection == Vector2.left && transform.position.x <= targetPos.x ||
                walkDirection == Vector2.right && transform.position.x >= targetPos.x)
             {
-                // Movement is zeroed before the callback, so the callback can start a new walk.
-                // walk is then set false after it, which cancels that new walk.
+                // Movement is zeroed and the walk ended before the callback, so the callback can
+                // start a new walk.
                 walkDirection = Vector2.zero;
                 horizontalMovement.SetHorizontalMove(walkDirection.x);
+                walk = false;
                 
                 if(postWalkRoutine != null)
                 {
                     postWalkRoutine();
                 }
-
-                walk = false;
             }else{
                 horizontalMovement.SetHorizontalMove(walkDirection.x);
             }

@@ -90,6 +90,12 @@ public class MechanicsTests : GameTest
         Assert.Equal(1, calls);
         Assert.InRange(walker.transform.position.x, -2f, -1.8f);
         Assert.Equal(0, walker.GetComponent<CorgiController>().Speed.x);
+
+        // A walk that the callback starts goes on.
+        walker.WalkToPos(new Vector3(0, 0, 0), () => walker.WalkToPos(new Vector3(-3, 0, 0), () => calls++));
+        Run(2f);
+        Assert.Equal(2, calls);
+        Assert.InRange(walker.transform.position.x, -3.2f, -2.8f);
     }
 
     [Fact]
