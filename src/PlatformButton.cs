@@ -101,7 +101,7 @@ public class PlatformButton : EvoButtonActivated
         _collider.enabled = false;
 
         // reset button pos to end
-        transform.position -= new Vector3(0, yDisplacement, 0 );
+        transform.parent.position = new Vector3(transform.parent.position.x, endPosY, transform.parent.position.z);
 
         // change to pressed color
         buttonSprite.color = pressedColor;

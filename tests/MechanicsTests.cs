@@ -137,6 +137,7 @@ public class MechanicsTests : GameTest
         Touch(plate);
         Run(1.1f);
         Assert.Equal(1.5f, plate.transform.parent.position.y, 3);
+        Assert.Equal(1.5f, plate.transform.position.y, 3);
         Assert.True(plate.pressed);
         Assert.Equal(plate.pressedColor, plate.buttonSprite.color);
         Assert.False(plate.GetComponent<Collider2D>().enabled);
