@@ -22,8 +22,7 @@ public class BossPedestal : EvoButtonActivated
     {
         if (CGSingleton<SaveManager>.Instance.IsPedestalActivated(pedestalCode))
         {
-            // Both positions are applied as world positions on load, but the rise tweens the local
-            // position; the two only agree when the parent sits at the origin.
+            // Both positions are world positions, on load as in the rise.
             transform.position = activatedPos;
             enabled = false;
         }
@@ -55,7 +54,7 @@ public class BossPedestal : EvoButtonActivated
     {
         PersistentSingleton<SoundManager>.Instance.PlaySound(riseSfx, transform, false, 1f, true);
 
-        transform.DOLocalMove(activatedPos, moveDuration, false).SetId(tweenId).SetEase(moveEase).OnComplete(() =>
+        transform.DOMove(activatedPos, moveDuration).SetId(tweenId).SetEase(moveEase).OnComplete(() =>
         {
             // The state is saved only after the rise finishes.
             CGSingleton<SaveManager>.Instance.SavePedestalActivated(pedestalCode);

@@ -320,4 +320,25 @@ public class BossTests : BossFightTest
         Assert.False(Object.FindObjectOfType<BossBlockingPedestal>().pedestalSprite.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<Teleporter>());
     }
+
+    [Fact]
+    public void APedestalOnARaisedStandRisesToWhereTheNextLoadPutsIt()
+    {
+        FrameLoop.RegisterScene(Scenes.DesertRoseArena, () =>
+        {
+            Scenes.BuildDesertRoseArena();
+            var stand = new GameObject("Stand");
+            stand.transform.position = new Vector3(0, 1, 0);
+            Find("BossPedestal").transform.SetParent(stand.transform, true);
+        });
+        StartFight(killed: new List<string> { "DR" });
+        Enter("BossPedestal");
+        Run(2f);
+        Assert.Equal(new Vector3(14, 3, 0), Find("BossPedestal").transform.position);
+
+        Player.SavePlayer();
+        FrameLoop.Reset();
+        Load(Scenes.DesertRoseArena);
+        Assert.Equal(new Vector3(14, 3, 0), Find("BossPedestal").transform.position);
+    }
 }
