@@ -41,7 +41,7 @@ public class MonsterSpitProjectile : Projectile
 
         // Speed is divided by 10 here, so a Speed of 170 moves 17 units per second.
         _movement = transform.right * movementMultiplier * (Speed / 10) * Time.deltaTime;
-        transform.Translate(_movement);
+        transform.Translate(_movement, Space.World);
 
         Speed += Acceleration * Time.deltaTime;
     }

@@ -104,6 +104,12 @@ public class MonsterTests : GameTest
         if (kind == "spit")
         {
             Assert.True(flown.y < 0f, "spit bends down: " + flown);
+            // Its last step goes along its heading.
+            Vector3 before = projectile.transform.position;
+            FrameLoop.Step(FrameTime);
+            Vector3 step = projectile.transform.position - before;
+            Vector3 heading = projectile.transform.right;
+            Assert.Equal(heading.y / heading.x, step.y / step.x, 3);
         }
         if (kind == "homing arc")
         {
