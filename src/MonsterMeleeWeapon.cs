@@ -181,8 +181,8 @@ public class MonsterMeleeWeapon : MeleeWeapon
 
         for (int i = 0; i < animators.Count; i++)
         {
-            // Assumes every entry is non-null, unlike PlayAnimator.
-            var skeletonAnimation = animators[i].GetComponent<SkeletonAnimation>();
+            // An empty slot is skipped, as PlayAnimator does.
+            var skeletonAnimation = animators[i] != null ? animators[i].GetComponent<SkeletonAnimation>() : null;
             if (skeletonAnimation != null)
             {
                 skeletonAnimation.skeletonDataAsset = skeletonData;
