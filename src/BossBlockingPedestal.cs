@@ -73,6 +73,7 @@ public class BossBlockingPedestal : EvoButtonActivated
             var go = new GameObject();
             go.transform.position = transform.position;
             PersistentSingleton<SoundManager>.Instance.PlaySound(destroySfx, go.transform, false, 1f, true);
+            Destroy(go, destroySfx.length);
         }
 
         // The state is saved only when the shake completes, so leaving the scene mid-shake keeps
