@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using MoreMountains.CorgiEngine;
 using Spine.Unity;
@@ -53,6 +54,39 @@ public class CombatTests : GameTest
         Assert.True(health.Invulnerable);
         Run(0.25f);
         Assert.False(health.Invulnerable);
+    }
+
+    [Fact]
+    public void AHitOnSomethingWithoutAControllerAfterAnEnemyPushesNoOne()
+    {
+        LoadLevelWithEnemy();
+        Player player = EvoManager.Instance.player;
+        // Between the enemy at x 2 and the evolve egg at x 6.
+        player.transform.position = new Vector3(4, 0, 0);
+        EvoCache cache = Object.FindObjectOfType<EvoCache>();
+        Collider2D area = player.characterSkill.mainWeapon.GetComponentInChildren<MonsterDamageOnTouch>().GetComponent<Collider2D>();
+        FrameLoop.SetButton("Shoot", true);
+        Run(0.05f);
+        FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", enemy.GetComponent<Collider2D>());
+        Vector2 pushed = enemy.ControllerRef.Speed;
+        Assert.True(pushed.x < 0);
+
+        FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", cache.GetComponent<Collider2D>());
+        Assert.Equal(5 - MathUtil.GetPlayerAttack(2), cache.CurrentHealth);
+        Assert.Equal(pushed, enemy.ControllerRef.Speed);
+    }
+
+    [Fact]
+    public void AWeaponWhoseAreaIsForcedStartsWithTheAreaOff()
+    {
+        Monster biter = null;
+        Builders.LoadLevel(() => biter = Builders.Enemy("Biter", new Vector3(2, 0, 0)));
+        biter.GetComponent<CharacterHandlePartWeapon>().biteWeapon.forcedEnableState = true;
+        Run(0.5f);
+        biter.LoadBodyParts(Builders.EnemyParts);
+        Run(0.5f);
+        Weapon bite = biter.parts[BodyPartSlot.MOUTH].weapons.Values.Single();
+        Assert.False(bite.GetComponentInChildren<MonsterDamageOnTouch>().GetComponent<Collider2D>().enabled);
     }
 
     [Fact]

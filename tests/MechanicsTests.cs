@@ -90,6 +90,12 @@ public class MechanicsTests : GameTest
         Assert.Equal(1, calls);
         Assert.InRange(walker.transform.position.x, -2f, -1.8f);
         Assert.Equal(0, walker.GetComponent<CorgiController>().Speed.x);
+
+        // A walk that the callback starts goes on.
+        walker.WalkToPos(new Vector3(0, 0, 0), () => walker.WalkToPos(new Vector3(-3, 0, 0), () => calls++));
+        Run(2f);
+        Assert.Equal(2, calls);
+        Assert.InRange(walker.transform.position.x, -3.2f, -2.8f);
     }
 
     [Fact]
@@ -131,6 +137,7 @@ public class MechanicsTests : GameTest
         Touch(plate);
         Run(1.1f);
         Assert.Equal(1.5f, plate.transform.parent.position.y, 3);
+        Assert.Equal(1.5f, plate.transform.position.y, 3);
         Assert.True(plate.pressed);
         Assert.Equal(plate.pressedColor, plate.buttonSprite.color);
         Assert.False(plate.GetComponent<Collider2D>().enabled);
