@@ -69,7 +69,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
         // Speed may have been negated by a previous run, so it is reset to positive before
         // choosing direction.
         speed = Mathf.Abs(speed);
-        if (transform.position.x > targetWalkPos) {
+        if (transform.position.x >= targetWalkPos) {
             speed = -speed;
             if (character.IsFacingRight) {
                 character.Flip();
@@ -96,8 +96,8 @@ public class RatatoskrAcornToss : MonoBehaviour {
         var distance = vectorSpeed * Time.deltaTime;
         transform.Translate(distance, Space.World);
 
-        // Arrival is judged by facing rather than speed sign; if the boss starts exactly at the
-        // post, walking continues until it passes in the facing direction.
+        // Arrival is judged by facing rather than speed sign; Setup turns the boss toward its move,
+        // left when it starts exactly at the post, so it arrives there at once.
         if ((character.IsFacingRight && MathUtil.GreaterThanOrEqualTo(transform.position.x, targetWalkPos)) ||
             (!character.IsFacingRight && MathUtil.LessThanOrEqualTo(transform.position.x, targetWalkPos))) {
             behavior.RemoveAnimSfx();

@@ -132,6 +132,24 @@ public class RatatoskrTests : BossFightTest
     }
 
     [Fact]
+    public void AnAcornTossBegunAtTheStartFacingLeftAsEachTossLeavesItThrowsFromThereInsteadOfWalkingOff()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            rat.slamProbs = rat.wallSlamProbs = Two(2, 2);
+            rat.acornTossProbs = Two(1, 1);
+            rat.minWalkTimes = rat.maxWalkTimes = Two(0, 0);
+        });
+        for (int toss = 0; toss < 2; toss++)
+        {
+            RunUntil(() => Object.FindObjectOfType<AcornBombProjectile>() != null);
+            Assert.Equal(new Vector3(20, 0, 0), Rat.transform.position);
+            Assert.False(Rat.GetComponent<Character>().IsFacingRight);
+            RunUntil(() => Object.FindObjectOfType<AcornBombProjectile>() == null);
+        }
+    }
+
+    [Fact]
     public void AClawHitInTheWalkAfterATossThrowsNoStrayAcornAndTheWalkRunsItsTime()
     {
         StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
