@@ -101,7 +101,7 @@ public class RatatoskrPogoSlam : MonoBehaviour
             float distance = targetPos.x + offset.x;
             float wallDist = targetPos.x + raycastHit2D.distance;
 
-            if (wallDist < distance)
+            if (raycastHit2D.collider != null && wallDist < distance)
             {
                 targetPos.x = wallDist;
             }
@@ -117,7 +117,7 @@ public class RatatoskrPogoSlam : MonoBehaviour
             float distance = targetPos.x - offset.x;
             float wallDist = targetPos.x - raycastHit2D.distance;
 
-            if (wallDist > distance)
+            if (raycastHit2D.collider != null && wallDist > distance)
             {
                 targetPos.x = wallDist;
             }

@@ -87,7 +87,7 @@ public class RatatoskrSlam : MonoBehaviour
             float distance = targetPos.x + offset.x;
             float wallDist = targetPos.x + raycastHit2D.distance;
 
-            if (wallDist < distance)
+            if (raycastHit2D.collider != null && wallDist < distance)
             {
                 targetPos.x = wallDist;
             }
@@ -103,7 +103,7 @@ public class RatatoskrSlam : MonoBehaviour
             float distance = targetPos.x - offset.x;
             float wallDist = targetPos.x - raycastHit2D.distance;
 
-            if (wallDist > distance)
+            if (raycastHit2D.collider != null && wallDist > distance)
             {
                 targetPos.x = wallDist;
             }

@@ -82,6 +82,35 @@ public class RatatoskrTests : BossFightTest
         Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
     }
 
+    /// <summary>
+    /// The boss's jump from where it takes off to where it dives, read by its animation.
+    /// </summary>
+    static float JumpLength(Func<Transform> boss)
+    {
+        float from = 0;
+        RunUntil(() => { from = Anim == "jump" ? from : boss().position.x; return Anim == "jump"; });
+        RunUntil(() => Anim == "slam");
+        return boss().position.x - from;
+    }
+
+    [Fact]
+    public void WithNoTreeInViewTheSlamAndThePogoSlamStillJumpTheirWholeWayTowardThePlayer()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            SlamThenWallSlam(rat);
+            rat.GetComponent<RatatoskrSlam>().viewDistance = 1;
+        });
+        Assert.Equal(-3, JumpLength(() => Rat.transform), 2);
+
+        StartFight<RatatoskrPrimeBehavior>(Scenes.RatatoskrPrimeArena, prime =>
+        {
+            PrimeOdds(2, 1, 2)(prime);
+            prime.GetComponent<RatatoskrPogoSlam>().viewDistance = 1;
+        });
+        Assert.Equal(-3, JumpLength(() => Prime.transform), 2);
+    }
+
     [Fact]
     public void BelowTheCutoffRatatoskrTurnsToTheWallSlamRunningToTheTreeClimbingAndDivingTowardThePlayer()
     {
