@@ -299,8 +299,9 @@ public class RatatoskrWallSlam : MonoBehaviour
     public void EndAttack(Spine.TrackEntry trackEntry)
     {
         walk = false;
-        // Kills all tweens with this id, including any pending fade, so an interrupted fade leaves
-        // the current alpha.
+        // A fade still running is cut short with the colour saved at the climb put back; then all
+        // tweens with this id are killed, including any pending fade.
+        if (invisible && DOTween.IsTweening(tweenId)) { spineAnim.Skeleton.SetColor(prevColor); }
         DOTween.Kill(tweenId);
         transform.localEulerAngles = Vector3.zero;
 

@@ -136,6 +136,25 @@ public class RatatoskrTests : BossFightTest
     }
 
     [Fact]
+    public void KilledWhileFadingUpTheTreeTheWallSlammingRatatoskrComesBackIntoSight()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            SlamThenWallSlam(rat);
+            rat.GetComponent<RatatoskrWallSlam>().invisible = true;
+        });
+        Spine.Skeleton skeleton = Rat.GetComponent<Monster>().torso.spineAnim.Skeleton;
+        Color color = skeleton.GetColor();
+        Rat.GetComponent<Health>().Damage(60, Player.gameObject, 0f, 0f);
+        RunUntil(() => Rat.transform.position.y > 1);
+        Assert.True(skeleton.GetColor().a < 1);
+
+        Rat.GetComponent<Health>().Damage(40, Player.gameObject, 0f, 0f);
+        RunUntil(() => Object.FindObjectOfType<DialogueWindow>() != null);
+        Assert.Equal(color, skeleton.GetColor());
+    }
+
+    [Fact]
     public void TheAcornTossGoesBackToTheStartAndThrowsAnAcornThatHurtsThePlayerWhereItLandsThenTheWalkGoesOn()
     {
         StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
