@@ -307,6 +307,7 @@ public class RatatoskrWallSlam : MonoBehaviour
 
         // Nudges the boss away from the wall if stopped mid-climb.
         if (climb) { transform.position += new Vector3(wallFallOffset, 0, 0); }
+        climb = false;
 
         dustVFX.SetEmissionGrounded(false);
         em.enabled = false;
