@@ -34,6 +34,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
     protected SimpleObjectPooler acornPooler;
     protected string tweenId;
     protected WalkDustVFX dustVFX;
+    protected TimedFunction tossFunction;
 
     protected Vector3 vectorSpeed;
     protected float targetWalkPos;
@@ -134,9 +135,10 @@ public class RatatoskrAcornToss : MonoBehaviour {
     public void PrepareToss() {
         spineAnim.state.Event += HandleEvent;
         spineAnim.state.SetAnimation(0, "idle", false);
-        CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(() => {
+        tossFunction = new TimedFunction(() => {
             spineAnim.state.SetAnimation(0, "toss", false);
-        }, attackDelay));
+        }, attackDelay);
+        CGSingleton<TimedFunctionManager>.Instance.AddFunction(tossFunction);
     }
 
     public void TossAcorn() {
@@ -160,6 +162,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
     public void EndAttack() {
         walk = false;
         DOTween.Kill(tweenId);
+        CGSingleton<TimedFunctionManager>.Instance.RemoveFunction(tossFunction);
         spineAnim.state.Event -= HandleEvent;
         // Resets any rotation left by the jump.
         transform.localEulerAngles = Vector3.zero;

@@ -198,6 +198,26 @@ public class RatatoskrTests : BossFightTest
     }
 
     [Fact]
+    public void KilledAsItReadiesTheTossRatatoskrThrowsNothingAndStaysIdleForItsLastWords()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            rat.slamProbs = rat.wallSlamProbs = Two(2, 2);
+            rat.acornTossProbs = Two(1, 1);
+        });
+        RunUntil(() => Anim == "jump");
+        RunUntil(() => Anim == "idle");
+        Rat.GetComponent<Health>().Damage(100, Player.gameObject, 0f, 0f);
+        for (float t = 0; t < 1; t += FrameTime)
+        {
+            FrameLoop.Step(FrameTime);
+            Assert.Equal("idle", Anim);
+            Assert.Null(Object.FindObjectOfType<AcornBombProjectile>());
+        }
+        Assert.Equal("Enough! I'm off up the tree!", Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
+    }
+
+    [Fact]
     public void AClawHitInTheWalkAfterATossThrowsNoStrayAcornAndTheWalkRunsItsTime()
     {
         StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
