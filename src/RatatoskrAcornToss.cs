@@ -34,6 +34,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
     protected SimpleObjectPooler acornPooler;
     protected string tweenId;
     protected WalkDustVFX dustVFX;
+    protected TimedFunction tossFunction;
 
     protected Vector3 vectorSpeed;
     protected float targetWalkPos;
@@ -69,7 +70,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
         // Speed may have been negated by a previous run, so it is reset to positive before
         // choosing direction.
         speed = Mathf.Abs(speed);
-        if (transform.position.x > targetWalkPos) {
+        if (transform.position.x >= targetWalkPos) {
             speed = -speed;
             if (character.IsFacingRight) {
                 character.Flip();
@@ -96,8 +97,8 @@ public class RatatoskrAcornToss : MonoBehaviour {
         var distance = vectorSpeed * Time.deltaTime;
         transform.Translate(distance, Space.World);
 
-        // Arrival is judged by facing rather than speed sign; if the boss starts exactly at the
-        // post, walking continues until it passes in the facing direction.
+        // Arrival is judged by facing rather than speed sign; Setup turns the boss toward its move,
+        // left when it starts exactly at the post, so it arrives there at once.
         if ((character.IsFacingRight && MathUtil.GreaterThanOrEqualTo(transform.position.x, targetWalkPos)) ||
             (!character.IsFacingRight && MathUtil.LessThanOrEqualTo(transform.position.x, targetWalkPos))) {
             behavior.RemoveAnimSfx();
@@ -134,9 +135,10 @@ public class RatatoskrAcornToss : MonoBehaviour {
     public void PrepareToss() {
         spineAnim.state.Event += HandleEvent;
         spineAnim.state.SetAnimation(0, "idle", false);
-        CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(() => {
+        tossFunction = new TimedFunction(() => {
             spineAnim.state.SetAnimation(0, "toss", false);
-        }, attackDelay));
+        }, attackDelay);
+        CGSingleton<TimedFunctionManager>.Instance.AddFunction(tossFunction);
     }
 
     public void TossAcorn() {
@@ -160,6 +162,7 @@ public class RatatoskrAcornToss : MonoBehaviour {
     public void EndAttack() {
         walk = false;
         DOTween.Kill(tweenId);
+        CGSingleton<TimedFunctionManager>.Instance.RemoveFunction(tossFunction);
         spineAnim.state.Event -= HandleEvent;
         // Resets any rotation left by the jump.
         transform.localEulerAngles = Vector3.zero;

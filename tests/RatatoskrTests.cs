@@ -82,6 +82,35 @@ public class RatatoskrTests : BossFightTest
         Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
     }
 
+    /// <summary>
+    /// The boss's jump from where it takes off to where it dives, read by its animation.
+    /// </summary>
+    static float JumpLength(Func<Transform> boss)
+    {
+        float from = 0;
+        RunUntil(() => { from = Anim == "jump" ? from : boss().position.x; return Anim == "jump"; });
+        RunUntil(() => Anim == "slam");
+        return boss().position.x - from;
+    }
+
+    [Fact]
+    public void WithNoTreeInViewTheSlamAndThePogoSlamStillJumpTheirWholeWayTowardThePlayer()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            SlamThenWallSlam(rat);
+            rat.GetComponent<RatatoskrSlam>().viewDistance = 1;
+        });
+        Assert.Equal(-3, JumpLength(() => Rat.transform), 2);
+
+        StartFight<RatatoskrPrimeBehavior>(Scenes.RatatoskrPrimeArena, prime =>
+        {
+            PrimeOdds(2, 1, 2)(prime);
+            prime.GetComponent<RatatoskrPogoSlam>().viewDistance = 1;
+        });
+        Assert.Equal(-3, JumpLength(() => Prime.transform), 2);
+    }
+
     [Fact]
     public void BelowTheCutoffRatatoskrTurnsToTheWallSlamRunningToTheTreeClimbingAndDivingTowardThePlayer()
     {
@@ -107,6 +136,25 @@ public class RatatoskrTests : BossFightTest
     }
 
     [Fact]
+    public void KilledWhileFadingUpTheTreeTheWallSlammingRatatoskrComesBackIntoSight()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            SlamThenWallSlam(rat);
+            rat.GetComponent<RatatoskrWallSlam>().invisible = true;
+        });
+        Spine.Skeleton skeleton = Rat.GetComponent<Monster>().torso.spineAnim.Skeleton;
+        Color color = skeleton.GetColor();
+        Rat.GetComponent<Health>().Damage(60, Player.gameObject, 0f, 0f);
+        RunUntil(() => Rat.transform.position.y > 1);
+        Assert.True(skeleton.GetColor().a < 1);
+
+        Rat.GetComponent<Health>().Damage(40, Player.gameObject, 0f, 0f);
+        RunUntil(() => Object.FindObjectOfType<DialogueWindow>() != null);
+        Assert.Equal(color, skeleton.GetColor());
+    }
+
+    [Fact]
     public void TheAcornTossGoesBackToTheStartAndThrowsAnAcornThatHurtsThePlayerWhereItLandsThenTheWalkGoesOn()
     {
         StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
@@ -129,6 +177,44 @@ public class RatatoskrTests : BossFightTest
         Run(0.1f);
         Assert.True(Rat.GetComponent<CorgiController>().enabled);
         Assert.Equal(4, Mathf.Abs(Rat.GetComponent<CorgiController>().Speed.x));
+    }
+
+    [Fact]
+    public void AnAcornTossBegunAtTheStartFacingLeftAsEachTossLeavesItThrowsFromThereInsteadOfWalkingOff()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            rat.slamProbs = rat.wallSlamProbs = Two(2, 2);
+            rat.acornTossProbs = Two(1, 1);
+            rat.minWalkTimes = rat.maxWalkTimes = Two(0, 0);
+        });
+        for (int toss = 0; toss < 2; toss++)
+        {
+            RunUntil(() => Object.FindObjectOfType<AcornBombProjectile>() != null);
+            Assert.Equal(new Vector3(20, 0, 0), Rat.transform.position);
+            Assert.False(Rat.GetComponent<Character>().IsFacingRight);
+            RunUntil(() => Object.FindObjectOfType<AcornBombProjectile>() == null);
+        }
+    }
+
+    [Fact]
+    public void KilledAsItReadiesTheTossRatatoskrThrowsNothingAndStaysIdleForItsLastWords()
+    {
+        StartFight<RatatoskrBehavior>(Scenes.RatatoskrArena, rat =>
+        {
+            rat.slamProbs = rat.wallSlamProbs = Two(2, 2);
+            rat.acornTossProbs = Two(1, 1);
+        });
+        RunUntil(() => Anim == "jump");
+        RunUntil(() => Anim == "idle");
+        Rat.GetComponent<Health>().Damage(100, Player.gameObject, 0f, 0f);
+        for (float t = 0; t < 1; t += FrameTime)
+        {
+            FrameLoop.Step(FrameTime);
+            Assert.Equal("idle", Anim);
+            Assert.Null(Object.FindObjectOfType<AcornBombProjectile>());
+        }
+        Assert.Equal("Enough! I'm off up the tree!", Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
     }
 
     [Fact]
