@@ -169,8 +169,13 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 	}
 
 	public void Reset () {
-		// Interrupt clears each attack's postRoutine, so a reset never advances the state.
+		// Interrupt clears each attack's postRoutine and the cycle's own handlers come off, so a
+		// reset never advances the state.
 		stateTimer = null;
+		spineAnim.state.Complete -= Idle;
+		spineAnim.state.Complete -= Charge;
+		spineAnim.state.Complete -= Attack;
+		spineAnim.state.Complete -= Prone;
 		longRange.Interrupt ();
 		ballisticScrub.Interrupt ();
 		flamethrower.Interrupt ();

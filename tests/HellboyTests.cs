@@ -254,6 +254,20 @@ public class HellboyTests : BossFightTest
     }
 
     [Fact]
+    public void ARetryAsHellboyRisesFromProneLeavesHimAsleep()
+    {
+        Fight(1, 1, 1);
+        // A short prone runs out in the pause after the player's death, so the retry comes as Hellboy rises.
+        hellboy.proneDurations = new() { 0.2f, 0.2f };
+        RunUntil(() => Anim == "prone");
+        KillPlayerWith(UnityEngine.Object.FindObjectsOfType<SahaginProjectile>().First(p => p.gameObject.activeInHierarchy).damageOnTouch);
+        Run(1.1f);
+        Assert.Equal("sleep", Anim);
+        Run(3f);
+        Assert.Equal("sleep", Anim);
+    }
+
+    [Fact]
     public void ABossKilledBeforeStaysOffAtLoad()
     {
         LoadBeaten(Scenes.HellboyArena, "HB", () => StageBlock);
