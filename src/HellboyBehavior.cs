@@ -429,17 +429,16 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 
 			if (MathUtil.LessThanOrEqualTo (damageEvent.CurrentHealth, 0)) {
 				PersistentSingleton<SoundManager>.Instance.PlaySound (boss.deathSfx , transform, false);
-				// Death during an attack only stops it and holds idle. Interrupt keeps the cycle
-				// from moving to PRONE.
+				// Death during an attack stops it and holds idle before the death sequence. Interrupt
+				// keeps the cycle from moving to PRONE, and the attack pose no longer starts an attack.
 				if (currentState == BossState.ATTACK) {
+					spineAnim.state.Complete -= Attack;
 					longRange.Interrupt ();
 					ballisticScrub.Interrupt ();
 					flamethrower.Interrupt ();
 					spineAnim.state.SetAnimation (0, idleAnim, true);
 				}
-				else {
-					DeathSequence ();
-				}
+				DeathSequence ();
 				return;
 			}
 
