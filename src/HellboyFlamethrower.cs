@@ -1,6 +1,7 @@
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;
 using System.Collections.Generic;
+using DG.Tweening;
 using UnityEngine;
 using Spine.Unity;
 using Spine;
@@ -25,6 +26,7 @@ public class HellboyFlamethrower : MonoBehaviour {
 	protected HellboyBehavior behavior;
 	protected SkeletonAnimation spineAnim;
 	protected CountdownTimer timer;
+	protected TimedFunction blaze;
 	protected int phase;
 
 	protected void Start () {
@@ -59,13 +61,14 @@ public class HellboyFlamethrower : MonoBehaviour {
 
 	public void Blaze () {
 		// The delay lets the channeling pose start before the flames appear.
-		CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction (() => {
+		blaze = new TimedFunction (() => {
 			behavior.PlayFlameSfx();
 			for (int i = 0; i < flames.Count; i ++) {
 				flames [i].gameObject.SetActive (true);
 				flames [i].Blaze (boss.Monster.attack);
 			}
-		},blazeDelays[phase]));
+		},blazeDelays[phase]);
+		CGSingleton<TimedFunctionManager>.Instance.AddFunction(blaze);
 	}
 
 	public void Extinguish(TrackEntry trackEntry) {
@@ -76,8 +79,9 @@ public class HellboyFlamethrower : MonoBehaviour {
 			// particle system.
 			ParticleSystem.EmissionModule tmp = flames [i].Emission;
 			tmp.enabled = false;
-			// Collapse the collider to zero width so it stops hitting and grows again on the next
-			// Blaze.
+			// Stop the collider's growth and collapse it to zero width so it stops hitting and grows
+			// again on the next Blaze.
+			DOTween.Kill (flames [i].damageOnTouch.transform);
 			flames [i].damageOnTouch.transform.localScale = new Vector3 (0f, 1f, 1f);
 		}
 
@@ -90,6 +94,7 @@ public class HellboyFlamethrower : MonoBehaviour {
 		// Clearing postRoutine first keeps an interrupted attack from advancing the boss state.
 		postRoutine = null;
 		timer = null;
+		CGSingleton<TimedFunctionManager>.Instance.RemoveFunction (blaze);
 		Extinguish (null);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -243,12 +244,16 @@ public class HellboyTests : BossFightTest
     public void ARetryDuringAnAttackLeavesHellboyAsleepPastTheAttackTime(float longRange, float scrub)
     {
         Fight(longRange, scrub, 1);
+        // Slow flames are still growing when the retry comes.
+        List<HellboyFlame> flames = hellboy.GetComponent<HellboyFlamethrower>().flames;
+        flames.ForEach(f => f.colliderScaleDuration = 2f);
         MonsterDamageOnTouch hitbox = null;
         RunUntil(() => (hitbox = UnityEngine.Object.FindObjectsOfType<MonsterDamageOnTouch>().FirstOrDefault(d =>
             d.gameObject.activeInHierarchy && d.transform.lossyScale.x > 0 && (d.TargetLayerMask & 1 << LayerMask.NameToLayer("Player")) != 0)) != null);
         KillPlayerWith(hitbox);
         Run(1.1f);
         Assert.Equal("sleep", Anim);
+        Assert.All(flames, f => Assert.Equal(0f, f.damageOnTouch.transform.localScale.x));
         Run(3f);
         Assert.Equal("sleep", Anim);
     }
