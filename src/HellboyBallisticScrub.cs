@@ -40,6 +40,7 @@ public class HellboyBallisticScrub : MonoBehaviour {
 	protected HellboyBehavior behavior;
 	protected SkeletonAnimation spineAnim;
 	protected CountdownTimer timer;
+	protected List<TimedFunction> spawns = new List<TimedFunction> ();
 	protected int phase;
 
 	protected void Start () {
@@ -76,6 +77,7 @@ public class HellboyBallisticScrub : MonoBehaviour {
 		// Bullet i lands 12 to 18 units to the left (random). It starts rotationOffset*i degrees
 		// lower, jumps jumpPowerOffset*i higher, flies longer and spawns i*delay later. The locals
 		// are per iteration, so each delayed call keeps its own values.
+		spawns.Clear ();
 		for (int i = 0; i < bulletNum [phase]; i++) {
 
 			Vector3 endPos = transform.position;
@@ -86,9 +88,11 @@ public class HellboyBallisticScrub : MonoBehaviour {
 			float jumpPower = startingJumpPower + ((i * jumpPowerOffset));
 			float shootDuration = shootDurations [phase] + (i * addedShootTimes [phase]);
 
-			CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(() => {
+			TimedFunction spawn = new TimedFunction(() => {
 				SpawnBullet (endPos, startRotation, endingRotation, jumpPower, shootDuration);
-			},i * shootDelays[phase]));
+			},i * shootDelays[phase]);
+			spawns.Add (spawn);
+			CGSingleton<TimedFunctionManager>.Instance.AddFunction(spawn);
 		}
 
 	}
@@ -127,6 +131,7 @@ public class HellboyBallisticScrub : MonoBehaviour {
 		// Clearing postRoutine first stops an interrupted attack from advancing the boss state.
 		postRoutine = null;
 		timer = null;
+		spawns.ForEach (CGSingleton<TimedFunctionManager>.Instance.RemoveFunction);
 		EndAction (null);
 	}
 }

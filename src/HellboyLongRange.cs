@@ -25,6 +25,7 @@ public class HellboyLongRange : MonoBehaviour
     protected HellboyBehavior behavior;
     protected Spine.Unity.SkeletonAnimation spineAnim;
     protected CountdownTimer timer;
+    protected List<TimedFunction> spawns = new List<TimedFunction>();
     protected int phase;
 
     protected void Start()
@@ -62,6 +63,7 @@ public class HellboyLongRange : MonoBehaviour
 
     public void Shoot()
     {
+        spawns.Clear();
         for (int i = 0; i < groupNums[phase]; i++)
         {
             GameObject tempParent = new GameObject();
@@ -78,7 +80,9 @@ public class HellboyLongRange : MonoBehaviour
                 if (i > 0)
                 {
                     // Group 0 spawns at once; group i is delayed by i times the phase delay.
-                    CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(() => SpawnBullet(bulletRotation, tempParent.transform), groupSpawnDelays[phase] * i));
+                    TimedFunction spawn = new TimedFunction(() => SpawnBullet(bulletRotation, tempParent.transform), groupSpawnDelays[phase] * i);
+                    spawns.Add(spawn);
+                    CGSingleton<TimedFunctionManager>.Instance.AddFunction(spawn);
                 }
                 else
                 {
@@ -128,12 +132,13 @@ public class HellboyLongRange : MonoBehaviour
 
     /// <summary>
     /// postRoutine is cleared first so that EndAction only unsubscribes and does not run the
-    /// follow-up.
+    /// follow-up. The groups still waiting to spawn are cancelled.
     /// </summary>
     public void Interrupt()
     {
         postRoutine = null;
         timer = null;
+        spawns.ForEach(CGSingleton<TimedFunctionManager>.Instance.RemoveFunction);
         EndAction(null);
     }
 }

@@ -237,14 +237,18 @@ public class HellboyTests : BossFightTest
         Assert.Equal(470, BossHealth.CurrentHealth);
     }
 
+    static int Shots() => Active<SahaginProjectile>() + Active<HellboyScrubProjectile>();
+
     [Theory]
     [InlineData(1f, 1f)]
     [InlineData(0f, 1f)]
     [InlineData(0f, 0f)]
-    public void ARetryDuringAnAttackLeavesHellboyAsleepPastTheAttackTime(float longRange, float scrub)
+    public void ARetryDuringAnAttackLeavesHellboyAsleepWithNoMoreShotsOrFlamesPastTheAttackTime(float longRange, float scrub)
     {
         Fight(longRange, scrub, 1);
-        // Slow flames are still growing when the retry comes.
+        // Slow volleys and flames are still under way when the retry comes.
+        hellboy.GetComponent<HellboyLongRange>().groupSpawnDelays = new() { 1.2f, 1.2f };
+        hellboy.GetComponent<HellboyBallisticScrub>().shootDelays = new() { 0.8f, 0.8f };
         List<HellboyFlame> flames = hellboy.GetComponent<HellboyFlamethrower>().flames;
         flames.ForEach(f => f.colliderScaleDuration = 2f);
         MonsterDamageOnTouch hitbox = null;
@@ -254,7 +258,10 @@ public class HellboyTests : BossFightTest
         Run(1.1f);
         Assert.Equal("sleep", Anim);
         Assert.All(flames, f => Assert.Equal(0f, f.damageOnTouch.transform.localScale.x));
-        Run(3f);
+        int shots = Shots();
+        Run(1f);
+        Assert.Equal(shots, Shots());
+        Run(2f);
         Assert.Equal("sleep", Anim);
     }
 
