@@ -115,9 +115,10 @@ public class QueenBeeSting : MonoBehaviour {
 
     public void EndAttack(Spine.TrackEntry trackEntry) {
         spineAnim.state.Complete -= EndAttack;
-        // Killing the tween early leaves the damage hitbox active, since OnComplete does not run
-        // on kill.
+        // OnComplete does not run on kill, so the damage hitbox of a dash killed early is put away
+        // here.
         DOTween.Kill(tweenId);
+        damageOnTouch.gameObject.SetActive(false);
         
         if (postAttackRoutine != null) {
             postAttackRoutine();

@@ -72,6 +72,19 @@ public class QueenBeeTests : BossFightTest
     }
 
     [Fact]
+    public void ARetryDuringTheStingsDashPutsItsHitboxAway()
+    {
+        Fight(0, 1);
+        RunUntil(() => Anim == "fly_attack");
+        GameObject hitbox = queen.GetComponent<QueenBeeSting>().damageOnTouch.gameObject;
+        Run(0.6f);
+        KillPlayerWith(hitbox.GetComponent<MonsterDamageOnTouch>());
+        Run(1.1f);
+        Assert.False(queen.enabled);
+        Assert.False(hitbox.activeSelf);
+    }
+
+    [Fact]
     public void TheBuzzOfAWalkStopsWhenTheWalkEndsAndWhenTheQueenDies()
     {
         Fight(0, 1);
