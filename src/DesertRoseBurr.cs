@@ -262,8 +262,9 @@ public class DesertRoseBurr : MonoBehaviour
 
 	public void Attach()
 	{
-		// Clears any half-run shot or aim timer so the next drop starts fresh.
+		// Clears any half-run shot, aim or wait timer so the next drop starts fresh.
 		shootTimer = null;
+		waitTimer = null;
 		moveDirection = Vector3.zero;
 		transform.SetParent(desertRoseTransform);
 		boneFollower.enabled = true;
