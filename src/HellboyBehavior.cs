@@ -169,8 +169,13 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 	}
 
 	public void Reset () {
-		// Interrupt clears each attack's postRoutine, so a reset never advances the state.
+		// Interrupt clears each attack's postRoutine and the cycle's own handlers come off, so a
+		// reset never advances the state.
 		stateTimer = null;
+		spineAnim.state.Complete -= Idle;
+		spineAnim.state.Complete -= Charge;
+		spineAnim.state.Complete -= Attack;
+		spineAnim.state.Complete -= Prone;
 		longRange.Interrupt ();
 		ballisticScrub.Interrupt ();
 		flamethrower.Interrupt ();
@@ -424,17 +429,16 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 
 			if (MathUtil.LessThanOrEqualTo (damageEvent.CurrentHealth, 0)) {
 				PersistentSingleton<SoundManager>.Instance.PlaySound (boss.deathSfx , transform, false);
-				// Death during an attack only stops it and holds idle. Interrupt keeps the cycle
-				// from moving to PRONE.
+				// Death during an attack stops it and holds idle before the death sequence. Interrupt
+				// keeps the cycle from moving to PRONE, and the attack pose no longer starts an attack.
 				if (currentState == BossState.ATTACK) {
+					spineAnim.state.Complete -= Attack;
 					longRange.Interrupt ();
 					ballisticScrub.Interrupt ();
 					flamethrower.Interrupt ();
 					spineAnim.state.SetAnimation (0, idleAnim, true);
 				}
-				else {
-					DeathSequence ();
-				}
+				DeathSequence ();
 				return;
 			}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -236,17 +237,42 @@ public class HellboyTests : BossFightTest
         Assert.Equal(470, BossHealth.CurrentHealth);
     }
 
+    static int Shots() => Active<SahaginProjectile>() + Active<HellboyScrubProjectile>();
+
     [Theory]
     [InlineData(1f, 1f)]
     [InlineData(0f, 1f)]
     [InlineData(0f, 0f)]
-    public void ARetryDuringAnAttackLeavesHellboyAsleepPastTheAttackTime(float longRange, float scrub)
+    public void ARetryDuringAnAttackLeavesHellboyAsleepWithNoMoreShotsOrFlamesPastTheAttackTime(float longRange, float scrub)
     {
         Fight(longRange, scrub, 1);
+        // Slow volleys and flames are still under way when the retry comes.
+        hellboy.GetComponent<HellboyLongRange>().groupSpawnDelays = new() { 1.2f, 1.2f };
+        hellboy.GetComponent<HellboyBallisticScrub>().shootDelays = new() { 0.8f, 0.8f };
+        List<HellboyFlame> flames = hellboy.GetComponent<HellboyFlamethrower>().flames;
+        flames.ForEach(f => f.colliderScaleDuration = 2f);
         MonsterDamageOnTouch hitbox = null;
         RunUntil(() => (hitbox = UnityEngine.Object.FindObjectsOfType<MonsterDamageOnTouch>().FirstOrDefault(d =>
             d.gameObject.activeInHierarchy && d.transform.lossyScale.x > 0 && (d.TargetLayerMask & 1 << LayerMask.NameToLayer("Player")) != 0)) != null);
         KillPlayerWith(hitbox);
+        Run(1.1f);
+        Assert.Equal("sleep", Anim);
+        Assert.All(flames, f => Assert.Equal(0f, f.damageOnTouch.transform.localScale.x));
+        int shots = Shots();
+        Run(1f);
+        Assert.Equal(shots, Shots());
+        Run(2f);
+        Assert.Equal("sleep", Anim);
+    }
+
+    [Fact]
+    public void ARetryAsHellboyRisesFromProneLeavesHimAsleep()
+    {
+        Fight(1, 1, 1);
+        // A short prone runs out in the pause after the player's death, so the retry comes as Hellboy rises.
+        hellboy.proneDurations = new() { 0.2f, 0.2f };
+        RunUntil(() => Anim == "prone");
+        KillPlayerWith(UnityEngine.Object.FindObjectsOfType<SahaginProjectile>().First(p => p.gameObject.activeInHierarchy).damageOnTouch);
         Run(1.1f);
         Assert.Equal("sleep", Anim);
         Run(3f);
