@@ -16,6 +16,7 @@ public class SahaginTongueLash : MonoBehaviour
     protected SahaginBehavior behavior;
     protected Character bossCharacter;
     protected Player targetPlayer;
+    protected TimedFunction enableDamageFunction;
     
     protected void Start()
     {
@@ -58,13 +59,14 @@ public class SahaginTongueLash : MonoBehaviour
         FacePlayer();
         
         // Enable damage collider.
-        CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(delegate 
+        enableDamageFunction = new TimedFunction(delegate 
         {
             // The damage collider is active from damageEnableDelay to damageDisableDelay seconds
             // after the lash starts, 0.5 to 0.83 seconds by default.
             damageOnTouch.gameObject.SetActive(true);
         }, 
-        damageEnableDelay));
+        damageEnableDelay);
+        CGSingleton<TimedFunctionManager>.Instance.AddFunction(enableDamageFunction);
         
         // Disable damage collider.
         CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(delegate 
@@ -102,8 +104,11 @@ public class SahaginTongueLash : MonoBehaviour
 
     public void Interrupt()
     {
-        // Dropping postAttackRoutine ends the lash without starting the next attack.
+        // Dropping postAttackRoutine ends the lash without starting the next attack. The damage
+        // collider is turned off and its pending enable cancelled, so the lash hurts no more.
         postAttackRoutine = null;
+        CGSingleton<TimedFunctionManager>.Instance.RemoveFunction(enableDamageFunction);
+        damageOnTouch.gameObject.SetActive(false);
         EndAttack(null);
     }
 }

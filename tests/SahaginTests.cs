@@ -59,6 +59,16 @@ public class SahaginTests : BossFightTest
     }
 
     [Fact]
+    public void KilledBeforeItsTongueLashHurtsTheTongueStaysOff()
+    {
+        StartFight(new[] { 1f, 0f, 0f });
+        RunUntil(() => Anim == "attack_tongue");
+        BossHealth.Damage(100, Player.gameObject, 0f, 0f);
+        Run(0.6f);
+        Assert.False(Sahagin.GetComponent<SahaginTongueLash>().damageOnTouch.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheMistWallRunsToTheNearerWallRaisesThreeMistsOneAfterAnotherAndTheLastOneEndsTheAttack()
     {
         StartFight(new[] { 0f, 1f, 0f });
