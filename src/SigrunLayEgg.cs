@@ -25,6 +25,7 @@ public class SigrunLayEgg : MonoBehaviour
     protected int attack;
     protected int health;
     protected int pendingBossDamage;
+    protected TimedFunction layEggFunction;
     
     protected void Start()
     {
@@ -54,11 +55,12 @@ public class SigrunLayEgg : MonoBehaviour
         spineAnim.state.SetAnimation(0, layAnimName, false);
 
         // The egg drops on a timer after layEggDelay seconds, not when the lay animation ends.
-        CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(delegate 
+        layEggFunction = new TimedFunction(delegate 
         {
             LayEgg(null);
         }, 
-        layEggDelay));
+        layEggDelay);
+        CGSingleton<TimedFunctionManager>.Instance.AddFunction(layEggFunction);
     }
     
     protected void LayEgg(Spine.TrackEntry trackEntry)
@@ -122,6 +124,8 @@ public class SigrunLayEgg : MonoBehaviour
     
     public void Interrupt()
     {
+        CGSingleton<TimedFunctionManager>.Instance.RemoveFunction(layEggFunction);
+        
         foreach (GameObject tracked in trackedObjects)
         {
             // Skips entries that have already been destroyed.

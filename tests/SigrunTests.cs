@@ -153,6 +153,16 @@ public class SigrunTests : BossFightTest
         Assert.Equal(0f, Sigrun.transform.position.y, 2);
     }
 
+    [Fact]
+    public void ThePlayersDeathWhileSheLaysLeavesNoEggBehind()
+    {
+        StartFight();
+        RunUntil(() => Anim == "lay_egg");
+        KillPlayerWith(Sigrun.damageOnTouch);
+        Run(2f);
+        Assert.Equal(0, Active<SigrunEgg>());
+    }
+
     /// <summary>
     /// At 0.5 s into her descent the move still runs at the reset; at 1.9 s it has ended and her landing waits to end.
     /// </summary>
