@@ -154,7 +154,7 @@ public class SahaginMistWall : MonoBehaviour
         character.Flip();
         
         // Summon the mists.
-        float directionCoef = character.IsFacingRight ? -1 : 1;
+        float directionCoef = character.IsFacingRight ? 1 : -1;
         
         for (int i = 0; i < mistCount; i++)
         {
