@@ -91,8 +91,8 @@ public class SahaginMistWall : MonoBehaviour
         }
            
         // Flip boss if target wall is not matching current facing direction.
-        if (Mathf.Approximately(minDistance, rightWallDistance) && !character.IsFacingRight || 
-            Mathf.Approximately(minDistance, leftWallDistance) && character.IsFacingRight)
+        if (directionCoef > 0 && !character.IsFacingRight || 
+            directionCoef < 0 && character.IsFacingRight)
         {
             // Facing must match the walk direction, because HorizontalWalk uses IsFacingRight to
             // decide when the boss has arrived.

@@ -96,6 +96,20 @@ public class SahaginTests : BossFightTest
     }
 
     [Fact]
+    public void TheMistWallFromMidwayBetweenTheWallsFacingRightRunsToTheRightWall()
+    {
+        StartFight(new[] { 0f, 1f, 0f });
+        Sahagin.idleProbs = new List<float> { 1f, 1f };
+        // Past the patrol's left end it walks right, then waits before its attack, placed midway between the walls.
+        Sahagin.transform.position = new Vector3(-3, 0, 0);
+        RunUntil(() => Sahagin.GetComponent<Character>().IsFacingRight);
+        Run(0.6f);
+        Sahagin.transform.position = new Vector3(4, 0, 0);
+        RunUntil(() => Anim == "attack_mist");
+        Assert.Equal(12.7f, Sahagin.transform.position.x, 1);
+    }
+
+    [Fact]
     public void TheCaveInHidesInTheNearestCaveComesOutOfAnotherFiresRingsThatFlyAndExpireAndLandsBack()
     {
         StartFight(new[] { 0f, 0f, 1f });
