@@ -25,11 +25,16 @@ public class SahaginMist : MonoBehaviour
     protected Vector3 initialLocalPos;
     protected Vector3 initialLocalScale;
 
+    protected void Awake()
+    {
+        // Read before Init can activate a freshly pooled mist and Ascend it, ahead of its Start.
+        initialLocalPos = colliderTransform.localPosition;
+        initialLocalScale = colliderTransform.localScale;
+    }
+
     protected void Start()
     {
         CGSingleton<EvoManager>.Instance.AddParticle(particle);
-        initialLocalPos = colliderTransform.localPosition;
-        initialLocalScale = colliderTransform.localScale;
     }
 
     public void Init(int damage)
@@ -44,7 +49,7 @@ public class SahaginMist : MonoBehaviour
     
     public void Ascend()
     {
-        // The collider goes back to its Start pose, so every run starts the same even after an
+        // The collider goes back to its Awake pose, so every run starts the same even after an
         // earlier Descend.
         colliderTransform.transform.localPosition = initialLocalPos;
         colliderTransform.transform.localScale = initialLocalScale;

@@ -82,6 +82,8 @@ public class SahaginTests : BossFightTest
         Assert.Equal(new[] { 1f, 3f, 5f }, mists.Select(m => (float)Math.Round(Math.Abs(m.transform.position.x - target), 1)));
         // They rise in front of it, away from the wall it turned its back on.
         Assert.All(mists, m => Assert.InRange(m.transform.position.x, -5.5f, 13.5f));
+        // The first rises at once from the same resting pose as the others.
+        Assert.All(mists, m => Assert.Equal(1f, m.colliderTransform.localScale.x));
         Assert.Equal(Sahagin.GetComponent<Monster>().attack, mists[2].damageOnTouch.DamageCaused);
         // They rise 0.3 s one after another.
         Run(0.65f);
