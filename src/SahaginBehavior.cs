@@ -419,6 +419,7 @@ public class SahaginBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
             if (MathUtil.LessThanOrEqualTo(damageEvent.CurrentHealth, 0F))
             {
                 PersistentSingleton<SoundManager>.Instance.PlaySound(boss.deathSfx, transform);
+                RemoveAnimSfx();
                 // Interrupting the attack clears the post routines, so the dying boss never goes
                 // back to NextState.
                 if (currentState == BossState.ATTACK)

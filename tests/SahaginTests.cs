@@ -174,6 +174,17 @@ public class SahaginTests : BossFightTest
     }
 
     [Fact]
+    public void KilledWhileWalkingItsStepsFallSilentDuringItsLastLine()
+    {
+        StartFight(new[] { 1f, 0f, 0f });
+        Run(0.2f);
+        BossHealth.Damage(100, Player.gameObject, 0f, 0f);
+        Assert.Equal("The mist... lifts...", UnityEngine.Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
+        Run(1.1f);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip == Sahagin.walkSfx);
+    }
+
+    [Fact]
     public void ThePlayersDeathResetsSahaginAndTheRetryStartsAgainInItsFirstPhase()
     {
         StartFight(new[] { 1f, 0f, 0f }, phase1: new[] { 0f, 1f, 0f });
