@@ -139,8 +139,8 @@ public class SahaginCaveAttack : MonoBehaviour
             obj.transform.localEulerAngles = new Vector3(0, 0, angle);
             obj.GetComponent<SahaginProjectile>().Setup(boss.Monster.attack, parentObj.transform);
             obj.SetActive(true);
-            // Rings are spaced 45° apart, so the default 8 projectiles cover the full circle.
-            angle += 45f;
+            // The projectiles are spaced evenly around the full circle, 45° apart for the default 8.
+            angle += 360f / projectileCount;
         }
 
         // The whole ring gets a random rotation, so successive rings are not aligned.
