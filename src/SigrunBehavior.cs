@@ -186,6 +186,7 @@ public class SigrunBehavior : MonoBehaviour,
         {
             boss.Monster.CharacterRef.Flip();
         }
+        RemoveAnimSfx();
     }
 
     public void SetBossSequence(BossSequence sequence)
