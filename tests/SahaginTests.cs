@@ -59,6 +59,16 @@ public class SahaginTests : BossFightTest
     }
 
     [Fact]
+    public void KilledBeforeItsTongueLashHurtsTheTongueStaysOff()
+    {
+        StartFight(new[] { 1f, 0f, 0f });
+        RunUntil(() => Anim == "attack_tongue");
+        BossHealth.Damage(100, Player.gameObject, 0f, 0f);
+        Run(0.6f);
+        Assert.False(Sahagin.GetComponent<SahaginTongueLash>().damageOnTouch.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheMistWallRunsToTheNearerWallRaisesThreeMistsOneAfterAnotherAndTheLastOneEndsTheAttack()
     {
         StartFight(new[] { 0f, 1f, 0f });
@@ -70,6 +80,10 @@ public class SahaginTests : BossFightTest
         Assert.Equal(target, Sahagin.transform.position.x, 1);
         List<SahaginMist> mists = UnityEngine.Object.FindObjectsOfType<SahaginMist>().OrderBy(m => Math.Abs(m.transform.position.x - target)).ToList();
         Assert.Equal(new[] { 1f, 3f, 5f }, mists.Select(m => (float)Math.Round(Math.Abs(m.transform.position.x - target), 1)));
+        // They rise in front of it, away from the wall it turned its back on.
+        Assert.All(mists, m => Assert.InRange(m.transform.position.x, -5.5f, 13.5f));
+        // The first rises at once from the same resting pose as the others.
+        Assert.All(mists, m => Assert.Equal(1f, m.colliderTransform.localScale.x));
         Assert.Equal(Sahagin.GetComponent<Monster>().attack, mists[2].damageOnTouch.DamageCaused);
         // They rise 0.3 s one after another.
         Run(0.65f);
@@ -81,6 +95,20 @@ public class SahaginTests : BossFightTest
         Run(0.6f);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<SahaginMist>());
         Assert.True(Sahagin.GetComponent<CorgiController>().enabled);
+    }
+
+    [Fact]
+    public void TheMistWallFromMidwayBetweenTheWallsFacingRightRunsToTheRightWall()
+    {
+        StartFight(new[] { 0f, 1f, 0f });
+        Sahagin.idleProbs = new List<float> { 1f, 1f };
+        // Past the patrol's left end it walks right, then waits before its attack, placed midway between the walls.
+        Sahagin.transform.position = new Vector3(-3, 0, 0);
+        RunUntil(() => Sahagin.GetComponent<Character>().IsFacingRight);
+        Run(0.6f);
+        Sahagin.transform.position = new Vector3(4, 0, 0);
+        RunUntil(() => Anim == "attack_mist");
+        Assert.Equal(12.7f, Sahagin.transform.position.x, 1);
     }
 
     [Fact]
@@ -143,6 +171,17 @@ public class SahaginTests : BossFightTest
         Assert.True(sahagin.activeSelf);
         Run(2f);
         Assert.False(sahagin.activeSelf);
+    }
+
+    [Fact]
+    public void KilledWhileWalkingItsStepsFallSilentDuringItsLastLine()
+    {
+        StartFight(new[] { 1f, 0f, 0f });
+        Run(0.2f);
+        BossHealth.Damage(100, Player.gameObject, 0f, 0f);
+        Assert.Equal("The mist... lifts...", UnityEngine.Object.FindObjectOfType<DialogueWindow>().dialogueText.text);
+        Run(1.1f);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip == Sahagin.walkSfx);
     }
 
     [Fact]
