@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -75,8 +76,8 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
             ht.Add("type", Enum.Parse(typeof(BodyPartType), (string) row[(int) BodyPartValues.TYPE]));
             ht.Add("health", int.Parse((string) row[(int) BodyPartValues.HEALTH]));
             ht.Add("stamina", int.Parse((string) row[(int) BodyPartValues.STAMINA]));
-            ht.Add("speed", float.Parse((string) row[(int) BodyPartValues.SPEED]));
-            ht.Add("jump", float.Parse((string) row[(int) BodyPartValues.JUMP]));
+            ht.Add("speed", float.Parse((string) row[(int) BodyPartValues.SPEED], CultureInfo.InvariantCulture));
+            ht.Add("jump", float.Parse((string) row[(int) BodyPartValues.JUMP], CultureInfo.InvariantCulture));
             ht.Add("attack", int.Parse((string) row[(int) BodyPartValues.ATTACK]));
             ht.Add("charge", int.Parse((string) row[(int) BodyPartValues.CHARGE]));
             ht.Add("size", Enum.Parse(typeof(BodyPartSize), (string) row[(int) BodyPartValues.SIZE]));

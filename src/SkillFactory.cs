@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using CsvHandler;
 using UnityEngine;
 
@@ -37,10 +38,10 @@ public class SkillFactory : CGSingleton<SkillFactory>
             ht.Add("attackType", Enum.Parse(typeof(MonsterAttackType), row[2]));
             ht.Add("attackScript", row[3]);
             ht.Add("abilityType", row[4]);
-            ht.Add("distance", float.Parse(row[5]));
-            ht.Add("force", float.Parse(row[6]));
-            ht.Add("vertPush", float.Parse(row[7]));
-            ht.Add("delay", float.Parse(row[8]));
+            ht.Add("distance", float.Parse(row[5], CultureInfo.InvariantCulture));
+            ht.Add("force", float.Parse(row[6], CultureInfo.InvariantCulture));
+            ht.Add("vertPush", float.Parse(row[7], CultureInfo.InvariantCulture));
+            ht.Add("delay", float.Parse(row[8], CultureInfo.InvariantCulture));
             skills.Add(row[0], ht);
         }
     }

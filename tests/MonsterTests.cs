@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using MoreMountains.CorgiEngine;
 using Spine;
@@ -51,6 +52,24 @@ public class MonsterTests : GameTest
         monster.forcedTorsoCode = "tT";
         monster.LoadBodyParts(new List<string> { "head2" });
         Assert.Equal("tT", monster.torso.itemCode);
+    }
+
+    [Fact]
+    public void PartAndSkillDecimalsReadTheSameWhereTheMachineWritesThemWithAComma()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Load(Scenes.Level0);
+            Player player = EvoManager.Instance.player;
+            Assert.Equal((6.5f, 3.5f), (player.Monster.speed, player.Monster.jump));
+            Assert.Equal(0.1f, (float)player.characterSkill.mainSkillData["delay"]);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
