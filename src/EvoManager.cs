@@ -592,8 +592,9 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
     public void AddProjectile(Rigidbody2D rigidBody)
     {
         projectiles.Add(rigidBody);
-        // A projectile added in the middle of a pause is frozen at once, matching the others.
-        if (hitPaused)
+        // A projectile added in the middle of a pause is frozen at once, matching the others; one
+        // added during the pause's delay is frozen with them when the delayed pause runs.
+        if (hitPaused && pauseDelayFunction == null)
         {
             PauseProjectile(rigidBody);
         }

@@ -77,6 +77,11 @@ public class CombatTests : GameTest
         FrameLoop.SendMessage(area.gameObject, "OnTriggerEnter2D", enemy.GetComponent<Collider2D>());
         Assert.Equal(10 - MathUtil.GetPlayerAttack(2), enemy.healthRef.CurrentHealth);
         Assert.True(cameraController.enabled);
+        // A rock thrown within the pause's delay is frozen with the others and flies on after it.
+        Rigidbody2D lateRock = new GameObject("LateRock").AddComponent<Rigidbody2D>();
+        lateRock.gravityScale = 0;
+        lateRock.velocity = new Vector2(0, 2);
+        evo.AddProjectile(lateRock);
 
         // Paused from the 0.1 s delay on.
         Run(0.2f);
@@ -96,6 +101,7 @@ public class CombatTests : GameTest
         Assert.True(enemy.ControllerRef.enabled);
         Assert.Equal(1, enemySkeleton.timeScale);
         Assert.Equal(new Vector2(3, 0), rock.velocity);
+        Assert.Equal(new Vector2(0, 2), lateRock.velocity);
         Assert.True(mover.transform.position.y > moverY);
     }
 
