@@ -333,7 +333,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
         // -1 means no checkpoint has been reached in this level.
         if(sceneData.checkpointIndex != -1)
         {
-            GameManager.Instance.StorePointsOfEntry(saveData.sceneName, sceneData.checkpointIndex, sceneData.facingDirection);
+            GameManager.Instance.StorePointsOfEntry(SceneManager.GetActiveScene().name, sceneData.checkpointIndex, sceneData.facingDirection);
         }
     }
     

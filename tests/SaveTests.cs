@@ -44,6 +44,28 @@ public class SaveTests : GameTest
     }
 
     [Fact]
+    public void TravellingBackToALevelWithASavedCheckpointRespawnsThePlayerThere()
+    {
+        Load(Scenes.Level1);
+        SaveManager.Instance.SaveCheckPoint(1, Character.FacingDirections.Left);
+        Player.SavePlayer();
+        Interact<TravelShrine>();
+        UI.travelWindow.buttons[0].onClick.Invoke();
+        Run(0.5f);
+        Player.SavePlayer();
+        Interact<TravelShrine>();
+        UI.travelWindow.buttons[1].onClick.Invoke();
+        Run(0.5f);
+        Assert.Equal(Scenes.Level1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+        Player.GetComponent<Health>().Damage(100, null, 0, 0);
+        Run(1.5f);
+        Assert.True(Player.gameObject.activeSelf);
+        Assert.Equal(20, Player.transform.position.x, 3);
+        Assert.False(Player.Monster.CharacterRef.IsFacingRight);
+    }
+
+    [Fact]
     public void SavesAreWrittenOnlyWithPlayerDataAndSavingOnAndOldSavesAreUpgraded()
     {
         Load(Scenes.Level0);
