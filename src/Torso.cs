@@ -198,10 +198,7 @@ public class Torso : PartTemplate {
 			//Quad and Snake behavior
 			else{
 				float tilt = GetTorsoTiltAngle(armHeight, tmpArmLength, acuteAngle);
-				// busy is cleared here only in the quad/snake branch; the biped branch of this
-				// path leaves it set.
 				TransformRef.localEulerAngles = new Vector3(0, 0, tilt);
-				busy = false;
 				UpdateBoneFollowers(tilt);
 			}
 			
@@ -209,6 +206,8 @@ public class Torso : PartTemplate {
 			if (postTiltRoutine != null) {
 				postTiltRoutine();
 			}
+
+			busy = false;
 		}
 		else {
 			CalculateRotationBaseArm(parts);

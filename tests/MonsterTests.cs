@@ -37,8 +37,9 @@ public class MonsterTests : GameTest
         Slot decor = head.Slots.First(s => s.Data.Name == "decor1");
         Assert.Equal(Color.cyan, decor.color);
         Assert.Equal("decor_scales", decor.attachment.Name);
-        // Biped arms tilt the torso down.
+        // Biped arms tilt the torso down, and the tilt is done.
         Assert.Equal(300f, monster.torso.transform.localEulerAngles.z, 1);
+        Assert.False(monster.torso.IsBusy);
 
         // The long head brings the long torso, which rejects small legs.
         monster.LoadBodyParts(new List<string> { "arm1", "leg1", "head2" });
