@@ -233,6 +233,12 @@ public class Torso : PartTemplate {
 		Transform legBone = parts[BodyPartSlot.FRONT_LEG].TransformRef;
 		
 		Bone armBase = parts[BodyPartSlot.FRONT_ARM].spineAnim.Skeleton.FindBone("TorsoTouch");
+		// An arm that has no TorsoTouch bone cannot rest on the torso either, so it is replaced.
+		if (armBase == null) {
+			monster.ResumeAnim();
+			replaceArmRoutine();
+			return;
+		}
 
 		Bone frontArms = ((Spine.Unity.SkeletonAnimation) spineAnim).Skeleton.FindBone("FrontLimbs");
 		frontArms.UpdateWorldTransform();

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using MoreMountains.CorgiEngine;
 using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -53,6 +54,24 @@ public class MonsterTests : GameTest
         monster.forcedTorsoCode = "tT";
         monster.LoadBodyParts(new List<string> { "head2" });
         Assert.Equal("tT", monster.torso.itemCode);
+    }
+
+    [Fact]
+    public void AnArmThatReachesNeitherTheGroundNorTheTorsoIsReplacedByAnotherOfTheDna()
+    {
+        Load(Scenes.Level0);
+        Player player = EvoManager.Instance.player;
+        player.AddDna("1-0");
+        Monster monster = player.Monster;
+        // New legs make the torso tilt again; the claw's skeleton is then one whose ground point lies far below the legs
+        // and that has no torso point.
+        monster.LoadBodyParts(new List<string> { "leg2" });
+        SkeletonAnimation arm = monster.parts[BodyPartSlot.FRONT_ARM].spineAnim;
+        arm.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/arm_long");
+        arm.Initialize(true);
+        Run(0.5f);
+        Assert.Equal("arm2", monster.parts[BodyPartSlot.FRONT_ARM].itemCode);
+        Assert.False(monster.torso.IsBusy);
     }
 
     [Fact]
