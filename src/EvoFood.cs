@@ -36,13 +36,11 @@ public class EvoFood : MonoBehaviour
         var healthRef = GetComponent<EvoHealth>();
         healthRef.onKill = delegate 
         {
-            // Climbs the instigator's parents until the current transform has no grandparent, so
-            // the Health lookup happens one level below the scene root.
+            // Climbs the instigator's parents to the scene root, where the Health lookup happens;
+            // an instigator at the root is looked up itself.
             var parentTransform = healthRef.instigator.transform;
             Transform rootTransform = null;
-            // Needs the instigator at least two levels deep; with a root-level instigator
-            // parentTransform becomes null and the next .parent access throws.
-            while (true)
+            while (parentTransform.parent != null)
             {
                 parentTransform = parentTransform.parent;
                 rootTransform = parentTransform.parent;
