@@ -214,9 +214,8 @@ public class CharacterSkill : CharacterAbility {
 			return;
 		}
 		
-		// There is no null check on the main attack, unlike the special one, so pressing shoot
-		// with no main skill throws.
-		if (_inputManager.ShootButton.State.CurrentState == MMInput.ButtonStates.ButtonDown) {
+		// With no main attack routine, shoot does nothing.
+		if (_inputManager.ShootButton.State.CurrentState == MMInput.ButtonStates.ButtonDown && mainAttackRoutine != null) {
 				List<Weapon> l = new List<Weapon>();
 				l.Add(mainWeapon);
 				handleWeapon.SetActiveWeapons(l);
