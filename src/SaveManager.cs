@@ -457,6 +457,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     {
         string sceneName = saveData.sceneName;
         PostDemoClearData(sceneName);
+        SceneData currentSceneData = sceneData;
 
         sceneName = "Level0Demo";
         string path = Path.Combine(Application.persistentDataPath, sceneName+".sav");
@@ -467,6 +468,8 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
             sceneData = JsonUtility.FromJson<SceneData>(fileContents);
 
             PostDemoClearData(sceneName);
+            // Back to the current scene's data, which a later WriteData stores in its file.
+            sceneData = currentSceneData;
         }
         
     }
