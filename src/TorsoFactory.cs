@@ -65,9 +65,9 @@ public class TorsoFactory : CGSingleton<TorsoFactory> {
 				List<int> slotSizeRestrictions = new List<int>();
 				List<CompareType> compareRestrictions = new List<CompareType>();
 
-				// Restrictions come in (type, slotSize) column pairs from column 6 on. An odd
-				// column count makes rowData[i + 1] go out of range.
-				for (int i = 6; i < rowData.Count; i += 2) {
+				// Restrictions come in (type, slotSize) column pairs from column 6 on; a last
+				// column without its pair is ignored.
+				for (int i = 6; i + 1 < rowData.Count; i += 2) {
 					string tmpBodyTypeRestriction = (string) rowData[i];
 					string tmpSlotSizeRestriction = (string) rowData[i + 1];
 
