@@ -172,11 +172,14 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
         {
             Destroy(dustPoolerInstance.gameObject);
         }
+        if (partItemPoolerInstance != null)
+        {
+            Destroy(partItemPoolerInstance.gameObject);
+        }
 
         // instantiate new poolers
         coinPoolerInstance = Instantiate(coinPooler);
-        // The part item pooler is replaced without destroying the previous instance. The slam
-        // pooler is only created on demand through InsantiateSlamVfx.
+        // The slam pooler is only created on demand through InsantiateSlamVfx.
         foodPoolerInstance = Instantiate(foodPooler);
         dustPoolerInstance = Instantiate(dustPooler);
         partItemPoolerInstance = Instantiate(partItemPooler);
