@@ -21,9 +21,9 @@ public class BatchSkeletonAnimation : MonoBehaviour
 
     public void PlayAnimation(string animName, bool loop, float speed = 1f)
     {
-        // A looping animation that is already playing is not restarted; one-shot animations always
-        // restart.
-        if (this.loop && this.animName == animName)
+        // A looping animation that is already playing is not restarted by another looping play;
+        // one-shot animations always restart.
+        if (loop && this.loop && this.animName == animName)
         {
             return;
         }
