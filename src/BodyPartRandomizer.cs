@@ -151,9 +151,8 @@ public class BodyPartRandomizer : MonoBehaviour
 
     public void RandomizeParts()
     {
-        // Any non-unit scale, including a mirrored one, is taken as facing the other way and flips
-        // the character.
-        if (transform.localScale != new Vector3(1, 1, 1))
+        // A mirrored scale is taken as facing the other way and flips the character.
+        if (transform.localScale.x < 0)
         {
             targetEnemy.Monster.CharacterRef.Flip();
         }
