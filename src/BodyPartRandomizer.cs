@@ -226,9 +226,8 @@ public class BodyPartRandomizer : MonoBehaviour
         if (aiFlyShoot != null)
         {
             var raycastHit = CalculateWallDistance(Vector2.left);
-            // A ray that hits nothing reports distance 0, so the patrol point collapses onto the
-            // start in that direction.
-            var offsetRand = UnityEngine.Random.Range(0f, raycastHit.distance);
+            // With no wall within view on a side, the patrol may reach the view distance there.
+            var offsetRand = UnityEngine.Random.Range(0f, raycastHit.collider != null ? raycastHit.distance : viewDistance);
 
             var offsetPos = aiFlyShoot.offsetPos1;
             offsetPos.x = -offsetRand;
@@ -237,7 +236,7 @@ public class BodyPartRandomizer : MonoBehaviour
             aiFlyShoot.offsetPos1 = offsetPos;
 
             raycastHit = CalculateWallDistance(Vector2.right);
-            offsetRand = UnityEngine.Random.Range(0f, raycastHit.distance);
+            offsetRand = UnityEngine.Random.Range(0f, raycastHit.collider != null ? raycastHit.distance : viewDistance);
 
             offsetPos = aiFlyShoot.offsetPos2;
             offsetPos.x = offsetRand;

@@ -75,11 +75,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>What a ray met: the point and how far along the ray; a miss leaves both at zero.</summary>
+    /// <summary>What a ray met: the point, how far along the ray and the collider; a miss leaves them at zero and null.</summary>
     public struct RaycastHit2D
     {
         public Vector2 point;
         public float distance;
+        public Collider2D collider;
     }
 
     public static class Physics2D
@@ -105,7 +106,7 @@ namespace UnityEngine
                     && enter < best)
                 {
                     best = enter;
-                    nearest = new RaycastHit2D { point = origin + dir * enter, distance = enter };
+                    nearest = new RaycastHit2D { point = origin + dir * enter, distance = enter, collider = collider };
                 }
             }
             return nearest;
