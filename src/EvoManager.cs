@@ -172,11 +172,14 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
         {
             Destroy(dustPoolerInstance.gameObject);
         }
+        if (partItemPoolerInstance != null)
+        {
+            Destroy(partItemPoolerInstance.gameObject);
+        }
 
         // instantiate new poolers
         coinPoolerInstance = Instantiate(coinPooler);
-        // The part item pooler is replaced without destroying the previous instance. The slam
-        // pooler is only created on demand through InsantiateSlamVfx.
+        // The slam pooler is only created on demand through InsantiateSlamVfx.
         foodPoolerInstance = Instantiate(foodPooler);
         dustPoolerInstance = Instantiate(dustPooler);
         partItemPoolerInstance = Instantiate(partItemPooler);
@@ -592,8 +595,9 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
     public void AddProjectile(Rigidbody2D rigidBody)
     {
         projectiles.Add(rigidBody);
-        // A projectile added in the middle of a pause is frozen at once, matching the others.
-        if (hitPaused)
+        // A projectile added in the middle of a pause is frozen at once, matching the others; one
+        // added during the pause's delay is frozen with them when the delayed pause runs.
+        if (hitPaused && pauseDelayFunction == null)
         {
             PauseProjectile(rigidBody);
         }

@@ -333,7 +333,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
         // -1 means no checkpoint has been reached in this level.
         if(sceneData.checkpointIndex != -1)
         {
-            GameManager.Instance.StorePointsOfEntry(saveData.sceneName, sceneData.checkpointIndex, sceneData.facingDirection);
+            GameManager.Instance.StorePointsOfEntry(SceneManager.GetActiveScene().name, sceneData.checkpointIndex, sceneData.facingDirection);
         }
     }
     
@@ -457,6 +457,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     {
         string sceneName = saveData.sceneName;
         PostDemoClearData(sceneName);
+        SceneData currentSceneData = sceneData;
 
         sceneName = "Level0Demo";
         string path = Path.Combine(Application.persistentDataPath, sceneName+".sav");
@@ -467,6 +468,8 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
             sceneData = JsonUtility.FromJson<SceneData>(fileContents);
 
             PostDemoClearData(sceneName);
+            // Back to the current scene's data, which a later WriteData stores in its file.
+            sceneData = currentSceneData;
         }
         
     }

@@ -198,10 +198,7 @@ public class Torso : PartTemplate {
 			//Quad and Snake behavior
 			else{
 				float tilt = GetTorsoTiltAngle(armHeight, tmpArmLength, acuteAngle);
-				// busy is cleared here only in the quad/snake branch; the biped branch of this
-				// path leaves it set.
 				TransformRef.localEulerAngles = new Vector3(0, 0, tilt);
-				busy = false;
 				UpdateBoneFollowers(tilt);
 			}
 			
@@ -209,6 +206,8 @@ public class Torso : PartTemplate {
 			if (postTiltRoutine != null) {
 				postTiltRoutine();
 			}
+
+			busy = false;
 		}
 		else {
 			CalculateRotationBaseArm(parts);
@@ -234,6 +233,12 @@ public class Torso : PartTemplate {
 		Transform legBone = parts[BodyPartSlot.FRONT_LEG].TransformRef;
 		
 		Bone armBase = parts[BodyPartSlot.FRONT_ARM].spineAnim.Skeleton.FindBone("TorsoTouch");
+		// An arm that has no TorsoTouch bone cannot rest on the torso either, so it is replaced.
+		if (armBase == null) {
+			monster.ResumeAnim();
+			replaceArmRoutine();
+			return;
+		}
 
 		Bone frontArms = ((Spine.Unity.SkeletonAnimation) spineAnim).Skeleton.FindBone("FrontLimbs");
 		frontArms.UpdateWorldTransform();

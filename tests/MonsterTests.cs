@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using MoreMountains.CorgiEngine;
 using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -36,8 +38,9 @@ public class MonsterTests : GameTest
         Slot decor = head.Slots.First(s => s.Data.Name == "decor1");
         Assert.Equal(Color.cyan, decor.color);
         Assert.Equal("decor_scales", decor.attachment.Name);
-        // Biped arms tilt the torso down.
+        // Biped arms tilt the torso down, and the tilt is done.
         Assert.Equal(300f, monster.torso.transform.localEulerAngles.z, 1);
+        Assert.False(monster.torso.IsBusy);
 
         // The long head brings the long torso, which rejects small legs.
         monster.LoadBodyParts(new List<string> { "arm1", "leg1", "head2" });
@@ -51,6 +54,42 @@ public class MonsterTests : GameTest
         monster.forcedTorsoCode = "tT";
         monster.LoadBodyParts(new List<string> { "head2" });
         Assert.Equal("tT", monster.torso.itemCode);
+    }
+
+    [Fact]
+    public void AnArmThatReachesNeitherTheGroundNorTheTorsoIsReplacedByAnotherOfTheDna()
+    {
+        Load(Scenes.Level0);
+        Player player = EvoManager.Instance.player;
+        player.AddDna("1-0");
+        Monster monster = player.Monster;
+        // New legs make the torso tilt again; the claw's skeleton is then one whose ground point lies far below the legs
+        // and that has no torso point.
+        monster.LoadBodyParts(new List<string> { "leg2" });
+        SkeletonAnimation arm = monster.parts[BodyPartSlot.FRONT_ARM].spineAnim;
+        arm.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("SkeletonData/arm_long");
+        arm.Initialize(true);
+        Run(0.5f);
+        Assert.Equal("arm2", monster.parts[BodyPartSlot.FRONT_ARM].itemCode);
+        Assert.False(monster.torso.IsBusy);
+    }
+
+    [Fact]
+    public void PartAndSkillDecimalsReadTheSameWhereTheMachineWritesThemWithAComma()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Load(Scenes.Level0);
+            Player player = EvoManager.Instance.player;
+            Assert.Equal((6.5f, 3.5f), (player.Monster.speed, player.Monster.jump));
+            Assert.Equal(0.1f, (float)player.characterSkill.mainSkillData["delay"]);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
