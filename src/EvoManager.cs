@@ -179,7 +179,7 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
 
         // instantiate new poolers
         coinPoolerInstance = Instantiate(coinPooler);
-        // The slam pooler is only created on demand through InsantiateSlamVfx.
+        // The slam pooler is only created on demand through InstantiateSlamVfx.
         foodPoolerInstance = Instantiate(foodPooler);
         dustPoolerInstance = Instantiate(dustPooler);
         partItemPoolerInstance = Instantiate(partItemPooler);
@@ -247,7 +247,7 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
     /// <summary>
     /// Creates the slam pooler once and does nothing after that.
     /// </summary>
-    public void InsantiateSlamVfx()
+    public void InstantiateSlamVfx()
     {
         if (slamVfxPoolerInstance != null)
         {
@@ -311,9 +311,9 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
 
         pooledVfx.SetActive(true);
         VFXSlam vfx = pooledVfx.GetComponent<VFXSlam>();
-        foreach (MonsterDamageOnTouch colider in vfx.damageColliders)
+        foreach (MonsterDamageOnTouch damageCollider in vfx.damageColliders)
         {
-            colider.DamageCaused = monster.attack;
+            damageCollider.DamageCaused = monster.attack;
         }
 
         return vfx;

@@ -596,7 +596,7 @@ public class Monster : MonoBehaviour
         return boneFollower;
     }
 
-    public void ShowAlerNotif()
+    public void ShowAlertNotif()
     {
         if(alertIcon && !alertIcon.activeInHierarchy)
         {

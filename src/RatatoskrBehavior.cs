@@ -79,7 +79,7 @@ public class RatatoskrBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEve
     protected virtual void Start()
     {
         // The slam attacks spawn this VFX, so it is created before any attack can run.
-        CGSingleton<EvoManager>.Instance.InsantiateSlamVfx();
+        CGSingleton<EvoManager>.Instance.InstantiateSlamVfx();
 
         this.boss = GetComponent<Boss>();
         this.boss.dropValue = dropValue;

@@ -74,7 +74,7 @@ public class RatatoskrPrimeBehavior : MonoBehaviour, MMEventListener<MMDamageTak
 
     protected virtual void Start()
     {
-        CGSingleton<EvoManager>.Instance.InsantiateSlamVfx();
+        CGSingleton<EvoManager>.Instance.InstantiateSlamVfx();
 
         boss = GetComponent<Boss>();
         boss.dropValue = dropValue;

@@ -85,7 +85,7 @@ public class SahaginBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
     /// </summary>
     protected virtual void Start()
     {
-        CGSingleton<EvoManager>.Instance.InsantiateSlamVfx();
+        CGSingleton<EvoManager>.Instance.InstantiateSlamVfx();
 
         boss = GetComponent<Boss>();
         boss.dropValue = dropValue;
