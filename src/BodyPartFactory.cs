@@ -52,12 +52,8 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
         var isHeader = true;
         var hasData = false;
 
-        var rowCtr = 0;
-
         // The first row is always treated as a header and skipped, whatever it contains.
         while (reader.ReadRow(row)) { 
-            rowCtr++;
-
             if (isHeader)
             {
                 isHeader = false;
@@ -66,31 +62,31 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
 
             // Rows with a blank first column are skipped, so spacer lines in the sheet are
             // allowed.
-            if (String.IsNullOrEmpty(((string) row[0]).Trim())) continue;
+            if (String.IsNullOrEmpty(row[(int) BodyPartValues.ITEM_CODE].Trim())) continue;
 
             var ht = new Hashtable();
-            ht.Add("itemCode", (string) row[(int) BodyPartValues.ITEM_CODE]);
-            ht.Add("itemName", (string) row[(int) BodyPartValues.ITEM_NAME]);
+            ht.Add("itemCode", row[(int) BodyPartValues.ITEM_CODE]);
+            ht.Add("itemName", row[(int) BodyPartValues.ITEM_NAME]);
             // Enum.Parse and int/float.Parse throw on a malformed cell, which aborts the whole
             // load rather than skipping the row.
-            ht.Add("type", Enum.Parse(typeof(BodyPartType), (string) row[(int) BodyPartValues.TYPE]));
-            ht.Add("health", int.Parse((string) row[(int) BodyPartValues.HEALTH]));
-            ht.Add("stamina", int.Parse((string) row[(int) BodyPartValues.STAMINA]));
-            ht.Add("speed", float.Parse((string) row[(int) BodyPartValues.SPEED], CultureInfo.InvariantCulture));
-            ht.Add("jump", float.Parse((string) row[(int) BodyPartValues.JUMP], CultureInfo.InvariantCulture));
-            ht.Add("attack", int.Parse((string) row[(int) BodyPartValues.ATTACK]));
-            ht.Add("charge", int.Parse((string) row[(int) BodyPartValues.CHARGE]));
-            ht.Add("size", Enum.Parse(typeof(BodyPartSize), (string) row[(int) BodyPartValues.SIZE]));
-            ht.Add("pedalType", Enum.Parse(typeof(BodyPartPedalType), (string) row[(int) BodyPartValues.PEDAL_TYPE]));
-            ht.Add("skeletonData1", (string) row[(int) BodyPartValues.SKELETON_DATA_1]);
-            ht.Add("skeletonData2", (string) row[(int) BodyPartValues.SKELETON_DATA_2]);
-            ht.Add("slotSize", int.Parse((string) row[(int) BodyPartValues.SLOT_SIZE]));
-            ht.Add("sortingLayer1", int.Parse((string) row[(int) BodyPartValues.SORTING_LAYER_1]));
+            ht.Add("type", Enum.Parse(typeof(BodyPartType), row[(int) BodyPartValues.TYPE]));
+            ht.Add("health", int.Parse(row[(int) BodyPartValues.HEALTH]));
+            ht.Add("stamina", int.Parse(row[(int) BodyPartValues.STAMINA]));
+            ht.Add("speed", float.Parse(row[(int) BodyPartValues.SPEED], CultureInfo.InvariantCulture));
+            ht.Add("jump", float.Parse(row[(int) BodyPartValues.JUMP], CultureInfo.InvariantCulture));
+            ht.Add("attack", int.Parse(row[(int) BodyPartValues.ATTACK]));
+            ht.Add("charge", int.Parse(row[(int) BodyPartValues.CHARGE]));
+            ht.Add("size", Enum.Parse(typeof(BodyPartSize), row[(int) BodyPartValues.SIZE]));
+            ht.Add("pedalType", Enum.Parse(typeof(BodyPartPedalType), row[(int) BodyPartValues.PEDAL_TYPE]));
+            ht.Add("skeletonData1", row[(int) BodyPartValues.SKELETON_DATA_1]);
+            ht.Add("skeletonData2", row[(int) BodyPartValues.SKELETON_DATA_2]);
+            ht.Add("slotSize", int.Parse(row[(int) BodyPartValues.SLOT_SIZE]));
+            ht.Add("sortingLayer1", int.Parse(row[(int) BodyPartValues.SORTING_LAYER_1]));
             // The second sorting layer is optional; consumers must check
             // ContainsKey("sortingLayer2") before reading it.
-            if (!string.IsNullOrEmpty(((string)row[(int)BodyPartValues.SORTING_LAYER_2]).Trim()))
+            if (!string.IsNullOrEmpty(row[(int)BodyPartValues.SORTING_LAYER_2].Trim()))
             {
-                ht.Add("sortingLayer2", int.Parse((string)row[(int)BodyPartValues.SORTING_LAYER_2]));
+                ht.Add("sortingLayer2", int.Parse(row[(int)BodyPartValues.SORTING_LAYER_2]));
             }
 
             var dnaPools = new List<string>();
@@ -99,13 +95,13 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
             // adjacent and in order.
             for (var i = (int) BodyPartValues.DNA_CODE_1; i <= (int) BodyPartValues.DNA_CODE_3; i++)
             {
-                if (!string.IsNullOrEmpty(((string) row[i]).Trim()))
+                if (!string.IsNullOrEmpty(row[i].Trim()))
                 {
                     // Registers the part under each pool as it is read, so a later parse failure
                     // in this row leaves the part in DNAFactory but not in parts.
-                    DNAFactory.Instance.AddPart((string) row[i], ht);
+                    DNAFactory.Instance.AddPart(row[i], ht);
 
-                    dnaPools.Add((string) row[i]);
+                    dnaPools.Add(row[i]);
                 }
             }
 
@@ -116,17 +112,17 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
                 ht.Add("dnaPools", dnaPools);
             }
 
-            if (!string.IsNullOrEmpty(((string)row[(int)BodyPartValues.SKILL_1]).Trim()))
+            if (!string.IsNullOrEmpty(row[(int)BodyPartValues.SKILL_1].Trim()))
             {
-                ht.Add("skill1", (string)row[(int)BodyPartValues.SKILL_1]);
+                ht.Add("skill1", row[(int)BodyPartValues.SKILL_1]);
             }
 
-            if (!string.IsNullOrEmpty(((string)row[(int)BodyPartValues.SKILL_2]).Trim()))
+            if (!string.IsNullOrEmpty(row[(int)BodyPartValues.SKILL_2].Trim()))
             {
-                ht.Add("skill2", (string)row[(int)BodyPartValues.SKILL_2]);
+                ht.Add("skill2", row[(int)BodyPartValues.SKILL_2]);
             }
 
-            var rotateBone = (string)row[(int)BodyPartValues.ROTATE_BONE];
+            var rotateBone = row[(int)BodyPartValues.ROTATE_BONE];
             // Any value other than "1" or "0" leaves "rotateBone" unset, so readers must treat a
             // missing key as a third state.
             switch (rotateBone)
@@ -140,14 +136,14 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
             }
 
             // Dictionary.Add throws on a duplicate code, so codes must be unique across the sheet.
-            parts.Add((string) row[0], ht);
+            parts.Add(row[(int) BodyPartValues.ITEM_CODE], ht);
 
             hasData = true;
         }
 
         if (!hasData)
         {
-            Debug.LogError("No data read for ParseBodyParts! Please check the file 'InputFiles/BodyParts'.");
+            Debug.LogError("No data read for ParseBodyParts! Please check the file 'InputFiles/BodyParts2'.");
         }
     }
 

@@ -61,13 +61,13 @@ public class StringsFactory : MoreMountains.Tools.PersistentSingleton<StringsFac
         while (csvReader.ReadRow(row))
         {
             // Rows that are empty or have a blank key are skipped.
-            if (row.Count == 0 || row[0].ToString().Trim() == "")
+            if (row.Count == 0 || row[0].Trim() == "")
             {
                 continue;
             }
             // A duplicate key makes Add throw. The literal \n sequences in the table are turned
             // into real newlines.
-            strings.Add(row[0].ToString().Trim(), row[1].ToString().Trim().Replace("\\n", "\n"));
+            strings.Add(row[0].Trim(), row[1].Trim().Replace("\\n", "\n"));
         }
     }
 
@@ -79,7 +79,7 @@ public class StringsFactory : MoreMountains.Tools.PersistentSingleton<StringsFac
         } 
         else
         {
-            Debug.LogWarning("No string found: " + language.ToString() + " " + key);
+            Debug.LogWarning("No string found: " + language + " " + key);
             return "";
         }
     }
@@ -102,7 +102,7 @@ public class StringsFactory : MoreMountains.Tools.PersistentSingleton<StringsFac
         }
         else
         {
-            Debug.LogWarning("No string found: " + language.ToString() + " " + key);
+            Debug.LogWarning("No string found: " + language + " " + key);
             return "";
         }
     }

@@ -30,14 +30,12 @@ public class TorsoFactory : CGSingleton<TorsoFactory> {
         torsoList = new Dictionary<string, Hashtable>();
         
         //read through csv file
-        CsvAssetReader data = new CsvAssetReader( (Resources.Load("InputFiles/TorsoParts") as TextAsset).text );
+        CsvAssetReader reader = new CsvAssetReader( (Resources.Load("InputFiles/TorsoParts") as TextAsset).text );
 		CsvRow rowData = new CsvRow();
         
         bool isHeader = true;
 		bool noData = true;
-		int lineCounter = 0;
-		while (data.ReadRow(rowData)) {
-            lineCounter++;
+		while (reader.ReadRow(rowData)) {
 			
             //header
 			if (isHeader) {
@@ -46,18 +44,18 @@ public class TorsoFactory : CGSingleton<TorsoFactory> {
 			}
 			
             //empty line
-			if (String.IsNullOrEmpty(((string)rowData[0]).Trim())) {
+			if (String.IsNullOrEmpty(rowData[0].Trim())) {
 				continue;
 			}
 			
             Hashtable ht = new Hashtable();
-			ht.Add("itemCode", (string) rowData[0]);
-			ht.Add("itemName", (string) rowData[1]);
-			ht.Add("skeletonData", (string) rowData[2]);
+			ht.Add("itemCode", rowData[0]);
+			ht.Add("itemName", rowData[1]);
+			ht.Add("skeletonData", rowData[2]);
 			// Enum and int parsing throw on bad cells, so one malformed row stops the whole load.
-			ht.Add("size", Enum.Parse(typeof(BodyPartSize), (string) rowData[3]));
-			ht.Add("pedalType", Enum.Parse(typeof(BodyPartPedalType), (string) rowData[4]));
-			ht.Add("slotSize", int.Parse((string) rowData[5]));
+			ht.Add("size", Enum.Parse(typeof(BodyPartSize), rowData[3]));
+			ht.Add("pedalType", Enum.Parse(typeof(BodyPartPedalType), rowData[4]));
+			ht.Add("slotSize", int.Parse(rowData[5]));
 			
             //restrictions if any
 			if (rowData.Count > 6) {
@@ -68,15 +66,15 @@ public class TorsoFactory : CGSingleton<TorsoFactory> {
 				// Restrictions come in (type, slotSize) column pairs from column 6 on; a last
 				// column without its pair is ignored.
 				for (int i = 6; i + 1 < rowData.Count; i += 2) {
-					string tmpBodyTypeRestriction = (string) rowData[i];
-					string tmpSlotSizeRestriction = (string) rowData[i + 1];
+					string tmpBodyTypeRestriction = rowData[i];
+					string tmpSlotSizeRestriction = rowData[i + 1];
 
                     //no restrictions
 					if (String.IsNullOrEmpty(tmpBodyTypeRestriction) || String.IsNullOrEmpty(tmpSlotSizeRestriction)) {
 						continue;
 					}
 
-					BodyPartType tmpType = (BodyPartType)Enum.Parse(typeof(BodyPartType), (string) rowData[i]);
+					BodyPartType tmpType = (BodyPartType)Enum.Parse(typeof(BodyPartType), rowData[i]);
 					typeRestrictions.Add(tmpType);
 
 					// A trailing "+" or "-" picks the comparison; any other suffix means exact
@@ -102,13 +100,13 @@ public class TorsoFactory : CGSingleton<TorsoFactory> {
             }
 			
             // Add throws on a repeated itemCode, so codes must be unique.
-            torsoList.Add((string) rowData[0], ht);
+            torsoList.Add(rowData[0], ht);
             noData = false;
         }
         
         //check keys
 		if (noData) {
-            Debug.LogError("No data read for ParseBodyParts! Please check the file 'InputFiles/BodyParts'.");
+            Debug.LogError("No data read for ParseTorsoList! Please check the file 'InputFiles/TorsoParts'.");
         }   
     }
 
