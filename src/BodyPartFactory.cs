@@ -178,11 +178,11 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
                 if (dnaPools != null)
                 {
                     var isCompatible = false;
-                    var forbiddenDnaPools = (List<string>) kvp.Value["dnaPools"];
+                    var partDnaPools = (List<string>) kvp.Value["dnaPools"];
 
                     foreach (var dnaPool in dnaPools)
                     {
-                        if (forbiddenDnaPools.Contains(dnaPool))
+                        if (partDnaPools.Contains(dnaPool))
                         {
                             isCompatible = true;
                             break;
@@ -217,7 +217,7 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
         var parts = new List<Hashtable>();
 
         Hashtable smallPartData = null;
-        int smallPartDataSize = 0;
+        int smallPartCode = 0;
 
         foreach (var kvp in this.parts)
         {
@@ -232,16 +232,16 @@ public class BodyPartFactory : CGSingleton<BodyPartFactory>
                     if (smallPartData == null)
                     {
                         smallPartData = kvp.Value;
-                        smallPartDataSize = MathUtil.ExtractInt((string)kvp.Value["itemCode"]);
+                        smallPartCode = MathUtil.ExtractInt((string)kvp.Value["itemCode"]);
                     }
                     else
                     {
                         var partCode = MathUtil.ExtractInt((string)kvp.Value["itemCode"]);
 
-                        if (partCode < smallPartDataSize)
+                        if (partCode < smallPartCode)
                         {
                             smallPartData = kvp.Value;
-                            smallPartDataSize = partCode;
+                            smallPartCode = partCode;
                         }
                     }
                 }

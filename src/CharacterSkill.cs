@@ -216,9 +216,9 @@ public class CharacterSkill : CharacterAbility {
 		
 		// With no main attack routine, shoot does nothing.
 		if (_inputManager.ShootButton.State.CurrentState == MMInput.ButtonStates.ButtonDown && mainAttackRoutine != null) {
-				List<Weapon> l = new List<Weapon>();
-				l.Add(mainWeapon);
-				handleWeapon.SetActiveWeapons(l);
+				List<Weapon> weapons = new List<Weapon>();
+				weapons.Add(mainWeapon);
+				handleWeapon.SetActiveWeapons(weapons);
 				mainAttackRoutine();
 		}
 		
@@ -228,9 +228,9 @@ public class CharacterSkill : CharacterAbility {
 				return;
 			}
 
-			List<Weapon> l = new List<Weapon>();
-			l.Add(specialWeapon);
-			handleWeapon.SetActiveWeapons(l);
+			List<Weapon> weapons = new List<Weapon>();
+			weapons.Add(specialWeapon);
+			handleWeapon.SetActiveWeapons(weapons);
 			specialAttackRoutine();
 		}		
 	}	

@@ -43,25 +43,25 @@ public class EvoCoin : PickableItem
     {
         collider2d.enabled = false;
 
-        float mult = 1;
-        float mult2 = 1;
+        float horzMult = 1;
+        float vertMult = 1;
         float horz = UnityEngine.Random.Range(minHorzForce, maxHorzForce);
         float vert = vertForce;
 
         // Need to invert percentage
         if (horz < 0)
         {
-            mult = 1 + leftPercentage * horzGap;
-            mult2 = 1 + leftPercentage* vertGap;
+            horzMult = 1 + leftPercentage * horzGap;
+            vertMult = 1 + leftPercentage* vertGap;
         }
         else
         {
-            mult = 1 + rightPercentage * horzGap;
-            mult2 = 1 + rightPercentage * vertGap;
+            horzMult = 1 + rightPercentage * horzGap;
+            vertMult = 1 + rightPercentage * vertGap;
         }
 
-        horz *= mult;
-        vert *= mult2;
+        horz *= horzMult;
+        vert *= vertMult;
 
         Vector2 popForce = new Vector2(horz, vert);
         rigidBody2d.AddForce(popForce, ForceMode2D.Impulse);

@@ -83,9 +83,9 @@ public class EvoFood : MonoBehaviour
         
         // Only the horizontal part is random, e.g. a range of -2 to 2 with vertForce 5 gives a
         // kick between (-2,5) and (2,5).
-        var force = Random.Range(minHorzForce, maxHorzForce);
-        var hForce = new Vector2(force, vertForce);
-        rigidBody2d.AddForce(hForce, ForceMode2D.Impulse);
+        var horzForce = Random.Range(minHorzForce, maxHorzForce);
+        var popForce = new Vector2(horzForce, vertForce);
+        rigidBody2d.AddForce(popForce, ForceMode2D.Impulse);
 
         // enable collider after a while
         CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(delegate

@@ -347,10 +347,10 @@ public class EvoManager : CGSingleton<EvoManager>, MMEventListener<CorgiEngineEv
     {
         // The clip plays on a temporary object that is destroyed after the clip length, so the
         // sound outlives the dying monster's transform.
-        GameObject o = new GameObject();
-        o.transform.position = monsterTransform.position;
-        SoundManager.Instance.PlaySound(deathSfx, o.transform);
-        Destroy(o, deathSfx.length);
+        GameObject sfxObject = new GameObject();
+        sfxObject.transform.position = monsterTransform.position;
+        SoundManager.Instance.PlaySound(deathSfx, sfxObject.transform);
+        Destroy(sfxObject, deathSfx.length);
     }
 
     public void EnemyHitPause()

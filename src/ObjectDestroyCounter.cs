@@ -31,9 +31,9 @@ using MoreMountains.Tools;
 
 			if (destroySfx != null)
             {
-				GameObject noGO = new GameObject();
-				noGO.transform.position = this.transform.position;
-				SoundManager.Instance.PlaySound(destroySfx, noGO.transform, false, 1f, true);
+				GameObject sfxObject = new GameObject();
+				sfxObject.transform.position = this.transform.position;
+				SoundManager.Instance.PlaySound(destroySfx, sfxObject.transform, false, 1f, true);
 			}
 			this.gameObject.SetActive(false);
         }

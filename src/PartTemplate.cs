@@ -204,9 +204,9 @@ public class PartTemplate : MonoBehaviour
                     // Decor attachments are swapped by name; a slot without that attachment is
                     // cleared rather than kept.
                     var slotIdx = spineAnim.Skeleton.FindSlotIndex(slot.Data.Name);
-                    var attach = spineAnim.Skeleton.GetAttachment(slotIdx, attachment.Name);
+                    var slotAttachment = spineAnim.Skeleton.GetAttachment(slotIdx, attachment.Name);
 
-                    if (attach != null)
+                    if (slotAttachment != null)
                     {
                         spineAnim.Skeleton.SetAttachment(slot.Data.Name, attachment.Name);
                     }

@@ -213,13 +213,13 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
         foreach (var code in saveData.equippedLibrary)
             player.Library.MarkAsEquipped(code);
         
-        var newType = player.NewParts;
-        newType.Clear();
+        var newParts = player.NewParts;
+        newParts.Clear();
         for (int i = 0; i < saveData.newPartTypes.Count; i++)
         {
             var type = saveData.newPartTypes[i];
             var code = saveData.newPartCodes[i];
-            if (!newType.ContainsKey(type))
+            if (!newParts.ContainsKey(type))
             {
                 player.NewParts.Add(type, new List<string>());
             }
