@@ -257,9 +257,7 @@ public class BodyPartRandomizer : MonoBehaviour
         var partCodes = allowedParts[type];
 
         int idx = UnityEngine.Random.Range(0, partCodes.Count);
-        var data = BodyPartFactory.Instance.GetBodyPartData(partCodes[idx]);
-
-        return data;
+        return BodyPartFactory.Instance.GetBodyPartData(partCodes[idx]);
     }
 
     public Hashtable GetPartBannedApplied(BodyPartType type)

@@ -38,8 +38,6 @@ public class EvoDNAItem : EvoButtonActivated
         player.AddNewParts(dnaCode);
         player.SavePlayer();
 
-        var dnaData = CGSingleton<DNAFactory>.Instance.GetDNAData(dnaCode);
-
         EvoUIManager uiManager = (EvoUIManager)GUIManager.Instance;
 
         var dnaName = StringsFactory.Instance.GetString(dnaCode);
@@ -65,7 +63,7 @@ public class EvoDNAItem : EvoButtonActivated
         AddDna();
         RemoveAmbient();
 
-        DNAIcon.gameObject.SetActive(false);
+        DNAIcon.SetActive(false);
 
         // Destroy children
         foreach (Transform child in transform)

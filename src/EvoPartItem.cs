@@ -37,7 +37,7 @@ public class EvoPartItem : EvoButtonActivated {
 			// after the icon is hidden.
 			var sfxGameObj = new GameObject();
 			sfxGameObj.transform.position = this.transform.position;
-			var sfx = PersistentSingleton<MoreMountains.CorgiEngine.SoundManager>.Instance.PlaySound(activationSfx, sfxGameObj.transform, false );
+			PersistentSingleton<MoreMountains.CorgiEngine.SoundManager>.Instance.PlaySound(activationSfx, sfxGameObj.transform, false );
 			// Removed one second after the clip would end.
 			Destroy(sfxGameObj, activationSfx.length + 1);
 		}
@@ -45,7 +45,7 @@ public class EvoPartItem : EvoButtonActivated {
 		// add part
 		AddPart();
 		// The icon is hidden before the player reference is cleared and the zone handler runs.
-		partIcon.gameObject.SetActive(false);
+		partIcon.SetActive(false);
 
 		// clear player reference after adding part
 		player = null;

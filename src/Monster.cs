@@ -548,9 +548,8 @@ public class Monster : MonoBehaviour
             "ProjectilePoint").transform;
         
         }else if(slot == 0){
-            string boneName = "StrikePoint";
             attachment = CreateFollowerAttachment(attachment,
-            parts[slot].GetComponent<Spine.Unity.SkeletonRenderer>(), boneName).transform;
+            parts[slot].GetComponent<Spine.Unity.SkeletonRenderer>(), "StrikePoint").transform;
         
         }else if(slot == BodyPartSlot.MOUTH){
             Spine.Bone biteBone = parts[slot].spineAnim.Skeleton.FindBone("BitePoint");
@@ -580,8 +579,8 @@ public class Monster : MonoBehaviour
             name = "WeaponAttachment",
             transform =
             {
-                position = attachment.transform.position,
-                rotation = attachment.transform.rotation
+                position = attachment.position,
+                rotation = attachment.rotation
             }
         };
 
@@ -600,7 +599,7 @@ public class Monster : MonoBehaviour
     {
         if(alertIcon && !alertIcon.activeInHierarchy)
         {
-            alertIcon.gameObject.SetActive(true);
+            alertIcon.SetActive(true);
             // Scale starts at zero so the icon pops in over 0.1s while shaking sideways.
             alertIcon.transform.localScale = new Vector3(0, 0, 0);
             alertIcon.transform.DOScale(1, 0.1f);
@@ -620,13 +619,13 @@ public class Monster : MonoBehaviour
             {
                 CGSingleton<TimedFunctionManager>.Instance.AddFunction(new TimedFunction(delegate
                 {
-                    alertIcon.gameObject.SetActive(false);
+                    alertIcon.SetActive(false);
                 }, delay));
 
                 return;
             }
 
-            alertIcon.gameObject.SetActive(false);
+            alertIcon.SetActive(false);
         }
     }
 

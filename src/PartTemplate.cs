@@ -161,8 +161,7 @@ public class PartTemplate : MonoBehaviour
         }
         else if (sprite != null)
         {
-            var sprite = Resources.Load("Sprites/" + assetName) as Sprite;
-            this.sprite.sprite = sprite;
+            sprite.sprite = Resources.Load("Sprites/" + assetName) as Sprite;
         }
     }
 

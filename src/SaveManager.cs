@@ -631,8 +631,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     {
         // True with a save file, unless this is a new-game-plus run that has not saved any parts
         // yet.
-        var cond2 = hasSaveFile && (!IsNewGamePlus() || saveData.partCodes.Count > 0);
-        return cond2;
+        return hasSaveFile && (!IsNewGamePlus() || saveData.partCodes.Count > 0);
     }
     
     public void PatchSave()

@@ -133,11 +133,11 @@ public class Torso : PartTemplate {
 	public void CalculateRotation() {
 		// World transforms are refreshed before reading positions, because the animation is paused
 		// and cached positions could be stale.
-		Bone MonsterBase = ((Spine.Unity.SkeletonAnimation) spineAnim).Skeleton.FindBone("torso");
+		Bone MonsterBase = spineAnim.Skeleton.FindBone("torso");
 		MonsterBase.UpdateWorldTransform();
 		Vector2 legPosition = MonsterBase.GetWorldPosition(TransformRef);
 
-		Bone armHinge = ((Spine.Unity.SkeletonAnimation) spineAnim).Skeleton.FindBone("FrontLimbs");
+		Bone armHinge = spineAnim.Skeleton.FindBone("FrontLimbs");
 		armHinge.UpdateWorldTransform();
 		Vector2 armPosition = armHinge.GetWorldPosition(TransformRef);
 		
@@ -226,7 +226,7 @@ public class Torso : PartTemplate {
 	/// 2.Arm is shorter than leg length; rotate counterclockwise
 	/// </summary>
 	public void CalculateRotationBaseArm(Dictionary<BodyPartSlot, BodyPart> parts) {
-		Bone MonsterBase = ((Spine.Unity.SkeletonAnimation) spineAnim).Skeleton.FindBone("torso");
+		Bone MonsterBase = spineAnim.Skeleton.FindBone("torso");
 		MonsterBase.UpdateWorldTransform();
 		Vector2 MonsterBasePosition = MonsterBase.GetWorldPosition(TransformRef);
 
@@ -240,7 +240,7 @@ public class Torso : PartTemplate {
 			return;
 		}
 
-		Bone frontArms = ((Spine.Unity.SkeletonAnimation) spineAnim).Skeleton.FindBone("FrontLimbs");
+		Bone frontArms = spineAnim.Skeleton.FindBone("FrontLimbs");
 		frontArms.UpdateWorldTransform();
 		Vector2 frontArmsPosition = frontArms.GetWorldPosition(TransformRef);
 		
