@@ -533,7 +533,7 @@ public class Monster : MonoBehaviour
     }
 
     /// <summary>
-    /// Spit attacks aim from ProjectilePoint in any slot. Slot value 0 uses StrikePoint. The mouth
+    /// Spit attacks aim from ProjectilePoint in any slot. The front arm uses StrikePoint. The mouth
     /// prefers BitePoint, then ProjectilePoint. Anything else attaches to the part's parent
     /// transform.
     /// </summary>
@@ -547,7 +547,7 @@ public class Monster : MonoBehaviour
             parts[slot].GetComponent<Spine.Unity.SkeletonRenderer>(), 
             "ProjectilePoint").transform;
         
-        }else if(slot == 0){
+        }else if(slot == BodyPartSlot.FRONT_ARM){
             attachment = CreateFollowerAttachment(attachment,
             parts[slot].GetComponent<Spine.Unity.SkeletonRenderer>(), "StrikePoint").transform;
         
@@ -737,7 +737,7 @@ public class Monster : MonoBehaviour
 
         for(int i = 0; i < slotPrefixes.Count; i++)
         {
-            randColor = MathUtil.GetSkinColorByStat(Random.Range(0f, 18f));
+            randColor = MathUtil.GetSkinColorByStat(Random.Range(0f, MathUtil.MAX_SKIN_STAT));
             skinColors.RemoveAt(i);
             skinColors.Insert(i, randColor);
         }
@@ -745,11 +745,11 @@ public class Monster : MonoBehaviour
         randColor = skinColors[0];
         float[] diffMods = { -0.4f, -0.2f, 0.2f, 0.4f };
 
-        int modIndex = Random.Range(0, 4);
+        int modIndex = Random.Range(0, diffMods.Length);
         float r = Mathf.Clamp(randColor.r + diffMods[modIndex], 0, 1);
-        modIndex = Random.Range(0, 4);
+        modIndex = Random.Range(0, diffMods.Length);
         float g = Mathf.Clamp(randColor.g + diffMods[modIndex], 0, 1);
-        modIndex = Random.Range(0, 4);
+        modIndex = Random.Range(0, diffMods.Length);
         float b = Mathf.Clamp(randColor.b + diffMods[modIndex], 0, 1);
 
         decoColor = new Color(r, g, b);
