@@ -76,7 +76,7 @@ public class EvoCache : MonoBehaviour
     }
 
     /// <summary>
-    /// LoadCache presumably restores health through CurrentHealth and calls this with playSound
+    /// LoadCache restores health through CurrentHealth and calls this with playSound
     /// false to rebuild the cracks.
     /// </summary>
     public virtual void UpdateDisplay(bool playSound = true)
@@ -95,7 +95,7 @@ public class EvoCache : MonoBehaviour
 
         if (evoHealth.CurrentHealth <= 0)
         {
-            // Destroy others
+            // Hide others
             foreach (Transform child in transform)
             {
                 // Once broken, only the nest child stays visible.

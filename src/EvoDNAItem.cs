@@ -65,7 +65,7 @@ public class EvoDNAItem : EvoButtonActivated
 
         DNAIcon.SetActive(false);
 
-        // Destroy children
+        // Hide children
         foreach (Transform child in transform)
         {
             child.gameObject.SetActive(false);

@@ -32,7 +32,7 @@ public class EvoFood : MonoBehaviour
         collider2d = GetComponent<Collider2D>();
         rigidBody2d = GetComponent<Rigidbody2D>();
 
-        // bind Eat() to EvoHealth.onKill delegate
+        // bind eating to EvoHealth.onKill delegate
         var healthRef = GetComponent<EvoHealth>();
         healthRef.onKill = delegate 
         {

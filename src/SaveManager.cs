@@ -492,8 +492,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     {
         // No write happens before player data exists, during another read or write, or while
         // EvoManager has saving disabled.
-        if (busy || !hasPlayerData || !CGSingleton
-            <EvoManager>.Instance.enableSave)
+        if (busy || !hasPlayerData || !CGSingleton<EvoManager>.Instance.enableSave)
             return;
 
         busy = true;
@@ -516,8 +515,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     
     public void CreateNewGameSaveData()
     {
-        if (busy || !hasPlayerData || !CGSingleton
-           <EvoManager>.Instance.enableSave)
+        if (busy || !hasPlayerData || !CGSingleton<EvoManager>.Instance.enableSave)
             return;
 
         busy = true;
