@@ -68,7 +68,7 @@ namespace UnityEngine
         public static bool GetButton(string buttonName) { return Held(buttonName); }
         public static bool GetButtonDown(string buttonName) { return Down(buttonName); }
         /// <summary>Mouse button n is held as the key Mouse0 + n.</summary>
-        public static bool GetMouseButtonDown(int button) { return Down(((KeyCode)((int)KeyCode.Mouse0 + button)).ToString()); }
+        public static bool GetMouseButtonDown(int button) { return Down((KeyCode.Mouse0 + button).ToString()); }
 
         public static float GetAxis(string axisName)
         {
