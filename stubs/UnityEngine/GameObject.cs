@@ -77,13 +77,13 @@ namespace UnityEngine
             {
                 return;
             }
-            bool was = activeInHierarchy;
-            if (was)
+            bool wasActive = activeInHierarchy;
+            if (wasActive)
             {
                 FrameLoop.Deactivate(this);
             }
             active = value;
-            if (!was && activeInHierarchy)
+            if (!wasActive && activeInHierarchy)
             {
                 FrameLoop.Activate(this);
             }
