@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public static class DOTween
     {
-        /// <summary>Hooks the tweens to the frame loop (tweens do it on their own too).</summary>
+        /// <summary>Nothing to set up: the tweens hook themselves to the frame loop.</summary>
         public static void Init()
         {
         }
@@ -28,7 +28,7 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>Removes the tweens whose id or target equals targetOrId; with complete they first jump to their end and fire OnComplete.</summary>
+        /// <summary>Removes the tweens whose id or target equals targetOrId, without completing them (complete is not acted on).</summary>
         public static void Kill(object targetOrId, bool complete = false)
         {
             TweenManager.Find(targetOrId, false).ForEach(TweenManager.Remove);
@@ -39,7 +39,7 @@ namespace DG.Tweening
             TweenManager.Find(null, true).ForEach(TweenManager.Remove);
         }
 
-        /// <summary>Sends the matching tweens to their end value and fires OnComplete; withCallbacks also fires a sequence's inserted callbacks still ahead.</summary>
+        /// <summary>Sends the matching tweens to their end value and fires OnComplete; withCallbacks is not acted on.</summary>
         public static void Complete(object targetOrId, bool withCallbacks = false)
         {
             foreach (Tween t in TweenManager.Find(targetOrId, false))

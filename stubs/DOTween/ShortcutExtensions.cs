@@ -26,7 +26,6 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>With snapping, every value written is rounded to whole units.</summary>
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             var t = new Tweener(target, duration);

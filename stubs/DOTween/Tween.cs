@@ -30,7 +30,7 @@ namespace DG.Tweening
         /// <summary>Time into the current loop.</summary>
         float elapsed;
         int completedLoops;
-        /// <summary>Reads the start value; then writes the value at an eased position (0 = start, 1 = end, beyond for Incremental loops).</summary>
+        /// <summary>Reads the start value; then writes the value at an eased position (0 = start, 1 = end).</summary>
         Action begin;
         Action<float> apply;
 
