@@ -1,5 +1,5 @@
 // Stand-in for the platformer kit's CorgiController: forces move the character's transform each frame; with no level geometry,
-// the ground is the height the character last stood at, and gravity brings it back there. A physics volume is only an object that
+// the ground is the height the character started at, and gravity brings it back there. A physics volume is only an object that
 // the scene switches on and off.
 using UnityEngine;
 

@@ -183,7 +183,8 @@ namespace MoreMountains.CorgiEngine
             SpawnProjectile(transform.position);
         }
 
-        /// <summary>Places a pooled projectile at the spawn position, aimed the way the weapon faces, and turns it on.</summary>
+        /// <summary>Spawns nothing here: the game's projectile weapon overrides it to place a pooled projectile at the spawn position,
+        /// aimed the way the weapon faces, and turn it on.</summary>
         public virtual GameObject SpawnProjectile(Vector3 spawnPosition, bool triggerObjectActivation = true)
         {
             return null;
