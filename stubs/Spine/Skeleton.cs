@@ -52,7 +52,7 @@ namespace Spine
             return slots.FindIndex(s => s.Data.Name == slotName);
         }
 
-        /// <summary>The named attachment of the slot in the current skin, else in the default skin, else null.</summary>
+        /// <summary>The named attachment of the slot in the default skin, else null.</summary>
         public Attachment GetAttachment(int slotIndex, string attachmentName)
         {
             return Data.DefaultSkin?.GetAttachment(slotIndex, attachmentName);

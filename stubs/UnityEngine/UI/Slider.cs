@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Slider: a value kept between its minimum and maximum; a change calls the onValueChanged
+// Stand-in for UnityEngine.UI.Slider: a value kept between 0 and its maximum; a change calls the onValueChanged
 // listeners.
 using UnityEngine.Events;
 
