@@ -213,13 +213,13 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
         foreach (var code in saveData.equippedLibrary)
             player.Library.MarkAsEquipped(code);
         
-        var newType = player.NewParts;
-        newType.Clear();
+        var newParts = player.NewParts;
+        newParts.Clear();
         for (int i = 0; i < saveData.newPartTypes.Count; i++)
         {
             var type = saveData.newPartTypes[i];
             var code = saveData.newPartCodes[i];
-            if (!newType.ContainsKey(type))
+            if (!newParts.ContainsKey(type))
             {
                 player.NewParts.Add(type, new List<string>());
             }
@@ -492,8 +492,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     {
         // No write happens before player data exists, during another read or write, or while
         // EvoManager has saving disabled.
-        if (busy || !hasPlayerData || !CGSingleton
-            <EvoManager>.Instance.enableSave)
+        if (busy || !hasPlayerData || !CGSingleton<EvoManager>.Instance.enableSave)
             return;
 
         busy = true;
@@ -516,8 +515,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     
     public void CreateNewGameSaveData()
     {
-        if (busy || !hasPlayerData || !CGSingleton
-           <EvoManager>.Instance.enableSave)
+        if (busy || !hasPlayerData || !CGSingleton<EvoManager>.Instance.enableSave)
             return;
 
         busy = true;
@@ -631,8 +629,7 @@ public class SaveManager : CGSingleton<SaveManager>, MMEventListener<MMGameEvent
     {
         // True with a save file, unless this is a new-game-plus run that has not saved any parts
         // yet.
-        var cond2 = hasSaveFile && (!IsNewGamePlus() || saveData.partCodes.Count > 0);
-        return cond2;
+        return hasSaveFile && (!IsNewGamePlus() || saveData.partCodes.Count > 0);
     }
     
     public void PatchSave()
