@@ -81,8 +81,8 @@ public class HellboyBallisticScrub : MonoBehaviour {
 		for (int i = 0; i < bulletNum [phase]; i++) {
 
 			Vector3 endPos = transform.position;
-			float mul = Random.Range (startingShootDistance, endingShootingDistance);
-			endPos.x = transform.position.x - mul;
+			float shootDistance = Random.Range (startingShootDistance, endingShootingDistance);
+			endPos.x = transform.position.x - shootDistance;
 
 			float startRotation = startingRotation - (i * rotationOffset);
 			float jumpPower = startingJumpPower + ((i * jumpPowerOffset));

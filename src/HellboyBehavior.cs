@@ -443,9 +443,9 @@ public class HellboyBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
 			}
 
 			// Example: 40/100 = 0.4 <= 0.5 enters phase 1. phase < 1 limits this to one switch.
-			float health = (float)bossHealth.CurrentHealth/(float)bossHealth.MaximumHealth;
+			float hpRatio = (float)bossHealth.CurrentHealth/(float)bossHealth.MaximumHealth;
 
-			if (phase < 1 && MathUtil.LessThanOrEqualTo (health, phase2HpCutoff)) {
+			if (phase < 1 && MathUtil.LessThanOrEqualTo (hpRatio, phase2HpCutoff)) {
 				phase++;
 				UpdateAttackProbs ();
 			}
