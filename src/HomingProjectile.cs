@@ -37,7 +37,7 @@ public class HomingProjectile : MonoBehaviour {
 		
 		var endPos = targetTransform.position;		
 		// After the arc lands, Update keeps it moving along its final facing at the fall speed.
-		var b = transform.DOJump(endPos, jumpPower, 1, jumpDuration).SetId(tweenId).SetEase(jumpEase).OnComplete(delegate{
+		transform.DOJump(endPos, jumpPower, 1, jumpDuration).SetId(tweenId).SetEase(jumpEase).OnComplete(delegate{
 			terminalSpeed = terminalFallSpeed;
 			tweenEnd = true;
 		});
