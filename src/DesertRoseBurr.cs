@@ -19,7 +19,7 @@ public class DesertRoseBurr : MonoBehaviour
 	public Transform projectilePoint = null;
 	public float fallSpeed = 20.0f;
 	public float moveSpeed = 10.0f;
-	public int attachCount = 1;
+	public int attachCount = STARTING_ATTACH_COUNT;
 	public float landOffsetY = 0.62f;
 	public string moveAnim = "run";
 	public string waitAnim = "idle";
