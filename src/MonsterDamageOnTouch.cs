@@ -203,18 +203,18 @@ public class MonsterDamageOnTouch : DamageOnTouch
     {
         // Players route their Health through a HealthSyncher, so the Monster is looked up on the
         // synched object.
-        Monster enemy = health.GetComponent<Monster>();
-        if (enemy == null)
+        Monster monster = health.GetComponent<Monster>();
+        if (monster == null)
         {
             // 플레이어인 경우
             HealthSyncher healthSyncher = health.GetComponent<HealthSyncher>();
             if (healthSyncher)
             {
-                enemy = healthSyncher.synchedHealth.GetComponent<Monster>();
+                monster = healthSyncher.synchedHealth.GetComponent<Monster>();
             }
         }
 
-        return enemy;
+        return monster;
     }
 
     protected override void ComputeVelocity()
