@@ -121,9 +121,9 @@ public class MonsterShooter : EvoButtonActivated
     /// </summary>
     protected bool HasRequiredParts()
     {
-        foreach (KeyValuePair<BodyPartSlot, BodyPart> o in player.Monster.parts)
+        foreach (KeyValuePair<BodyPartSlot, BodyPart> entry in player.Monster.parts)
         {
-            if (requiredParts.Contains(o.Value.itemCode))
+            if (requiredParts.Contains(entry.Value.itemCode))
                 return true;
         }
 
