@@ -75,18 +75,18 @@ public class SahaginCaveAttack : MonoBehaviour
         // freely. EndAction turns both back on.
         boss.Monster.DisableCorgi(GetInstanceID());
         boxCollider.enabled = false;
-        float maxDist = Vector2.Distance(transform.position, caves[0].position);
-        int furthestIndex = 0;
+        float nearestDist = Vector2.Distance(transform.position, caves[0].position);
+        int nearestIndex = 0;
         for (int i = 1; i < caves.Count; i++)
         {
             float dist = Vector2.Distance(transform.position, caves[i].position);
-            if (dist < maxDist)
+            if (dist < nearestDist)
             {
-                maxDist = dist;
-                furthestIndex = i;
+                nearestDist = dist;
+                nearestIndex = i;
             }
         }
-        caveIndex = furthestIndex;
+        caveIndex = nearestIndex;
         JumpToCave();
     }
 
