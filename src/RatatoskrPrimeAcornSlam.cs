@@ -94,8 +94,8 @@ public class RatatoskrPrimeAcornSlam : MonoBehaviour
     public virtual void CalculateWalkPos()
     {
         Bounds bounds = wallDetector.bounds;
-        float renderSize = bounds.extents.x;                                  // extends is half of the size of the bounds
-        RaycastHit2D hit = MMDebug.RayCast(bounds.center - new Vector3(renderSize, 0)
+        float halfWidth = bounds.extents.x;                                   // extents is half of the size of the bounds
+        RaycastHit2D hit = MMDebug.RayCast(bounds.center - new Vector3(halfWidth, 0)
             + (Vector3)raycastOffset, Vector2.left, viewDistance,
             wallLayer, Color.red);
         targetWalkPos = transform.position.x - hit.distance;
