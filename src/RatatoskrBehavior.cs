@@ -359,18 +359,18 @@ public class RatatoskrBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEve
     public void Attack()
     {
         BossAttackType attackType = BossAttackType.NONE;
-        float attack = Random.Range(0, 1f);
+        float attackRoll = Random.Range(0, 1f);
 
-        if (MathUtil.LessThanOrEqualTo(attack, this.attackProbs[0]))
+        if (MathUtil.LessThanOrEqualTo(attackRoll, this.attackProbs[0]))
         {
             attackType = this.attackTypes[0];
             
         }
-        else if (MathUtil.LessThanOrEqualTo(attack, this.attackProbs[1]))
+        else if (MathUtil.LessThanOrEqualTo(attackRoll, this.attackProbs[1]))
         {
             attackType = this.attackTypes[1];
         }
-        else if (MathUtil.LessThanOrEqualTo(attack, this.attackProbs[2]))
+        else if (MathUtil.LessThanOrEqualTo(attackRoll, this.attackProbs[2]))
         {
             attackType = this.attackTypes[2];
         }
