@@ -344,13 +344,13 @@ public class SigrunBehavior : MonoBehaviour,
             monsterQueueCount = monsterRemainingCount >= monsterNumPerWave ? monsterNumPerWave : monsterRemainingCount;
         }
         
-        int lerpAttack = boss.Monster.attack;
+        int hatchlingAttack = boss.Monster.attack;
         // Integer division gives each hatchling an equal share of the boss's max HP, and each kill
         // deals that much damage to the boss. With 1000 HP and 8 monsters each gets 125, so
         // clearing all eight drains 1000. With 3 monsters each gets 333, leaving 1 HP.
-        int lerpHealth = boss.Monster.healthRef.MaximumHealth / totalMonsterNum;
+        int hatchlingHealth = boss.Monster.healthRef.MaximumHealth / totalMonsterNum;
         
-        layEgg.Setup(lerpAttack, lerpHealth);
+        layEgg.Setup(hatchlingAttack, hatchlingHealth);
         
         monsterQueueCount--;
         monsterRemainingCount--;
