@@ -379,7 +379,7 @@ public class RatatoskrBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEve
         // last patrol speed sets how fast the attack moves.
         float horzSpeed = Mathf.Abs(this.boss.Monster.ControllerRef.Speed.x);
 
-        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(horzSpeed), .0001f))
+        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(horzSpeed), MathUtil.TOLERANCE))
         {
             horzSpeed = Mathf.Abs(this.patrol.PrevSpeed);
         }
@@ -453,7 +453,7 @@ public class RatatoskrBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEve
 
         float horzSpeed = Mathf.Abs(this.boss.Monster.ControllerRef.Speed.x);
 
-        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(horzSpeed), .0001f))
+        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(horzSpeed), MathUtil.TOLERANCE))
         {
             horzSpeed = Mathf.Abs(this.patrol.PrevSpeed);
         }

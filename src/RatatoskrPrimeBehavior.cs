@@ -385,7 +385,7 @@ public class RatatoskrPrimeBehavior : MonoBehaviour, MMEventListener<MMDamageTak
         // When the controller has stopped, the patrol's last speed supplies the magnitude for the
         // wall and acorn slams.
         float speed = Mathf.Abs(boss.Monster.ControllerRef.Speed.x);
-        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(speed), 0.0001f))
+        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(speed), MathUtil.TOLERANCE))
         {
             speed = Mathf.Abs(patrol.PrevSpeed);
         }
@@ -478,7 +478,7 @@ public class RatatoskrPrimeBehavior : MonoBehaviour, MMEventListener<MMDamageTak
 
         // Same stopped-controller fallback as in Attack().
         float speed = Mathf.Abs(boss.Monster.ControllerRef.Speed.x);
-        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(speed), 0.0001f))
+        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(speed), MathUtil.TOLERANCE))
         {
             speed = Mathf.Abs(patrol.PrevSpeed);
         }

@@ -328,7 +328,7 @@ public class SahaginBehavior : MonoBehaviour, MMEventListener<MMDamageTakenEvent
         float currentSpeed = Mathf.Abs(boss.Monster.ControllerRef.Speed.x);
         // patrol.Wait has usually stopped the body by now, so the walking speed before the stop is
         // used for the mist wall.
-        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(currentSpeed), 0.0001f))
+        if (MathUtil.LessThanOrEqualTo(Mathf.Abs(currentSpeed), MathUtil.TOLERANCE))
         {
             currentSpeed = Mathf.Abs(patrol.PrevSpeed);
         }
