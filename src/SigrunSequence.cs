@@ -85,7 +85,7 @@ public class SigrunSequence : BossSequence
         bossSpineAnim = boss.Monster.torso.spineAnim;
 
         dialogueSequence.player = player;
-        dialogueSequence.StartSequence(new VoidDelegate(PostDialogue));
+        dialogueSequence.StartSequence(PostDialogue);
     }
 
     public override void EndSequence()
