@@ -28,7 +28,7 @@ public class DialogueWindow : MonoBehaviour
     public VoidDelegate postRoutine;
     
     protected int dialogueIndex = 0;
-    protected GameObject currentPortait;
+    protected GameObject currentPortrait;
 
     protected virtual void Update()
     {
@@ -68,10 +68,10 @@ public class DialogueWindow : MonoBehaviour
             string s = prefabNames[i];
             this.prefabNames.Add(s);
             // Portraits are built once here and hidden; DisplayDialogue only toggles them.
-            var portait = Instantiate(Resources.Load<GameObject>("Prefabs/Portraits/" + s), transform);
-            portait.GetComponent<RectTransform>().anchoredPosition = portraitOffsets[i];
-            portait.SetActive(false);
-            this.portraits.Add(portait);
+            var portrait = Instantiate(Resources.Load<GameObject>("Prefabs/Portraits/" + s), transform);
+            portrait.GetComponent<RectTransform>().anchoredPosition = portraitOffsets[i];
+            portrait.SetActive(false);
+            this.portraits.Add(portrait);
         }
         foreach (int i in prefabIndices)
         {
@@ -111,10 +111,10 @@ public class DialogueWindow : MonoBehaviour
         {
             string s = prefabNames[i];
             this.prefabNames.Add(s);
-            var portait = Instantiate(Resources.Load<GameObject>("Prefabs/Portraits/" + s), transform);
-            portait.GetComponent<RectTransform>().anchoredPosition = portraitOffsets[i];
-            portait.SetActive(false);
-            this.portraits.Add(portait);
+            var portrait = Instantiate(Resources.Load<GameObject>("Prefabs/Portraits/" + s), transform);
+            portrait.GetComponent<RectTransform>().anchoredPosition = portraitOffsets[i];
+            portrait.SetActive(false);
+            this.portraits.Add(portrait);
         }
         foreach (int i in prefabIndices)
         {
@@ -142,22 +142,22 @@ public class DialogueWindow : MonoBehaviour
         }
         nameText.text = names[dialogueIndex] + ":";
         dialogueText.text = dialogues[dialogueIndex];
-        if (currentPortait != null)
+        if (currentPortrait != null)
         {
             // Reading index dialogueIndex-1 is only reached when a portrait is showing, which
             // needs a line already shown, so dialogueIndex is at least 1 here.
             if (prefabIndices[dialogueIndex - 1] != prefabIndices[dialogueIndex])
             {
-                currentPortait.SetActive(false);
+                currentPortrait.SetActive(false);
             }
         }
         if (prefabIndices[dialogueIndex] == -1)
         {
-            currentPortait = null;
+            currentPortrait = null;
         } else
         {
-            currentPortait = portraits[prefabIndices[dialogueIndex]];
-            currentPortait.SetActive(true);
+            currentPortrait = portraits[prefabIndices[dialogueIndex]];
+            currentPortrait.SetActive(true);
         }
         // lineClips may be shorter than dialogues; lines past its end, or with a null clip, stay
         // silent.
