@@ -33,7 +33,7 @@ public class EvoShopItem : EvoButtonActivated
 		// shopPrice must be boxed as int and poolName as string, or these casts throw.
 		cost = (int)dna["shopPrice"];
 		nameText.text = (string)dna["poolName"];
-		costText.text = ((int)cost).ToString();
+		costText.text = cost.ToString();
 		nameColor = nameText.color;
 		costColor = costText.color;
 	}
