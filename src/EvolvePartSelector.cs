@@ -28,11 +28,11 @@ public class EvolvePartSelector : MonoBehaviour
     public void Init(Player player, BodyPartSlot slot)
     {
         dnaOptions = new List<string>();
-        foreach (string bodyId in player.dnaList)
+        foreach (string dnaCode in player.dnaList)
         {
-            if (DNAFactory.Instance.GetBodyPart(bodyId, type) != null)
+            if (DNAFactory.Instance.GetBodyPart(dnaCode, type) != null)
             {
-                dnaOptions.Add(bodyId);
+                dnaOptions.Add(dnaCode);
             }
         }
         if (dnaSelectedIndex == -1)
