@@ -34,8 +34,8 @@ public class TravelWindow : CGSingleton<TravelWindow>
         headerLabel.text = StringsFactory.Instance.GetString("UI_TRAVEL");
         float cameraX = player.transform.position.x + cameraXOffset;
         float cameraY = player.transform.position.y + cameraYOffset;
-        Vector2 offset = new Vector2(cameraX, cameraY);
-        CameraSequencer.Instance.LockToPos(offset, targetOrthoSize, sequenceDuration);
+        Vector2 cameraPosition = new Vector2(cameraX, cameraY);
+        CameraSequencer.Instance.LockToPos(cameraPosition, targetOrthoSize, sequenceDuration);
         this.player = player;
         SaveManager saveManager = SaveManager.Instance;
         string currentScene = SceneManager.GetActiveScene().name;
