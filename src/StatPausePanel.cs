@@ -67,8 +67,8 @@ public class StatPausePanel : MonoBehaviour
         }
         // The "skillCode" entry is used as a StringsFactory key, so it must be a string; another
         // type throws on the cast.
-        string skillName = (string)skill.mainSkillData["skillCode"];
-        mainAtackText.text = skill.mainSkillData == null ? "" : StringsFactory.Instance.GetString(skillName);
+        string skillCode = (string)skill.mainSkillData["skillCode"];
+        mainAtackText.text = skill.mainSkillData == null ? "" : StringsFactory.Instance.GetString(skillCode);
     }
 
     public void SetSpecialAttackText(CharacterSkill skill)
@@ -79,8 +79,8 @@ public class StatPausePanel : MonoBehaviour
         }
         else
         {
-            string skillName = (string)skill.specialSkillData["skillCode"];
-            specialAttackText.text = skill.specialSkillData == null ? "" : StringsFactory.Instance.GetString(skillName);
+            string skillCode = (string)skill.specialSkillData["skillCode"];
+            specialAttackText.text = skill.specialSkillData == null ? "" : StringsFactory.Instance.GetString(skillCode);
         }
     }
 
